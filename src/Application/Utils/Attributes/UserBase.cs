@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// User component base
+/// </summary>
+public class UserBase : MonoBehaviour
+{
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using GEvents;
+
+[ComponentDescription(Name = "Touch Helper Component")]
+[RequireComponent(typeof(AutoSubscriber))]
+public class CTouchHelper : ComponentBase
+{
+    public GameObject TouchInterfaceObject;
+
+    [EventHandler]
+    void OnTouchBegan(InputEvents.TouchBegan ev) { ((ITouchHelper)(object)TouchInterfaceObject.GetComponent(typeof(ITouchHelper))).OnTouchBegan(ev); }
+    [EventHandler]
+    void OnTouchUpdate(InputEvents.TouchUpdated ev) { ((ITouchHelper)(object)TouchInterfaceObject.GetComponent(typeof(ITouchHelper))).OnTouchUpdate(ev); }
+    [EventHandler]
+    void OnTouchEnd(InputEvents.TouchEnded ev) { ((ITouchHelper)(object)TouchInterfaceObject.GetComponent(typeof(ITouchHelper))).OnTouchEnd(ev); }
+}

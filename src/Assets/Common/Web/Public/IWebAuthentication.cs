@@ -1,0 +1,5 @@
+namespace Tornevio.Web.EditTime {
+	public interface IWebAuthentication {
+		string Authenticate( string requestUrl, string callbackUrl );
+	}
+}

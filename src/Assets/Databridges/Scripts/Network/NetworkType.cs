@@ -1,0 +1,8 @@
+namespace Tornevio.Network {
+	public enum NetworkType {
+		None,
+		Undefined,
+		WiFi,
+		Mobile
+	}
+}

@@ -1,0 +1,6 @@
+namespace Tornevio.Network {
+	public enum RequestParameterMethod {
+		Post,
+		Get
+	}
+}

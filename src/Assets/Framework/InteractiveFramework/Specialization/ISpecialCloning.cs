@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace InteractiveFramework {
+	public interface ISpecialCloning {
+		object ClonePostprocess(object source, object destination, GameObject host);
+	}
+}

@@ -1,0 +1,6 @@
+internal struct ABCDStruct {
+	public uint A;
+	public uint B;
+	public uint C;
+	public uint D;
+}

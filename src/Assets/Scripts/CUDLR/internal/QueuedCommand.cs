@@ -1,0 +1,6 @@
+namespace CUDLR {
+	struct QueuedCommand {
+		public CommandAttribute command;
+		public string[] args;
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CropListSceneGeneratorInfo : GeneratorInfo {
+
+    public TextAsset CropList;
+    public exAtlas Atals;
+}

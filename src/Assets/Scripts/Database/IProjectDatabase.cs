@@ -1,0 +1,6 @@
+using InteractiveFramework;
+using UnityEngine;
+
+public interface IDiscreteSpaceProvider {
+	DiscreteSpace GetSpace();
+}

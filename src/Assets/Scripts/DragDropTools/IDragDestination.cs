@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IDragDestination {
+	bool AcceptDrag( IDragSource source );
+	bool PerformDrag( IDragSource source );
+}

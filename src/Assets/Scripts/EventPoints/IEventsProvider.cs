@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public interface IEventsProvider {
+	IList<EventPointDesc> EventPoints { get; }
+}

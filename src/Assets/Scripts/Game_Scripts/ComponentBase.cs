@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ComponentBase : MonoBehaviour
+{
+    [HideInInspector]
+    public EventsDataContainer Container = new EventsDataContainer();
+
+    public void RaiseEvent(string eventUID)
+    {
+        Container.RaiseEvent(gameObject, eventUID);
+    }
+}

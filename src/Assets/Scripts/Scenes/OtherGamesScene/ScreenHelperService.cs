@@ -1,0 +1,7 @@
+using UnityEngine;
+
+
+[RequireComponent(typeof(AutoSubscriber))]
+public class ScreenHelperService : MonoBehaviour {
+	public ScreenHelperService() { }
+}

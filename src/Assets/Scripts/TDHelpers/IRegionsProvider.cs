@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public interface IRegionsProvider {
+	IEnumerable<Rect> GetRegions();
+}

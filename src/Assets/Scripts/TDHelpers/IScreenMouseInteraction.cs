@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IScreenMouseInteraction {
+	void HandleMouseEnter();
+	void HandleMouseLeave();
+}

@@ -1,0 +1,59 @@
+using UnityEngine;
+using System;
+using GEvents;
+using MT;
+
+// sample component that controls object by multiple finders in 2D
+[RequireComponent(typeof(AutoSubscriber))]
+public class MTObjectController : MonoBehaviour
+{
+    public Camera ControlledCamera;
+    private float m_initialCameraSize;
+    private Matrix4x4 m_preTransform;
+    private Bounds m_initialBounds;
+
+    public float MaxScaling = 4f;
+    public float MinScaling = 0.2f;
+
+    private void Start()
+    {
+        m_initialBounds = BoundsEvaluator.GetBounds(gameObject);
+        m_preTransform = Matrix4x4.TRS(new Vector3(-m_initialBounds.extents.x, -m_initialBounds.extents.y, 0f), Quaternion.identity, Vector3.one);
+    }
+
+    [EventHandler]
+    private void HandleMTTransformUpdated(MTBehaviour.TransformUpdated ev)
+    {
+        var m = m_preTransform * ev.CurrentMatrix * m_preTransform.inverse;
+
+        var ss = new TransformState(m);
+
+        transform.localPosition = ss.position;
+        transform.localRotation = ss.rotation;
+        transform.localScale = ss.scale;
+    }
+
+    [EventHandler]
+    private void HandlePreviewMTTrasform(MTBehaviour.PreviewUpdatedTransform ev)
+    {
+        var m = m_preTransform * ev.CurrentMatrix * m_preTransform.inverse;
+        var ss = new TransformState(m);
+
+        var s = ss.scale.x;
+
+        if (s > MaxScaling || s < MinScaling)
+        {
+            ev.Reject();
+            return;
+        }
+
+        var ir = MathUtils.RectFromBounds(m_initialBounds);
+        var cr = MathUtils.TransformRect(ir, ss.matrix);
+
+        if (cr.xMin > ir.xMin || cr.xMax < ir.xMax || cr.yMin > ir.yMin || cr.yMax < ir.yMax)
+        {
+            ev.Reject();
+            return;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+[RequireComponent(typeof(UIRoot))]
+public class AdjustUI : MonoBehaviour {
+	
+	private float m_intialHeight;
+	// Use this for initialization
+	void Start () {
+		UIRoot root = GetComponent<UIRoot>();
+		m_intialHeight = root.manualHeight;
+		AdjustScreen();
+	}
+	
+	private void AdjustScreen()
+	{
+		//разница в соотношении сторон. Целевое соотношение - 4:3(Galaxy Tab)
+		float initialRatio = 1024.0f/768.0f;
+		float currentRatio = (float) Screen.width/(float) Screen.height;
+		//корректируем размер экрана, чтобы сохранить положения объектов, привязанных к экрану
+		//(если высота экрана меньше 1024, то часть объектов становятся недоступными для масштабирования)
+		GetComponent<UIRoot>().manualHeight = Mathf.RoundToInt( 768*initialRatio/currentRatio );
+	}
+}

@@ -1,0 +1,11 @@
+namespace AnimationOrTween {
+	/// <summary>
+	/// Direction the animation should play.
+	/// </summary>
+
+	public enum Direction {
+		Reverse = -1,
+		Toggle = 0,
+		Forward = 1,
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Sounds {
+	public interface ISoundParametersControl {
+		float Volume { get; set; }
+		float Pitch { get; set; }
+		System.Guid GuidWrapper { get; }
+		bool IsPlaying { get; }
+	}
+}

@@ -1,0 +1,60 @@
+using System;
+using UnityEngine;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace InteractiveFramework
+{
+    public static class CloneUtils
+    {
+        static Dictionary<Type, object> m_cloneMethods;
+
+        static object GetCloneMethod( Type fieldType )
+        {
+            if ( m_cloneMethods == null )
+            {
+                m_cloneMethods = new Dictionary<Type, object>();
+                foreach ( var genericType in ReflectionHelper.GetAllGenericEditors( typeof(FieldCloningMethod<>) ) )
+                {
+                    var method = Activator.CreateInstance( genericType.Value );
+                    m_cloneMethods.Add( genericType.Key, method );
+                }
+            }
+
+            object @object;
+            return m_cloneMethods.TryGetValue( fieldType, out @object ) ? @object : null;
+        }
+
+        public static Component CloneComponent( GameObject dstHost, Component srcComponent )
+        {
+            if ( dstHost == null || srcComponent == null )
+                throw new ArgumentException();
+
+
+            var type = srcComponent.GetType();
+            Component dstComponent = dstHost.AddComponent( type );
+            foreach ( var f in type.GetFields( BindingFlags.Instance | BindingFlags.Public ) )
+            {
+                if ( f.IsNotSerialized )
+                    continue;
+
+                // find fields with custom types.
+                var srcFavValue = f.GetValue( srcComponent );
+
+                var cloneMethod = GetCloneMethod( f.FieldType );
+                if ( cloneMethod != null )
+                {
+                    var cloneInterface = (ISpecialCloning)cloneMethod;
+                    var cloned = cloneInterface.ClonePostprocess( srcFavValue, Activator.CreateInstance( f.FieldType ), dstHost );
+                    f.SetValue( dstComponent, cloned );
+                }
+                else
+                {
+                    f.SetValue( dstComponent, srcFavValue );
+                }
+            }
+
+            return dstComponent;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+using UnityEngine;
+using GEvents;
+using UserComponent;
+using Components;
+
+[ComponentDescription(Name="Action Throw Object", WorkingScene="scene-03")]
+public class ActionDoArrow : ActionBase
+{
+	[EventDescription(HandlerRequirement = HandlerRequirementType.Required)]
+	public class DoArrow : ActionEvent<DoArrow>
+	{
+		public bool State = true;
+	}
+	
+	public bool ArrowState = true;
+	
+	protected override void DoActionImpl( GameObject sender )
+	{
+		DoArrow m_ev = new DoArrow();
+		m_ev.State = ArrowState;
+		DoArrow.Call(m_ev);
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+
+using UnityEngine;
+using GEvents;
+using UserComponent;
+using Components;
+
+[ComponentDescription(Name="Action Touch Button Action", WorkingScene="scene-05")]
+public class ActionTouchActionButton : ActionBase
+{
+	public CActionButton.ActionTouch.ActionType Action;
+
+	protected override void DoActionImpl( GameObject sender )
+	{
+		CActionButton.ActionTouch m_ev = new CActionButton.ActionTouch();
+		m_ev.TypeAction = Action;
+		m_ev.Sender = this.gameObject;
+		CActionButton.ActionTouch.Call(m_ev);
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using UnityEngine;
+
+public class DefaultMouseInteraction : MonoBehaviour, IScreenMouseInteraction
+{
+	public float ScaleModulator = 1.2f;
+	public float ScaleTime = 0.2f;
+	public bool IsEnabled = true;
+	
+	private Vector3 m_initialScale;
+	private bool m_isInteracted;
+	
+	void IScreenMouseInteraction.HandleMouseEnter()
+	{
+		if(!IsEnabled)
+		{
+			m_isInteracted = false;
+			return;
+		}
+		
+		m_isInteracted = true;
+		
+		Action<bool> interactCallback = val =>
+		{
+			m_isInteracted = val;
+		};
+		
+		SendMessage("BeforeMouseInteraction", interactCallback, SendMessageOptions.DontRequireReceiver);
+
+		if(m_isInteracted)
+		{
+			m_initialScale = transform.localScale;
+			Vector3 orig = new Vector3(m_initialScale.x * 1.2f, m_initialScale.y * 1.2f, 1);
+			iTween.ScaleTo(gameObject, orig, 0.2f);
+		}
+	}
+	
+	void IScreenMouseInteraction.HandleMouseLeave()
+	{
+		if(m_isInteracted)
+		{
+			iTween.ScaleTo(gameObject, m_initialScale, 0.2f);
+		}
+	}
+}

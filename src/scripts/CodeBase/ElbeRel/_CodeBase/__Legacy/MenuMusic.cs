@@ -1,0 +1,9 @@
+using UnityEngine;
+
+//-----------------------------------------------------------------------------
+
+public class MenuMusic : MonoBehaviour {
+  private void Start() {
+    Object.DontDestroyOnLoad(gameObject);
+  }
+}

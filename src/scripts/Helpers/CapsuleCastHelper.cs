@@ -1,0 +1,91 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>Helper that make cast a capsule and detect overlapped colliders, to avoid using unstable box colliders</summary>
+public class CapsuleCastHelper : MonoBehaviour
+{
+	static CapsuleCastHelper m_instance;
+
+	public CapsuleCastHelper ()
+	{
+	}
+
+	void PutOutsideOfScene ()
+	{
+		transform.position = new Vector3(-10000, -10000, 0);
+	}
+
+	void Start ()
+	{
+		var mainCamera = Camera.main;
+
+		var rigidBody = gameObject.GetOrAddComponent<Rigidbody>();
+		rigidBody.useGravity = false;
+		rigidBody.isKinematic = true;
+
+		var capsuleCollider = gameObject.GetOrAddComponent<CapsuleCollider>();
+		capsuleCollider.isTrigger = true;
+		capsuleCollider.radius = 50;
+		capsuleCollider.height = mainCamera.farClipPlane * 3;
+		capsuleCollider.direction = 2;
+
+		PutOutsideOfScene();
+	}
+
+	bool m_doCollectHits;
+	List<Collider> m_currentList = new List<Collider>();
+
+	void OnTriggerStay (Collider other)
+	{
+		if (m_doCollectHits) {
+			if (!m_currentList.Contains(other)) {
+				m_currentList.Add(other);
+			}
+		}
+	}
+
+	IEnumerator WaitTrigger_Routine (Action<Collider[]> callback)
+	{
+		yield return new WaitForFixedUpdate();
+		m_doCollectHits = true;
+		yield return new WaitForFixedUpdate();
+		callback(m_currentList.ToArray());
+		m_doCollectHits = false;
+		PutOutsideOfScene();
+	}
+
+	void PrepareCast (Vector3 worldPoint, float radius, Action<Collider[]> callback)
+	{
+		(collider as CapsuleCollider).radius = radius;	
+		transform.position = worldPoint;
+		m_currentList.Clear();
+		StartCoroutine(WaitTrigger_Routine(callback));	
+	}
+
+	public static void CastAt (Vector3 worldPoint, float radius, Action<Collider[]> callback)
+	{
+		var castHelper = Prepare();
+		var mainCamera = Camera.main;
+		var cameraTransform = mainCamera.transform;
+		var worldPointZ = cameraTransform.position.z + mainCamera.farClipPlane / 2;
+		castHelper.PrepareCast(new Vector3(worldPoint.x, worldPoint.y, worldPointZ), radius, callback);
+	}
+
+	public static CapsuleCastHelper Prepare ()
+	{
+		if (m_instance == null) {
+			var gameObject = new GameObject(
+				"_Capsule Cast Helper",
+				new [] {
+					typeof(CapsuleCastHelper),
+					typeof(Rigidbody),
+					typeof(CapsuleCollider)
+				}
+			);
+			m_instance = gameObject.GetComponent<CapsuleCastHelper>();
+		}
+		return m_instance;
+	}
+}

@@ -1,0 +1,70 @@
+using UnityEngine;
+using System.Collections;
+
+
+[ComponentDescriptionAttribute(Name = "Rotate To")]
+public class ActionRotateTo : ActionBase
+{
+	public GameObject		Source;
+	public GameObject		Destination;
+	public Vector3			Rotation;
+	public float			MoveTime = -1.0f;
+	public float			MoveSpeed = 10.0f;
+	public iTween.EaseType	EasyType = iTween.EaseType.linear;
+	
+	public EventPoint	OnComplete = new EventPoint();
+	bool	m_inProgress = false;
+
+	protected override void DoActionImpl (GameObject sender)
+	{
+		GameObject src = (Source != null) ? Source : sender;
+		GameObject dst = (Destination != null) ? Destination : sender;
+		
+		if (Source == Destination)
+		{
+			Debug.LogWarning(Logs.Fmt("Attempt to move object to itself '{0}'", src));
+			return;
+		}
+		
+		string movmethod;
+		float movtime;
+		if (MoveTime > 0)
+		{
+			movmethod = "time";
+			movtime = MoveTime;
+		}
+		else if (MoveSpeed > 0)
+		{
+			movmethod = "speed";
+			movtime = MoveSpeed;
+		}
+		else
+		{
+			throw new Exception("Move Speed or Move Time must be specified !");
+		}
+		
+		object pathArray = (Destination != null) ? (object)dst.transform.eulerAngles : (object)Rotation;
+		
+		iTween.RotateTo(	src, Utils.Hash(
+			"rotation", pathArray,
+			movmethod, movtime,
+			"easetype", EasyType,
+			"oncomplete", "OnRotateComplete",
+			"movetopath", false,		
+			"oncompletetarget", gameObject
+			));
+		
+	}
+	
+	void OnRotateComplete()
+	{
+		OnComplete.Raise(gameObject);
+	}
+	
+	IEnumerator NotifyComplete_Routine(GameObject sender)
+	{
+		yield return new WaitForEndOfFrame();
+		m_inProgress = false;
+		OnComplete.Raise(sender);
+	}
+}
