@@ -1,0 +1,67 @@
+// Stand-in for UnityEngine.Bounds (Unity 4 API): axis-aligned box by center and extents.
+namespace UnityEngine
+{
+    public struct Bounds
+    {
+        Vector3 m_Center;
+        Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+        public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
+        public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
+
+        public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
+        public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
+        public void Encapsulate(Bounds bounds) { Encapsulate(bounds.center - bounds.extents); Encapsulate(bounds.center + bounds.extents); }
+        public void Expand(float amount) { amount *= 0.5f; m_Extents += new Vector3(amount, amount, amount); }
+        public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
+
+        public bool Contains(Vector3 p)
+        {
+            Vector3 lo = min, hi = max;
+            return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
+        }
+
+        public bool Intersects(Bounds b)
+        {
+            return min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
+        }
+
+        public Vector3 ClosestPoint(Vector3 p) { return Vector3.Max(min, Vector3.Min(max, p)); }
+        public float SqrDistance(Vector3 p) { return (ClosestPoint(p) - p).sqrMagnitude; }
+
+        public bool IntersectRay(Ray ray) { return IntersectRay(ray, out _); }
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+            Vector3 lo = min, hi = max;
+            distance = 0f;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = ray.origin[i], d = ray.direction[i];
+                if (Mathf.Abs(d) < 1E-12f)
+                {
+                    if (o < lo[i] || o > hi[i]) return false;
+                    continue;
+                }
+                float t1 = (lo[i] - o) / d, t2 = (hi[i] - o) / d;
+                tmin = Mathf.Max(tmin, Mathf.Min(t1, t2));
+                tmax = Mathf.Min(tmax, Mathf.Max(t1, t2));
+            }
+            if (tmax < 0f || tmin > tmax) return false;
+            distance = tmin < 0f ? 0f : tmin;
+            return true;
+        }
+
+        public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
+        public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
+
+        public override bool Equals(object other) { return other is Bounds b && center.Equals(b.center) && extents.Equals(b.extents); }
+        public override int GetHashCode() { return center.GetHashCode() ^ (extents.GetHashCode() << 2); }
+        public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
+    }
+}
