@@ -1,0 +1,95 @@
+// Stand-in for UnityEngine (Unity 4 API): AudioClip and AudioSource. Nothing is heard: a source "plays" its clip for
+// the clip's length in game time (pitch-scaled; forever when looping) and then stops.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public partial class Component
+    {
+        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+    }
+
+    public partial class GameObject
+    {
+        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+    }
+
+    public class AudioClip : Object
+    {
+        /// <summary>Length in seconds (a designer sets it in the scene file).</summary>
+        public float length;
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public bool loop;
+        public bool mute;
+        public bool playOnAwake = true;
+        bool m_playing;
+        float m_time;
+
+        public bool isPlaying { get { return m_playing; } }
+
+        public float time
+        {
+            get { return m_time; }
+            set { m_time = Mathf.Max(0, value); }
+        }
+
+        public void Play()
+        {
+            if (clip != null && m_time >= clip.length)
+                m_time = 0;
+            m_playing = clip != null;
+        }
+
+        public void Play(ulong delay) { Play(); }
+
+        public void Stop()
+        {
+            m_playing = false;
+            m_time = 0;
+        }
+
+        public void Pause() { m_playing = false; }
+
+        void OnEnable()
+        {
+            if (playOnAwake && clip != null)
+                Play();
+        }
+
+        bool Live { get { return this != null && enabled && gameObject.activeInHierarchy; } }
+
+        void Advance(float dt)
+        {
+            if (!Live || !m_playing)
+                return;
+            if (clip == null)
+            {
+                m_playing = false;
+                return;
+            }
+            m_time += dt * Mathf.Abs(pitch);
+            if (m_time < clip.length)
+                return;
+            if (loop && clip.length > 0)
+                m_time %= clip.length;
+            else
+            {
+                m_time = clip.length;
+                m_playing = false;
+            }
+        }
+
+        /// <summary>Audio time of one frame (called by the engine loop).</summary>
+        internal static void UpdateAll(float deltaTime)
+        {
+            foreach (AudioSource source in FindObjectsOfType(typeof(AudioSource)))
+                source.Advance(deltaTime);
+        }
+    }
+}
