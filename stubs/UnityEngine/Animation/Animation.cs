@@ -225,14 +225,18 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>Animation time of one frame (called by the engine loop).</summary>
-        internal static void UpdateAll(float deltaTime)
+#pragma warning disable CA2255
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Hook()
         {
-            foreach (Animation anim in FindObjectsOfType(typeof(Animation)))
-                if (anim != null && anim.enabled && anim.gameObject.activeInHierarchy)
-                    foreach (var state in anim.States.ToArray())
-                        if (state.enabled)
-                            anim.Advance(state, deltaTime);
+            EngineHost.FrameHooks += () =>
+            {
+                foreach (Animation anim in FindObjectsOfType(typeof(Animation)))
+                    if (anim != null && anim.enabled && anim.gameObject.activeInHierarchy)
+                        foreach (var state in anim.States.ToArray())
+                            if (state.enabled)
+                                anim.Advance(state, Time.deltaTime);
+            };
         }
     }
 }

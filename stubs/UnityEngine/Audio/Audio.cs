@@ -85,11 +85,15 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Audio time of one frame (called by the engine loop).</summary>
-        internal static void UpdateAll(float deltaTime)
+#pragma warning disable CA2255
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Hook()
         {
-            foreach (AudioSource source in FindObjectsOfType(typeof(AudioSource)))
-                source.Advance(deltaTime);
+            EngineHost.FrameHooks += () =>
+            {
+                foreach (AudioSource source in FindObjectsOfType(typeof(AudioSource)))
+                    source.Advance(Time.deltaTime);
+            };
         }
     }
 }

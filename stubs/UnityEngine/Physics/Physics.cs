@@ -133,9 +133,12 @@ namespace UnityEngine
             }
         }
 
-        internal static void Reset()
+#pragma warning disable CA2255
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Hook()
         {
-            s_touching.Clear();
+            EngineHost.FixedStepHooks += FixedStep;
+            EngineHost.ResetHooks += () => s_touching.Clear();
         }
     }
 }
