@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Linq;
 using System.Collections.Generic;
 
 /// <summary> Pickable object that provide properties tp be picked with PickingHelper </summary>
