@@ -87,7 +87,7 @@ namespace UnityEngine
             for (Type t = type; t != null && t != stop && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly && !all || f.IsNotSerialized && !all) continue;
+                    if (f.IsInitOnly && !all || f.IsDefined(typeof(NonSerializedAttribute), false) && !all) continue;
                     if (!all && !f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
                     object value;
                     if (Copy(f.GetValue(from), f.FieldType, map, all, out value)) f.SetValue(to, value);

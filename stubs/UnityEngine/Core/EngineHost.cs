@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     // One frame (Step): fixed steps (FixedUpdate, FixedStepHooks, WaitForFixedUpdate coroutines), Start of new scripts,
-    // Update, coroutines, FrameHooks, LateUpdate, WaitForEndOfFrame coroutines, pending Destroy, pending LoadLevel.
+    // Update, coroutines, FrameHooks, LateUpdate, OnGUI (once), WaitForEndOfFrame coroutines, pending Destroy, pending LoadLevel.
     // Other areas of the stand-in hook their work in: `EngineHost.FixedStepHooks += ...` (e.g. trigger checks),
     // `EngineHost.FrameHooks += ...` (e.g. audio and animation time), `EngineHost.ResetHooks += ...` (clear their
     // static state). Hooks stay registered across Reset. The host sets LevelLoader / ResourceLoader after each Reset.
@@ -100,6 +100,7 @@ namespace UnityEngine
             Resume(0);
             if (FrameHooks != null) FrameHooks();
             Broadcast("LateUpdate");
+            Broadcast("OnGUI");
             Resume(2);
             for (int i = 0; i < s_toDestroy.Count; i++)
                 if (s_toDestroy[i].Value <= Time.time) { DestroyNow(s_toDestroy[i].Key); s_toDestroy.RemoveAt(i--); }

@@ -57,7 +57,7 @@ namespace UnityEngine
                     if (r != null && GetComponent(r) == null) AddComponent(r);
             Component c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
-            if (activeInHierarchy) EngineHost.Awaken(c);
+            if (activeInHierarchy) EngineHost.Enable(c);
             return c;
         }
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
