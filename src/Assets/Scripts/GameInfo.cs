@@ -1,0 +1,168 @@
+using System;
+using UnityEngine;
+using QUADARIO.ClientServer;
+using Tornevio.Purchase;
+
+// The app's state: design size, pages and saved progress, purchase mode and unlock, the game settings from the server.
+[PersistentSingleton]
+public class GameInfo : Singleton<GameInfo>
+{
+    public enum PurchaseModeType
+    {
+        FixedPrice,
+        FreeToPlay
+    }
+
+    [Serializable]
+    public class PlatformSimulation
+    {
+        public SceneLoader.SimplePlatform ForScreenPlacement = SceneLoader.SimplePlatform.PC;
+    }
+
+    [Serializable]
+    public class Settings
+    {
+        public bool UseYoutubePlayer;
+        public string RateUrl = string.Empty;
+        public string YoutubeAdId = string.Empty;
+    }
+
+    public class GameSettingsReady : GEvents.ActionEvent<GameSettingsReady>
+    {
+    }
+
+    public class GameUnlocked : GEvents.ActionEvent<GameUnlocked>
+    {
+    }
+
+    public const int DefaultScreenWidth = 1024;
+    public const int DefaultScreenHeight = 768;
+    public const int PagesCount = 11;
+
+    private const string ProgressKey = "GameProgress";
+    private const string CompletedKey = "GameIsCompleted";
+
+    public PurchaseModeType PurchaseMode = PurchaseModeType.FreeToPlay;
+    public int FreeLevelsCount = 3;
+    public string Scene_Shop = "shop";
+    public PlatformSimulation SimulatedPlatform = new PlatformSimulation();
+
+    public Settings GameSettings { get; private set; }
+
+    public bool GameSettingsIsReady { get { return GameSettings != null; } }
+
+    public bool GameIsUnlocked { get; private set; }
+
+    public static int GetGameProgress()
+    {
+        return PlayerPrefs.GetInt(ProgressKey, 0);
+    }
+
+    public static void SetGameProgress(int progress)
+    {
+        PlayerPrefs.SetInt(ProgressKey, progress);
+        PlayerPrefs.Save();
+    }
+
+    public static bool GameIsCompleted
+    {
+        get { return PlayerPrefs.GetInt(CompletedKey, 0) != 0; }
+        set
+        {
+            PlayerPrefs.SetInt(CompletedKey, value ? 1 : 0);
+            PlayerPrefs.Save();
+        }
+    }
+
+    protected override void OnAwake()
+    {
+        Singleton<ServerInteraction>.Instance.SubscribeObject(this);
+        ForceRefreshSettings();
+    }
+
+    private void Start()
+    {
+        OnLevelWasLoaded(Application.loadedLevel);
+    }
+
+    private void OnLevelWasLoaded(int level)
+    {
+        if (level == 0)
+            GEvents.ActionEvent<AppLaunchState.MainMenuShowed>.Call();
+    }
+
+    #region Server's settings
+
+    public void ForceRefreshSettings()
+    {
+        Singleton<ServerInteraction>.Instance.DoRequest("Settings", "get", null);
+    }
+
+    [ResponseHandler("Settings", "get")]
+    private void HandleSettings(Settings settings)
+    {
+        GameSettings = settings;
+        GEvents.ActionEvent<GameSettingsReady>.Call();
+    }
+
+    public static void DoRateAppWithCallback(Action<bool> isRated)
+    {
+        OpenInBrowserWithCallback(Instance.GameSettingsIsReady ? Instance.GameSettings.RateUrl : null, isRated);
+    }
+
+    public static void OpenInBrowserWithCallback(string url, Action<bool> isOk)
+    {
+        var canOpen = !string.IsNullOrEmpty(url);
+        if (canOpen)
+            Application.OpenURL(url);
+        if (isOk != null)
+            isOk(canOpen);
+    }
+
+    public static void OpenYoutubeAd()
+    {
+        if (Instance.GameSettingsIsReady)
+            Singleton<YoutubePlayer>.Instance.Play(Instance.GameSettings.YoutubeAdId, "YoutubeAd");
+    }
+
+    #endregion
+
+    #region Unlock (a purchase through PurchaseManager)
+
+    public string GetUnlockProductId()
+    {
+        return UnlockGamePurchase.ProductCode;
+    }
+
+    public Coroutine GetUnlockProductDescription(Action<Product> callback)
+    {
+        return PurchaseManager.Instance.GetCatalog(catalog =>
+            callback(catalog != null ? catalog.FindProductByInGameCode(GetUnlockProductId()) : null));
+    }
+
+    public void UnlockGame()
+    {
+        PurchaseManager.Instance.PurchaseProduct(GetUnlockProductId());
+    }
+
+    public void RestoreGameUnlock()
+    {
+        PurchaseManager.Instance.RestoreTransactions();
+    }
+
+    // Called only by UnlockGamePurchase, when PurchaseManager processes the unlock product's purchase.
+    internal void SetUnlockedByPurchase()
+    {
+        if (GameIsUnlocked)
+            return;
+        GameIsUnlocked = true;
+        GEvents.ActionEvent<GameUnlocked>.Call();
+    }
+
+    #endregion
+
+    public void ProcessParentalControl(Action<bool> isOk)
+    {
+        Singleton<ParentalControl2>.Instance.ShowControl(isOk);
+    }
+}
