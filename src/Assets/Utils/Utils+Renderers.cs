@@ -55,8 +55,45 @@ public static partial class Utils
         }
     }
 
+    /// <summary>
+    /// The colour property the material's shader has, or empty
+    /// </summary>
+    public static string GetColorName(Material material)
+    {
+        foreach (var name in new[] { "_Color", "_TintColor" })
+        {
+            if (material.HasProperty(name))
+            {
+                return name;
+            }
+        }
+        return string.Empty;
+    }
+
     public static Action<Color> SetColor_Action(GameObject go)
     {
         return color => SetColor(go, color);
+    }
+
+    /// <summary>
+    /// Gives an object without a collider a box that fits its renderers, so it can be touched
+    /// </summary>
+    public static void SetupDefaultCollider(GameObject go)
+    {
+        if (go.collider != null)
+        {
+            return;
+        }
+        var box = go.AddComponent<BoxCollider>();
+        if (go.GetComponentInChildren<Renderer>() == null)
+        {
+            return;
+        }
+        var bounds = BoundsEvaluator.GetBounds(go);
+        var t = go.transform;
+        var min = t.InverseTransformPoint(bounds.min);
+        var max = t.InverseTransformPoint(bounds.max);
+        box.center = (min + max) * 0.5f;
+        box.size = new Vector3(Mathf.Abs(max.x - min.x), Mathf.Abs(max.y - min.y), Mathf.Abs(max.z - min.z));
     }
 }
