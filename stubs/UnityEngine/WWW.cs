@@ -14,7 +14,7 @@ namespace UnityEngine
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
     }
 
-    public class WWW : System.IDisposable
+    public class WWW : System.IDisposable, IEngineWait
     {
         static readonly HttpClient s_client = new HttpClient();
         readonly Task m_task;
@@ -52,6 +52,7 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public bool isDone { get { return m_task.IsCompleted; } }
+        bool IEngineWait.keepWaiting { get { return !isDone; } }
         public string error { get { return isDone ? m_error : null; } }
         public byte[] bytes { get { return isDone ? m_bytes : new byte[0]; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }

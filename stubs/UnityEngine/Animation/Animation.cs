@@ -3,7 +3,6 @@
 // them, and it ends by its wrap mode.
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -168,7 +167,7 @@ namespace UnityEngine
             return state != null && state.enabled;
         }
 
-        void OnEnable()
+        internal override void EngineEnabled()
         {
             if (playAutomatically && clip != null && !isPlaying)
                 Play();
@@ -201,28 +200,16 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Calls the event's method (public or not, with no or one parameter) on each script of the object.</summary>
+        /// <summary>Calls the event's method on each script of the object, with the parameter its method takes.</summary>
         void Fire(AnimationEvent e)
         {
             foreach (var script in GetComponents<MonoBehaviour>())
             {
-                var method = FindReceiver(script.GetType(), e.functionName);
-                if (method == null)
-                    continue;
-                var p = method.GetParameters().Length == 0 ? null : method.GetParameters()[0].ParameterType;
-                object arg = p == typeof(string) ? e.stringParameter : p == typeof(float) ? e.floatParameter
-                    : p == typeof(int) ? e.intParameter : p == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
-                method.Invoke(script, p == null ? null : new[] { arg });
+                var method = Messages.Find(script.GetType(), e.functionName);
+                var p = method == null || method.GetParameters().Length == 0 ? null : method.GetParameters()[0].ParameterType;
+                Messages.Call(script, e.functionName, p == typeof(string) ? e.stringParameter : p == typeof(float) ? e.floatParameter
+                    : p == typeof(int) ? e.intParameter : p == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter);
             }
-        }
-
-        static MethodInfo FindReceiver(System.Type type, string name)
-        {
-            for (; type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-                foreach (var method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (method.Name == name && method.GetParameters().Length <= 1)
-                        return method;
-            return null;
         }
 
 #pragma warning disable CA2255

@@ -14,6 +14,12 @@ namespace UnityEngine
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
     }
 
+    public partial class Behaviour
+    {
+        /// <summary>Awake/OnEnable of the engine's own behaviours (called by EngineHost.Enable).</summary>
+        internal virtual void EngineEnabled() { }
+    }
+
     public class AudioClip : Object
     {
         /// <summary>Length in seconds (a designer sets it in the scene file).</summary>
@@ -56,7 +62,7 @@ namespace UnityEngine
 
         public void Pause() { m_playing = false; }
 
-        void OnEnable()
+        internal override void EngineEnabled()
         {
             if (playOnAwake && clip != null)
                 Play();

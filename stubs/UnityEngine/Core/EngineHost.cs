@@ -168,6 +168,7 @@ namespace UnityEngine
         internal static void Enable(Component c)
         {
             MonoBehaviour mb = c as MonoBehaviour;
+            if (mb == null && c is Behaviour && ((Behaviour)c).enabled && !c.m_destroyed && c.gameObject.activeInHierarchy) ((Behaviour)c).EngineEnabled();
             if (mb == null || mb.m_destroyed || !c.gameObject.activeInHierarchy) return;
             if (!mb.m_awoken)
             {
