@@ -123,13 +123,13 @@ namespace UnityEngine
         }
 
         // Calls a message on every started, enabled script of the active objects.
-        static void Broadcast(string message)
+        static void Broadcast(string message, object arg = null, bool startedOnly = true)
         {
             foreach (GameObject go in SceneObjects())
                 foreach (Component c in go.m_components.ToArray())
                 {
                     MonoBehaviour mb = c as MonoBehaviour;
-                    if (mb != null && mb.m_started && !mb.m_destroyed && mb.enabled && go.activeInHierarchy) Messages.Call(mb, message);
+                    if (mb != null && (mb.m_started || !startedOnly) && !mb.m_destroyed && mb.enabled && go.activeInHierarchy) Messages.Call(mb, message, arg);
                 }
         }
 
@@ -251,6 +251,7 @@ namespace UnityEngine
                 if (!go.m_destroyed && go.transform.parent == null && !go.m_keepOnLoad) DestroyNow(go);
             Application.loadedLevel = index;
             if (LevelLoader != null) LevelLoader(index);
+            Broadcast("OnLevelWasLoaded", index, false);
         }
     }
 }
