@@ -118,7 +118,12 @@ namespace CUDLR
                 }
                 else
                 {
+                    int logged = EngineHost.Log.Count;
                     command.m_method.Invoke(null, command.m_method.GetParameters().Length == 0 ? null : new object[] { args });
+                    for (int i = logged; i < EngineHost.Log.Count; i++)
+                    {
+                        Log(EngineHost.Log[i]);
+                    }
                 }
             }
             catch (Exception e)
@@ -178,12 +183,6 @@ namespace CUDLR
             m_listener.Prefixes.Add("http://localhost:" + Port + "/");
             m_listener.Start();
             m_listener.BeginGetContext(OnRequest, m_listener);
-            Application.RegisterLogCallback(HandleLog);
-        }
-
-        private void HandleLog(string logString, string stackTrace, LogType type)
-        {
-            Console.Log(logString);
         }
 
         private void Update()
@@ -193,7 +192,6 @@ namespace CUDLR
 
         private void OnDestroy()
         {
-            Application.RegisterLogCallback(null);
             if (m_listener != null)
             {
                 m_listener.Close();

@@ -4,7 +4,7 @@ using UnityEngine;
 [RequireComponent(typeof(Camera))]
 public class UICamera : MonoBehaviour
 {
-    public LayerMask eventReceiverMask = -1;
+    public int eventReceiverMask = -1;
     public float mouseDragThreshold = 4f;
     public float mouseClickThreshold = 10f;
 
@@ -31,7 +31,7 @@ public class UICamera : MonoBehaviour
     {
         Camera cam = GetComponent<Camera>();
         RaycastHit hit;
-        if (Physics.Raycast(cam.ScreenPointToRay(position), out hit, Mathf.Infinity, cam.cullingMask & eventReceiverMask.value))
+        if (Physics.Raycast(cam.ScreenPointToRay(position), out hit, Mathf.Infinity, cam.cullingMask & eventReceiverMask))
         {
             return hit.collider.gameObject;
         }

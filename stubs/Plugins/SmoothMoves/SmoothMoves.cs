@@ -185,7 +185,7 @@ namespace SmoothMoves
         }
     }
 
-    public class TextureAtlas : ScriptableObject
+    public class TextureAtlas : UnityEngine.Object
     {
     }
 }

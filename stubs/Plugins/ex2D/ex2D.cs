@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class exAtlas : ScriptableObject
+public class exAtlas : UnityEngine.Object
 {
     [Serializable]
     public class Element

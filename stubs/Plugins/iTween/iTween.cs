@@ -328,7 +328,11 @@ public class iTween : MonoBehaviour
                 }
                 if (m_args.Contains("orienttopath") && (bool)m_args["orienttopath"])
                 {
-                    t.LookAt(Interp(m_path, Mathf.Clamp01(m_ease(Mathf.Min(1f, m_percentage + LookAhead)))));
+                    Vector3 ahead = Interp(m_path, Mathf.Clamp01(m_ease(Mathf.Min(1f, m_percentage + LookAhead)))) - t.position;
+                    if (ahead != Vector3.zero)
+                    {
+                        t.rotation = Quaternion.LookRotation(ahead);
+                    }
                 }
                 break;
             case "rotateto":
