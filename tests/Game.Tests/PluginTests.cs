@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Linq;
+using Tornevio.Serialization;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Issue E: the plugin stand-ins, through the game's own users of them.
+    [Collection("Engine")]
+    public class PluginTests
+    {
+        [Fact]
+        public void MoveArrivesAtItsTargetAndCallsBackOnce()
+        {
+            EngineHost.Reset();
+            var ball = new GameObject("Ball");
+            int done = 0;
+            Singleton<iTweenGlobal>.Instance.MoveTo(ball, new Vector3(10, 0, 0), new TweenData { Time = 1f }, () => done++);
+            EngineHost.Run(25, 0.02f);
+            Assert.InRange(ball.transform.position.x, 4f, 6f);
+            Assert.Equal(0, done);
+            EngineHost.Run(40, 0.02f);
+            Assert.Equal(new Vector3(10, 0, 0), ball.transform.position);
+            Assert.Equal(1, done);
+            Assert.Equal(0, iTween.Count(ball));
+        }
+
+        [Fact]
+        public void PulsationScalesUpThenTurnsBackDown()
+        {
+            EngineHost.Reset();
+            var heart = new GameObject("Heart", typeof(Pulsation));
+            heart.GetComponent<Pulsation>().StartPulsation();
+            var sizes = new List<float>();
+            for (int i = 0; i < 40; i++)
+            {
+                EngineHost.Step(0.02f);
+                sizes.Add(heart.transform.localScale.x);
+            }
+            int top = sizes.IndexOf(sizes.Max());
+            Assert.Equal(1.1f, sizes[top], 3);
+            Assert.Equal(0.9f, sizes.Skip(top).Min(), 3);
+            heart.GetComponent<Pulsation>().StopPulsation();
+            EngineHost.Step(0.02f);
+            float stopped = heart.transform.localScale.x;
+            EngineHost.Run(10, 0.02f);
+            Assert.Equal(stopped, heart.transform.localScale.x);
+        }
+
+        [Fact]
+        public void JsonRoundTripKeepsASerializableClass()
+        {
+            var chains = new ChainsHolder();
+            chains.AddChain(new List<ChainDescriptor> { new ChainDescriptor { Index = 3, Position = new Vector3(1, 2, 3) } });
+            string json = JsonSerializer.Serialize(chains);
+            Assert.Equal("{\"Holder\":[{\"Chain\":[{\"Index\":3,\"Position\":{\"x\":1.0,\"y\":2.0,\"z\":3.0}}]}]}", json);
+            var back = JsonSerializer.DeserializeFromString<ChainsHolder>(json);
+            Assert.Equal(3, back.Holder[0].Chain[0].Index);
+            Assert.Equal(new Vector3(1, 2, 3), back.Holder[0].Chain[0].Position);
+        }
+    }
+}
