@@ -1,11 +1,10 @@
 using System;
 using UnityEngine;
 using QUADARIO.ClientServer;
-using Tornevio.Purchase;
 
 // The app's state: design size, pages and saved progress, purchase mode and unlock, the game settings from the server.
 [PersistentSingleton]
-public class GameInfo : Singleton<GameInfo>
+public partial class GameInfo : Singleton<GameInfo>
 {
     public enum PurchaseModeType
     {
@@ -50,8 +49,6 @@ public class GameInfo : Singleton<GameInfo>
     public Settings GameSettings { get; private set; }
 
     public bool GameSettingsIsReady { get { return GameSettings != null; } }
-
-    public bool GameIsUnlocked { get; private set; }
 
     public static int GetGameProgress()
     {
@@ -123,40 +120,6 @@ public class GameInfo : Singleton<GameInfo>
     {
         if (Instance.GameSettingsIsReady)
             Singleton<YoutubePlayer>.Instance.Play(Instance.GameSettings.YoutubeAdId, "YoutubeAd");
-    }
-
-    #endregion
-
-    #region Unlock (a purchase through PurchaseManager)
-
-    public string GetUnlockProductId()
-    {
-        return UnlockGamePurchase.ProductCode;
-    }
-
-    public Coroutine GetUnlockProductDescription(Action<Product> callback)
-    {
-        return PurchaseManager.Instance.GetCatalog(catalog =>
-            callback(catalog != null ? catalog.FindProductByInGameCode(GetUnlockProductId()) : null));
-    }
-
-    public void UnlockGame()
-    {
-        PurchaseManager.Instance.PurchaseProduct(GetUnlockProductId());
-    }
-
-    public void RestoreGameUnlock()
-    {
-        PurchaseManager.Instance.RestoreTransactions();
-    }
-
-    // Called only by UnlockGamePurchase, when PurchaseManager processes the unlock product's purchase.
-    internal void SetUnlockedByPurchase()
-    {
-        if (GameIsUnlocked)
-            return;
-        GameIsUnlocked = true;
-        GEvents.ActionEvent<GameUnlocked>.Call();
     }
 
     #endregion
