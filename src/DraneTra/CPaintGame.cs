@@ -2,13 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GEvents = Game.Events;
-using M = Assets.Utils.Math;
 using Tools;
 
-using UI = Tools.ProjectUI;
 
-using Assets.Utils;
 
 [UserComponent]
 [RequireComponent(typeof(AutoSubscriber))]

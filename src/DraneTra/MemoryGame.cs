@@ -3,10 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using GEvents = Game.Events;
 
-using M = Assets.Utils.Math;
-using Assets.Utils;
 
 
 [RequireComponent(typeof(AutoSubscriber))]

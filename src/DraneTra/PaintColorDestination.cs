@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GEvents = Game.Events;
-using M = Assets.Utils.Math;
 
-using Assets.Utils;
 
 public class PaintColorDestination : MonoBehaviour, IDragDestination
 {

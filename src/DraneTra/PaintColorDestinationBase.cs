@@ -1,10 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using GEvents = Game.Events;
-using M = Assets.Utils.Math;
 
-using Assets.Utils;
 
 public abstract class PaintColorDestinationBase : MonoBehaviour, IDragDestination
 {

@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
-using GEvents = Game.Events;
-using M = Assets.Utils.Math;
 
-using Assets.Utils;
 
 public class PaintDestinationHideOnCorrect : PaintDestinationGeneric
 {

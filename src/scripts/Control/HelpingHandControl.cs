@@ -1,4 +1,3 @@
-using AdvertisingInternals;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ using System;
 /// all derived components will be shown too.
 /// </summary>
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
-public class ComponentDescriptionAttribute : System.Attribute
+public partial class ComponentDescriptionAttribute : System.Attribute
 {
     /// <summary>
     /// Mark component as obsolete in editor

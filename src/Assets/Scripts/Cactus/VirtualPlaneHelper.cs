@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GEvents;
+using static GEvents;
 using UnityEngine;
 
 [RequireComponent(typeof(AutoSubscriber))]

@@ -8,7 +8,7 @@ using UnityEngine;
 /// 
 /// Он контроллирует полет морковки, ее анимацию и прочее
 /// 
-[UserComponentAttribute("ПАРАМЕТРЫ МОРКОВКИ")]
+[UserComponent("ПАРАМЕТРЫ МОРКОВКИ")]
 [ComponentDescriptionAttribute(Name = "Carrot Logic", WorkingScene = "scene-08")]
 public class CarrotLogic : ComponentBase {
 

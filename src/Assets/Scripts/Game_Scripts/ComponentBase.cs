@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ComponentBase : MonoBehaviour
+public partial class ComponentBase : MonoBehaviour
 {
     [HideInInspector]
     public EventsDataContainer Container = new EventsDataContainer();

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using GEvents;
+using static GEvents;
 
 // this component holds multi-touch input state
 // used by touch behaviours for transformation

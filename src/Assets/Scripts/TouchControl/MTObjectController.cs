@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
-using GEvents;
-using MT;
+using static GEvents;
 
 // sample component that controls object by multiple finders in 2D
 [RequireComponent(typeof(AutoSubscriber))]

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System;
-using GEvents;
+using static GEvents;
 using System.Collections.Generic;
-using MT;
 
 // this component is used for getting input from different devices and for notifying input to be used by this framework
 [RequireComponent(typeof(AutoSubscriber))]

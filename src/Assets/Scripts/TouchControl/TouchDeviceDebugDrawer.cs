@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using GEvents;
+using static GEvents;
 
 [RequireComponent(typeof(Camera))]
 public class TouchDeviceDebugDrawer : MonoBehaviour

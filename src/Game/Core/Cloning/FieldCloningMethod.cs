@@ -10,7 +10,7 @@ namespace InteractiveFramework
 
     }
 
-    public interface ISpecialCloning
+    public partial interface ISpecialCloning
     {
         [InspectorIgnore]
         object ClonePostprocess( object source, object destination, GameObject host );

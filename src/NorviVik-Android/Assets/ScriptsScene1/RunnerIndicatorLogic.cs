@@ -1,9 +1,7 @@
 using System;
 
 using UnityEngine;
-using GEvents;
-using UserComponent;
-using Components;
+using static GEvents;
 
 [UserComponent("ПАРАМЕТРЫ БЕГУНКА")]
 [ComponentDescription(Name="Runner Indicator Logic", WorkingScene="scene-01")]

@@ -1,9 +1,7 @@
 using System;
 
 using UnityEngine;
-using GEvents;
-using UserComponent;
-using Components;
+using static GEvents;
 
 [ComponentDescription(Name="Grandfather Logic", WorkingScene="scene-02")]
 public class GrandfatherLogicS2 : ComponentBase

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 
 using UnityEngine;
-using GEvents;
+using static GEvents;
 
 public class PolenoLogic : MonoBehaviour
 {

@@ -1,9 +1,7 @@
 using System;
 
 using UnityEngine;
-using GEvents;
-using UserComponent;
-using Components;
+using static GEvents;
 
 [ComponentDescription(Name="Son Logic", WorkingScene="scene-02")]
 public class SonLogic : ComponentBase

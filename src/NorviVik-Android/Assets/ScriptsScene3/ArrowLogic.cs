@@ -1,9 +1,7 @@
 using System;
 
 using UnityEngine;
-using GEvents;
-using UserComponent;
-using Components;
+using static GEvents;
 
 [ComponentDescription(Name="Throwing Object Logic", WorkingScene="scene-03")]
 public class ArrowLogic : ComponentBase

@@ -1,9 +1,7 @@
 using System;
 
 using UnityEngine;
-using GEvents;
-using UserComponent;
-using Components;
+using static GEvents;
 
 [RequireComponent(typeof(AutoSubscriber))]
 [ComponentDescription(Name="Game Controller", WorkingScene="scene-03")]

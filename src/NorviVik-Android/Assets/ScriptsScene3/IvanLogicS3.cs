@@ -1,9 +1,7 @@
 using System;
 
 using UnityEngine;
-using GEvents;
-using UserComponent;
-using Components;
+using static GEvents;
 
 [RequireComponent(typeof(AutoSubscriber))]
 [ComponentDescription(Name="Ivan Logic", WorkingScene="scene-03")]

@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 
 using UnityEngine;
-using GEvents;
-using UserComponent;
-using Components;
+using static GEvents;
 
 [RequireComponent(typeof(AutoSubscriber))]
 [ComponentDescription(Name="Spider Logic", WorkingScene="scene-03")]

@@ -1,7 +1,5 @@
 using UnityEngine;
-using GEvents;
-using UserComponent;
-using Components;
+using static GEvents;
 
 public class ActionCompleteAction : ActionBase
 {

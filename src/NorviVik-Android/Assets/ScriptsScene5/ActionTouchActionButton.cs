@@ -1,9 +1,7 @@
 using System;
 
 using UnityEngine;
-using GEvents;
-using UserComponent;
-using Components;
+using static GEvents;
 
 [ComponentDescription(Name="Action Touch Button Action", WorkingScene="scene-05")]
 public class ActionTouchActionButton : ActionBase

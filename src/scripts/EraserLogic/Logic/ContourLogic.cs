@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using GEvents;
+using static GEvents;
 using UnityEngine;
 
 //-----------------------------------------------------------------------------

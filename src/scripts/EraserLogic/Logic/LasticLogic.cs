@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using GEvents;
+using static GEvents;
 using UnityEngine;
 
 //-----------------------------------------------------------------------------

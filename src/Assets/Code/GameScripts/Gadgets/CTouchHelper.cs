@@ -1,5 +1,5 @@
 using UnityEngine;
-using GEvents;
+using static GEvents;
 
 [ComponentDescription(Name = "Touch Helper Component")]
 [RequireComponent(typeof(AutoSubscriber))]

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 namespace InteractiveFramework {
-	public interface ISpecialCloning {
-		object ClonePostprocess(object source, object destination, GameObject host);
+	public partial interface ISpecialCloning {
 	}
 }

@@ -37,6 +37,6 @@ public class GEventsComponent : MonoBehaviour
         (GEvents.I as IGEventsInternal).CloseScene();
     }
 
-    private List<object> m_services;
-    private List<GEvents.ISubscriber> m_subscribers;
+    private List<object> m_services = new List<object>();
+    private List<GEvents.ISubscriber> m_subscribers = new List<GEvents.ISubscriber>();
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using GEvents;
+using static GEvents;
 
 // simple component for 2D multi-touch debug draw
 [RequireComponent(typeof(Camera))]

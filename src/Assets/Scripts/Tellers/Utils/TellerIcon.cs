@@ -1,4 +1,4 @@
-using Page;
+using static Page;
 using System;
 using System.Diagnostics;
 using UnityEngine;

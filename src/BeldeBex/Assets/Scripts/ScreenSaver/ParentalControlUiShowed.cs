@@ -1,4 +1,4 @@
-using GEvents;
+using static GEvents;
 
 [EventDescription(HandlerRequirement = HandlerRequirementType.NotRequired)]
 public class ParentalControlUiShowed : ActionEvent<ParentalControlUiShowed>

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 [RequireComponent( typeof(FrameworkObject) )]
-public class ComponentBase : MonoBehaviour
+public partial class ComponentBase : MonoBehaviour
 {
     [Serializable]
     public class EditorState

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using GEvents;
+using static GEvents;
 using UnityEngine;
 
 #endregion

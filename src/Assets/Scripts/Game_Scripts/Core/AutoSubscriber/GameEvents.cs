@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 
-namespace GEvents
+namespace GameEvents
 {
     // Very first type for event; predefined event contains its own UID, which
     // could be serialized/unseriealized.
@@ -41,7 +41,7 @@ namespace GEvents
 
         #region IEquatable<EventUid> Members
 
-        public bool Equals(GEvents.EventUid other)
+        public bool Equals(EventUid other)
         {
             return Uid.Equals(other.Uid);
         }

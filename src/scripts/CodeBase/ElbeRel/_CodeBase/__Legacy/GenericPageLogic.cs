@@ -1,5 +1,5 @@
 using System.Collections;
-using GEvents;
+using static GEvents;
 using UnityEngine;
 
 //-----------------------------------------------------------------------------
