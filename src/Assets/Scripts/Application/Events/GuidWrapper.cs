@@ -38,7 +38,7 @@ public sealed class GuidWrapper
 
     public static implicit operator Guid(GuidWrapper wrapper)
     {
-        return wrapper != null ? wrapper.m_guid : Guid.Empty;
+        return (object)wrapper != null ? wrapper.m_guid : Guid.Empty;
     }
 
     public static bool operator ==(GuidWrapper a, GuidWrapper b)
