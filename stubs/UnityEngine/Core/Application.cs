@@ -41,6 +41,7 @@ namespace UnityEngine
     public sealed class SystemInfo
     {
         public static string deviceModel { get { return "Stand-in player"; } }
+        public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
     }
 
     public struct LayerMask
