@@ -1,10 +1,84 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
 namespace Player
 {
+    // Plays the Unity player's part: loads the levels (scene files in build order), runs frames at a fixed step,
+    // feeds scripted input, prints the log (and the final hierarchy).
     public static class Program
     {
+        const string Usage = "usage: dotnet run --project player -- [--seed N] [--screen WxH] [--time SECONDS] [--step DT] [--input FILE] [--prefs FILE] [--hierarchy] scene0.json [scene1.json ...]";
+
         public static int Main(string[] args)
         {
+            int seed = 0, width = 1024, height = 768;
+            float time = 5f, step = 1f / 30f;
+            string input = null, prefs = null;
+            bool hierarchy = false;
+            var scenes = new System.Collections.Generic.List<string>();
+            try
+            {
+                for (int i = 0; i < args.Length; i++)
+                {
+                    switch (args[i])
+                    {
+                        case "--seed": seed = int.Parse(args[++i]); break;
+                        case "--screen": string[] wh = args[++i].Split('x'); width = int.Parse(wh[0]); height = int.Parse(wh[1]); break;
+                        case "--time": time = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
+                        case "--step": step = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
+                        case "--input": input = args[++i]; break;
+                        case "--prefs": prefs = args[++i]; break;
+                        case "--hierarchy": hierarchy = true; break;
+                        default: if (args[i].StartsWith("--")) throw new FormatException(args[i]); scenes.Add(args[i]); break;
+                    }
+                }
+                if (scenes.Count == 0) throw new FormatException("no scene file");
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+            {
+                Console.Error.WriteLine(e.Message + "\n" + Usage);
+                return 2;
+            }
+
+            EngineHost.Reset();
+            UnityEngine.Random.seed = seed;
+            Screen.width = width;
+            Screen.height = height;
+            EngineHost.PrefsFile = prefs;
+            SceneFile loader = new SceneFile(Path.GetDirectoryName(Path.GetFullPath(scenes[0])));
+            EngineHost.ResourceLoader = loader.LoadResource;
+            EngineHost.LevelNames = scenes.Select(Path.GetFileNameWithoutExtension).ToArray();
+            EngineHost.LevelLoader = level => loader.Load(scenes[level]);
+            try
+            {
+                InputScript script = input == null ? null : InputScript.Load(input);
+                loader.Load(scenes[0]);
+                int frames = (int)Math.Round(time / step);
+                for (int i = 0; i < frames; i++)
+                {
+                    if (script != null) script.BeforeFrame();
+                    EngineHost.Step(step);
+                }
+                Console.WriteLine("player: " + frames + " frames, " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s, level " + Application.loadedLevel + " (" + Application.loadedLevelName + ")");
+            }
+            catch (InvalidDataException e)
+            {
+                Console.Error.WriteLine("player: " + e.Message);
+                return 1;
+            }
+            if (hierarchy)
+                foreach (GameObject root in EngineHost.SceneRoots()) Print(root.transform, "");
             return 0;
+        }
+
+        // name [inactive] position, rotation (Euler angles), scale; children indented.
+        static void Print(Transform t, string indent)
+        {
+            Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " [inactive]") + " " + t.position + " " + t.eulerAngles + " " + t.localScale);
+            foreach (Transform child in t) Print(child, indent + "  ");
         }
     }
 }

@@ -52,7 +52,12 @@ namespace UnityEngine
             m_frame = Time.frameCount;
             try
             {
-                if (!m_routine.MoveNext()) { m_done = true; return; }
+                if (!m_routine.MoveNext())
+                {
+                    m_done = true;
+                    EngineHost.Finished(this);
+                    return;
+                }
             }
             catch (Exception e)
             {

@@ -1,6 +1,7 @@
 // Stand-in for the Unity player loop: not a Unity type. The host (player/ or a test) drives frames through it.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -21,6 +22,8 @@ namespace UnityEngine
         public static string[] LevelNames = new string[0];
         // Serves Resources.Load(path, type): a prefab GameObject (not in the scene) or an asset; null when none.
         public static Func<string, Type, Object> ResourceLoader;
+        // The file PlayerPrefs reads at start and writes on Save (set by the host; null: kept in memory only).
+        public static string PrefsFile;
         // Every log line since the last Reset ("Log: ...", "Warning: ...", "Error: ...").
         public static readonly List<string> Log = new List<string>();
 
@@ -45,6 +48,7 @@ namespace UnityEngine
             LevelLoader = null;
             LevelNames = new string[0];
             ResourceLoader = null;
+            PrefsFile = null;
             Time.Reset();
             Input.Reset();
             Screen.width = 1024;
@@ -70,12 +74,22 @@ namespace UnityEngine
         }
 
         internal static void Register(GameObject go) { s_objects.Add(go); }
+        public static GameObject[] SceneRoots() { return s_objects.Where(go => go.transform.parent == null).ToArray(); }
         internal static List<GameObject> SceneObjects() { return new List<GameObject>(s_objects); }
 
         // Runs `frames` frames of `deltaTime` seconds each.
         public static void Run(int frames, float deltaTime)
         {
             for (int i = 0; i < frames; i++) Step(deltaTime);
+        }
+
+        // Input for the next frame: mouse in screen pixels (origin bottom left), buttons, keys, text into the open keyboard.
+        public static void SetMousePosition(float x, float y) { Input.mousePosition = new Vector3(x, y, 0f); }
+        public static void SetMouseButton(int button, bool pressed) { Input.SetMouseButton(button, pressed); }
+        public static void SetKey(KeyCode key, bool pressed) { Input.SetKey(key, pressed); }
+        public static void TypeText(string text)
+        {
+            if (TouchScreenKeyboard.s_last != null) TouchScreenKeyboard.s_last.text += text;
         }
 
         public static void Step(float deltaTime)
@@ -148,6 +162,13 @@ namespace UnityEngine
             foreach (Coroutine c in s_coroutines.ToArray())
                 if (c.Ready(phase)) c.Step();
             s_coroutines.RemoveAll(c => c.m_done);
+        }
+
+        // A coroutine that waits on one that just ended goes on at once, as in Unity.
+        internal static void Finished(Coroutine done)
+        {
+            foreach (Coroutine c in s_coroutines.ToArray())
+                if (c.m_wait == done && !c.m_done) c.Step();
         }
 
         internal static void StopCoroutines(Predicate<Coroutine> which)
