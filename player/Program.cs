@@ -47,7 +47,7 @@ namespace Player
             UnityEngine.Random.seed = seed;
             Screen.width = width;
             Screen.height = height;
-            EngineHost.PrefsFile = prefs;
+            if (prefs != null) PlayerPrefs.FilePath = prefs;
             SceneFile loader = new SceneFile(Path.GetDirectoryName(Path.GetFullPath(scenes[0])));
             EngineHost.ResourceLoader = loader.LoadResource;
             EngineHost.LevelNames = scenes.Select(Path.GetFileNameWithoutExtension).ToArray();
@@ -64,7 +64,7 @@ namespace Player
                 }
                 Console.WriteLine("player: " + frames + " frames, " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s, level " + Application.loadedLevel + " (" + Application.loadedLevelName + ")");
             }
-            catch (InvalidDataException e)
+            catch (Exception e) when (e is InvalidDataException || e is System.Text.Json.JsonException || e is IOException)
             {
                 Console.Error.WriteLine("player: " + e.Message);
                 return 1;

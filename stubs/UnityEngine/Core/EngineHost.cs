@@ -22,8 +22,6 @@ namespace UnityEngine
         public static string[] LevelNames = new string[0];
         // Serves Resources.Load(path, type): a prefab GameObject (not in the scene) or an asset; null when none.
         public static Func<string, Type, Object> ResourceLoader;
-        // The file PlayerPrefs reads at start and writes on Save (set by the host; null: kept in memory only).
-        public static string PrefsFile;
         // Every log line since the last Reset ("Log: ...", "Warning: ...", "Error: ...").
         public static readonly List<string> Log = new List<string>();
 
@@ -48,7 +46,6 @@ namespace UnityEngine
             LevelLoader = null;
             LevelNames = new string[0];
             ResourceLoader = null;
-            PrefsFile = null;
             Time.Reset();
             Input.Reset();
             Screen.width = 1024;
