@@ -10,14 +10,14 @@ namespace Player
     // feeds scripted input, prints the log (and the final hierarchy).
     public static class Program
     {
-        const string Usage = "usage: dotnet run --project player -- [--seed N] [--screen WxH] [--time SECONDS] [--step DT] [--input FILE] [--prefs FILE] [--hierarchy] scene0.json [scene1.json ...]";
+        const string Usage = "usage: dotnet run --project player -- [--seed N] [--screen WxH] [--time SECONDS] [--step DT] [--input FILE] [--prefs FILE] [--realtime] [--hierarchy] scene0.json [scene1.json ...]";
 
         public static int Main(string[] args)
         {
             int seed = 0, width = 1024, height = 768;
             float time = 5f, step = 1f / 30f;
             string input = null, prefs = null;
-            bool hierarchy = false;
+            bool hierarchy = false, realtime = false;
             var scenes = new System.Collections.Generic.List<string>();
             try
             {
@@ -32,6 +32,7 @@ namespace Player
                         case "--input": input = args[++i]; break;
                         case "--prefs": prefs = args[++i]; break;
                         case "--hierarchy": hierarchy = true; break;
+                        case "--realtime": realtime = true; break;
                         default: if (args[i].StartsWith("--")) throw new FormatException(args[i]); scenes.Add(args[i]); break;
                     }
                 }
@@ -61,6 +62,7 @@ namespace Player
                 {
                     if (script != null) script.BeforeFrame();
                     EngineHost.Step(step);
+                    if (realtime) System.Threading.Thread.Sleep((int)(step * 1000));
                 }
                 Console.WriteLine("player: " + frames + " frames, " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s, level " + Application.loadedLevel + " (" + Application.loadedLevelName + ")");
             }

@@ -124,13 +124,19 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in s_toStart.ToArray())
             {
                 if (mb.m_destroyed) s_toStart.Remove(mb);
-                else if (mb.enabled && mb.gameObject.activeInHierarchy && !mb.m_started)
+                else if (mb.enabled && mb.gameObject.activeInHierarchy && !mb.m_started && !DestroyIsDue(mb))
                 {
                     mb.m_started = true;
                     s_toStart.Remove(mb);
                     Messages.Call(mb, "Start");
                 }
             }
+        }
+
+        // As in Unity, a script destroyed (now) before its Start never starts.
+        static bool DestroyIsDue(MonoBehaviour mb)
+        {
+            return s_toDestroy.Exists(p => p.Value <= Time.time && ((object)p.Key == mb || (object)p.Key == mb.gameObject));
         }
 
         // Calls a message on every started, enabled script of the active objects.

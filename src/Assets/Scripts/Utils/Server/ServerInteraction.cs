@@ -72,6 +72,7 @@ namespace QUADARIO.ClientServer {
 		}
 
 		void Dispatch(ServerMessage message) {
+			Debug.Log(Logs.Fmt("Server message {0}/{1}", message.Controller, message.Action));
 			foreach (var s in m_subscriptions.FindAll(s => s.Handler.Controller == message.Controller && s.Handler.Action == message.Action)) {
 				if (s.Target == null) {
 					continue;
