@@ -140,8 +140,13 @@ namespace CUDLR
                 {
                     s_commands = new Dictionary<string, CommandAttribute>();
                     s_commands["help"] = new CommandAttribute("help", "lists the commands", false);
+                    string game = typeof(CommandAttribute).Assembly.GetName().Name;
                     foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
                     {
+                        if (assembly.GetName().Name != game && Array.TrueForAll(assembly.GetReferencedAssemblies(), a => a.Name != game))
+                        {
+                            continue;
+                        }
                         Type[] types;
                         try
                         {
@@ -217,7 +222,14 @@ namespace CUDLR
             if (path == "/console/run")
             {
                 int from = Console.OutputLength;
-                Console.Run(context.Request.QueryString["command"] ?? string.Empty, 5000);
+                try
+                {
+                    Console.Run(context.Request.QueryString["command"] ?? string.Empty, 5000);
+                }
+                catch (Exception e)
+                {
+                    Console.Log("Console failed: " + e.Message);
+                }
                 reply = Console.Output(from);
             }
             else if (path == "/console/out")
