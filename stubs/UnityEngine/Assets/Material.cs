@@ -17,6 +17,8 @@ namespace UnityEngine
         readonly Dictionary<string, object> m_props = new Dictionary<string, object>();
         public Shader shader;
 
+        Material() { }
+
         public Material(Shader shader)
         {
             this.shader = shader;

@@ -18,6 +18,8 @@ namespace UnityEngine
     {
         Color[] m_pixels;
 
+        Texture2D() { }
+
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear = false)
