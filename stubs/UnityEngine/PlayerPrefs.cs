@@ -22,9 +22,10 @@ namespace UnityEngine
         {
             get
             {
+                string text = s_values == null && File.Exists(s_path) ? File.ReadAllText(s_path) : "";
                 if (s_values == null)
-                    s_values = File.Exists(s_path)
-                        ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(s_path))
+                    s_values = text.Trim().Length > 0
+                        ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(text)
                         : new Dictionary<string, JsonElement>();
                 return s_values;
             }

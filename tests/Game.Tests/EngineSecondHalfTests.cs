@@ -100,17 +100,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnimationEventFiresOncePerLoop()
+        public void AnimationEventReachesAnimationEventsOncePerLoop()
+        {
+            var walker = EngineCoreTests.Load(@"{ 'objects': [ { 'name': 'Walker', 'components': [
+                { 'type': 'Animation', 'clip': { '$animation': 'walk', 'length': 1, 'wrapMode': 'Loop',
+                    'events': [ { 'time': 0.5, 'functionName': 'ANIMATION_EVENT', 'stringParameter': 'step' } ] } },
+                { 'type': 'CAnimationEvents', 'EventEntries': [ { 'EventName': 'step',
+                    'OnEvent': { 'AttachedActions': [ 'Walker:ActionUnityMessage' ] } } ] },
+                { 'type': 'ActionUnityMessage', 'MethodName': 'Footstep', 'ParamType': 'String', 'StringParam': 'left' } ] } ] }")[0];
+            var recorder = walker.AddComponent<Recorder>();
+            EngineHost.Run(32, 0.1f);
+            Assert.Equal(new[] { "left", "left", "left" }, recorder.Seen);
+            Assert.True(walker.animation.IsPlaying("walk"));
+        }
+
+        [Fact]
+        public void SavedProgressSurvivesAReload()
         {
             EngineHost.Reset();
-            var clip = new AnimationClip { name = "walk", length = 1f, wrapMode = WrapMode.Loop };
-            clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "Footstep", stringParameter = "left" });
-            var go = Make("Walker", Vector3.zero, typeof(Recorder), typeof(Animation));
-            go.animation.AddClip(clip, clip.name);
-            go.animation.Play("walk");
-            EngineHost.Run(32, 0.1f);
-            Assert.Equal(new[] { "left", "left", "left" }, go.GetComponent<Recorder>().Seen);
-            Assert.True(go.animation.IsPlaying("walk"));
+            PlayerPrefs.FilePath = System.IO.Path.GetTempFileName();
+            GameInfo.SetGameProgress(7);
+            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
+            Assert.Equal(7, GameInfo.GetGameProgress());
+            System.IO.File.Delete(PlayerPrefs.FilePath);
         }
     }
 }
