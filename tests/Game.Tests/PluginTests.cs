@@ -27,25 +27,26 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PulsationScalesUpThenTurnsBackDown()
+        public void PingPongWalkReachesThePathEndAndTurnsBack()
         {
             EngineHost.Reset();
-            var heart = new GameObject("Heart", typeof(Pulsation));
-            heart.GetComponent<Pulsation>().StartPulsation();
-            var sizes = new List<float>();
-            for (int i = 0; i < 40; i++)
+            var end = new GameObject("End");
+            end.transform.position = new Vector3(10, 0, 0);
+            var walker = new GameObject("Walker", typeof(PathWalker));
+            var path = walker.GetComponent<PathWalker>();
+            path.WayPoints = new List<Transform> { new GameObject("Start").transform, end.transform };
+            path.Speed = 10f;
+            path.LoopType = iTween.LoopType.pingPong;
+            var xs = new List<float>();
+            for (int i = 0; i < 80; i++)
             {
                 EngineHost.Step(0.02f);
-                sizes.Add(heart.transform.localScale.x);
+                xs.Add(walker.transform.position.x);
             }
-            int top = sizes.IndexOf(sizes.Max());
-            Assert.Equal(1.1f, sizes[top], 3);
-            Assert.Equal(0.9f, sizes.Skip(top).Min(), 3);
-            heart.GetComponent<Pulsation>().StopPulsation();
-            EngineHost.Step(0.02f);
-            float stopped = heart.transform.localScale.x;
-            EngineHost.Run(10, 0.02f);
-            Assert.Equal(stopped, heart.transform.localScale.x);
+            Assert.Equal(10f, xs.Max(), 3);
+            Assert.InRange(xs[79], 4f, 6f);
+            Assert.True(xs[79] < xs[78]);
+            Assert.Equal(-1f, walker.transform.right.x, 3);
         }
 
         [Fact]
