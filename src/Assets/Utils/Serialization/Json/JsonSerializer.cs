@@ -16,7 +16,7 @@ namespace Tornevio.Serialization
             return strBuf.ToString();
         }
 
-        public static object DeserializeFromString(string json, Type t)
+        public static object DeserializeFromString(this string json, Type t)
         {
             return JsonReader.Deserialize(json, t);
         }
