@@ -208,6 +208,7 @@ namespace Tornevio.Threading
                 if (GetIsDone()) return;
 
                 lock (this) {
+                    if (m_isDone) return;
                     m_syncWait = m_host.GetSyncEvent();
                 }
                 m_syncWait.WaitOne();
