@@ -129,6 +129,7 @@ namespace Tornevio.Threading
         protected override void OnAwake()
         {
             m_thread = new Thread(ProcessExecution);
+            m_thread.IsBackground = true;
             m_thread.Start();
         }
 
