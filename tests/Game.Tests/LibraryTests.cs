@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Tornevio.Cryptography;
 using Tornevio.Network;
+using Tornevio.Serialization;
 using Tornevio.Threading;
 using Tornevio.Web;
 using UnityEngine;
@@ -39,6 +40,21 @@ namespace Game.Tests
             Assert.NotEqual(copy, data);
             data.DecryptInplace(key);
             Assert.Equal(copy, data);
+        }
+
+        public class Entry
+        {
+            public string Code;
+            public int Price { get; set; }
+        }
+
+        [Fact]
+        public void JsonRoundTrip()
+        {
+            var json = Tornevio.Serialization.JsonSerializer.Serialize(new[] { new Entry { Code = "gold", Price = 3 } });
+            var entries = (Entry[])json.DeserializeFromString(typeof(Entry[]));
+            Assert.Equal("gold", entries[0].Code);
+            Assert.Equal(3, Tornevio.Serialization.DefaultSerializer.Instance.Deserilaize<Entry[]>(json)[0].Price);
         }
 
         [Fact]
