@@ -98,7 +98,7 @@ namespace UnityEngine
         static bool Copy(object value, Type type, Dictionary<object, object> map, bool all, out object result)
         {
             result = value;
-            if (value == null || value is string || type.IsPrimitive || type.IsEnum || value is Delegate && all) return true;
+            if (value == null || value is string || type.IsPrimitive || type.IsEnum) return true;
             if (value is Object)
             {
                 object mapped;
@@ -107,6 +107,7 @@ namespace UnityEngine
             }
             Type vt = value.GetType();
             if (vt.IsValueType && vt.Assembly == typeof(Object).Assembly) return true;
+            bool own = !vt.Assembly.GetName().Name.StartsWith("System") && vt.Assembly != typeof(object).Assembly && !(value is Delegate);
             if (vt.IsArray)
             {
                 Array src = (Array)value;
@@ -134,7 +135,7 @@ namespace UnityEngine
                 result = dst;
                 return true;
             }
-            if (vt.IsValueType || vt.IsDefined(typeof(SerializableAttribute), false))
+            if (own && (vt.IsValueType || vt.IsDefined(typeof(SerializableAttribute), false)))
             {
                 if (!vt.IsValueType && map.TryGetValue(value, out result)) return true;
                 object copy = vt.IsValueType ? value : Activator.CreateInstance(vt, true);
@@ -143,7 +144,7 @@ namespace UnityEngine
                 result = copy;
                 return true;
             }
-            return all;
+            return all || vt.IsValueType;
         }
     }
 }
