@@ -21,6 +21,7 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
         public Color backgroundColor { get; set; }
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public RenderTexture targetTexture { get; set; }
 
         // Unity 3/4 names.
         public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
@@ -39,7 +40,15 @@ namespace UnityEngine
         }
         public static Camera mainCamera { get { return main; } }
 
-        public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
+        // The viewport rect in pixels of the screen (or of the target texture).
+        public Rect pixelRect
+        {
+            get
+            {
+                float w = targetTexture != null ? targetTexture.width : Screen.width, h = targetTexture != null ? targetTexture.height : Screen.height;
+                return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h);
+            }
+        }
         public float pixelWidth { get { return pixelRect.width; } }
         public float pixelHeight { get { return pixelRect.height; } }
         public float aspect { get { return pixelWidth / pixelHeight; } }
@@ -50,7 +59,7 @@ namespace UnityEngine
         {
             orthographic = other.orthographic; orthographicSize = other.orthographicSize; fieldOfView = other.fieldOfView;
             nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane; rect = other.rect; depth = other.depth;
-            cullingMask = other.cullingMask; backgroundColor = other.backgroundColor; clearFlags = other.clearFlags;
+            cullingMask = other.cullingMask; backgroundColor = other.backgroundColor; clearFlags = other.clearFlags; targetTexture = other.targetTexture;
             transform.position = other.transform.position;
             transform.rotation = other.transform.rotation;
         }
