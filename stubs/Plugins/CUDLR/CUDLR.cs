@@ -176,7 +176,7 @@ namespace CUDLR
 
     public class Server : MonoBehaviour
     {
-        private const string Page = "<html><body><h3>CUDLR console</h3><form onsubmit=\"fetch('/console/run?command='+encodeURIComponent(c.value)).then(r=>r.text()).then(t=>o.textContent+=t);c.value='';return false\"><input id=c size=60></form><pre id=o></pre></body></html>";
+        private const string ConsolePage = "<html><body><h3>CUDLR console</h3><form onsubmit=\"fetch('/console/run?command='+encodeURIComponent(c.value)).then(r=>r.text()).then(t=>o.textContent+=t);c.value='';return false\"><input id=c size=60></form><pre id=o></pre></body></html>";
 
         public int Port = 55055;
 
@@ -188,6 +188,7 @@ namespace CUDLR
             m_listener.Prefixes.Add("http://localhost:" + Port + "/");
             m_listener.Start();
             m_listener.BeginGetContext(OnRequest, m_listener);
+            EngineHost.ResetHooks += OnDestroy;
         }
 
         private void Update()
@@ -195,8 +196,10 @@ namespace CUDLR
             Console.Update();
         }
 
+        // Also when the engine is reset, which destroys no object one by one.
         private void OnDestroy()
         {
+            EngineHost.ResetHooks -= OnDestroy;
             if (m_listener != null)
             {
                 m_listener.Close();
@@ -217,7 +220,7 @@ namespace CUDLR
             {
                 return;
             }
-            string reply = Page;
+            string reply = ConsolePage;
             string path = context.Request.Url.AbsolutePath;
             if (path == "/console/run")
             {
