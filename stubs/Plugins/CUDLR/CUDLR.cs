@@ -140,8 +140,13 @@ namespace CUDLR
                 {
                     s_commands = new Dictionary<string, CommandAttribute>();
                     s_commands["help"] = new CommandAttribute("help", "lists the commands", false);
+                    string game = typeof(CommandAttribute).Assembly.GetName().Name;
                     foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
                     {
+                        if (assembly.GetName().Name != game && Array.TrueForAll(assembly.GetReferencedAssemblies(), a => a.Name != game))
+                        {
+                            continue;
+                        }
                         Type[] types;
                         try
                         {
@@ -171,7 +176,7 @@ namespace CUDLR
 
     public class Server : MonoBehaviour
     {
-        private const string Page = "<html><body><h3>CUDLR console</h3><form onsubmit=\"fetch('/console/run?command='+encodeURIComponent(c.value)).then(r=>r.text()).then(t=>o.textContent+=t);c.value='';return false\"><input id=c size=60></form><pre id=o></pre></body></html>";
+        private const string ConsolePage = "<html><body><h3>CUDLR console</h3><form onsubmit=\"fetch('/console/run?command='+encodeURIComponent(c.value)).then(r=>r.text()).then(t=>o.textContent+=t);c.value='';return false\"><input id=c size=60></form><pre id=o></pre></body></html>";
 
         public int Port = 55055;
 
@@ -183,6 +188,7 @@ namespace CUDLR
             m_listener.Prefixes.Add("http://localhost:" + Port + "/");
             m_listener.Start();
             m_listener.BeginGetContext(OnRequest, m_listener);
+            EngineHost.ResetHooks += OnDestroy;
         }
 
         private void Update()
@@ -190,8 +196,10 @@ namespace CUDLR
             Console.Update();
         }
 
+        // Also when the engine is reset, which destroys no object one by one.
         private void OnDestroy()
         {
+            EngineHost.ResetHooks -= OnDestroy;
             if (m_listener != null)
             {
                 m_listener.Close();
@@ -212,12 +220,19 @@ namespace CUDLR
             {
                 return;
             }
-            string reply = Page;
+            string reply = ConsolePage;
             string path = context.Request.Url.AbsolutePath;
             if (path == "/console/run")
             {
                 int from = Console.OutputLength;
-                Console.Run(context.Request.QueryString["command"] ?? string.Empty, 5000);
+                try
+                {
+                    Console.Run(context.Request.QueryString["command"] ?? string.Empty, 5000);
+                }
+                catch (Exception e)
+                {
+                    Console.Log("Console failed: " + e.Message);
+                }
                 reply = Console.Output(from);
             }
             else if (path == "/console/out")
