@@ -9,6 +9,16 @@ namespace UnityEngine
         Nothing = 4
     }
 
+    public partial class Component
+    {
+        public Camera camera { get { return GetComponent<Camera>(); } }
+    }
+
+    public partial class GameObject
+    {
+        public Camera camera { get { return GetComponent<Camera>(); } }
+    }
+
     public partial class Camera : Behaviour
     {
         public bool orthographic { get; set; }

@@ -17,7 +17,7 @@ public class SceneLoader : MonoBehaviour
 		// ReSharper disable once InconsistentNaming
 		Any, PC,	
 		// ReSharper disable once InconsistentNaming
-		iOS, Android, AllMobile	
+		iOS, Android, AllMobile, Absolute = Any	
 	}
 
 	public string DefaultSceneName = string.Empty;
