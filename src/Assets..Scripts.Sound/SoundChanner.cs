@@ -321,7 +321,7 @@ public class SoundChannel2 : MonoBehaviour
 
             EventHandlers.ForEach(handlerEntry =>
                 {
-                    if ((handlerEntry.Key == SoundEvent.Stopped) && (handlerEntry.Value != null))
+                    if ((handlerEntry.Key == SoundEvent.Stoped) && (handlerEntry.Value != null))
                     {
                         handlerEntry.Value();
                     }

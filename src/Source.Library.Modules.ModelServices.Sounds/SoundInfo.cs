@@ -10,7 +10,7 @@ namespace Sounds
         public string Description;
         public List<UnityEngine.AudioClip> Clips;
         public float Volume = 1.0f;
-        public float Pitch = 0.0f;
+        public float Pitch = 1.0f;
 
         public SequenceModeType SequenceMode = SequenceModeType.Random;
         public EditorState EdState = new EditorState();
