@@ -129,6 +129,7 @@ namespace Tornevio.Threading
         protected override void OnAwake()
         {
             m_thread = new Thread(ProcessExecution);
+            m_thread.IsBackground = true;
             m_thread.Start();
         }
 
@@ -208,6 +209,7 @@ namespace Tornevio.Threading
                 if (GetIsDone()) return;
 
                 lock (this) {
+                    if (m_isDone) return;
                     m_syncWait = m_host.GetSyncEvent();
                 }
                 m_syncWait.WaitOne();
