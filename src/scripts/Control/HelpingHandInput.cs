@@ -14,14 +14,14 @@ public class HelpingHandInput : MonoBehaviour
         
         m_canMove = false;
         HelpingHand.I.IsVisible = true;
-        HelpingHand.I.transform.position = new Vector3(ev.Position.x, ev.Position.y, 0);
+        HelpingHand.I.ScreenPosition = new Vector3(ev.Position.x, ev.Position.y, 0);
         HelpingHand.I.ShowTouch(1, () => m_canMove = true);
     }
 
     [GEvents.EventHandler]
     void HandleTouchUpdated(InputEvents.TouchUpdated ev)
     {
-        if (!IsEnabled)
+        if (!HelpingHand.Is || !IsEnabled)
             return;
         
         HelpingHand.I.ScreenPosition = new Vector3(ev.Position.x, ev.Position.y, 0);
@@ -30,7 +30,7 @@ public class HelpingHandInput : MonoBehaviour
     [GEvents.EventHandler]
     void HandleTouchEnded(InputEvents.TouchEnded ev)
     {
-        if (!IsEnabled)
+        if (!HelpingHand.Is || !IsEnabled)
             return;
         
         HelpingHand.I.IsVisible = false;

@@ -20,7 +20,7 @@ public class InputAutoPlayHelper : MonoBehaviour
 
         if (PlayOnStart)
         {
-            RunScript();
+            PlayScript();
         }
     }
 

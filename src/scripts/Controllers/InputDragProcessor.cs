@@ -63,6 +63,7 @@ public class InputDragProcessor : MonoBehaviour
                 StartDrag();
             }
         }
+        m_lastDragPosition = ev.Position;
     }
 
     [GEvents.EventHandler]

@@ -35,7 +35,7 @@ public class InputRegions : MonoBehaviour
     {
         foreach (var region in Regions)
         {
-            if (MathUtils.RectanglesIsOverlap(region.GetScreenRect(Camera.main), screenRect))
+            if (MathUtils.RectanglesIsOverlap(region.GetScreenRect(cam), screenRect))
             {
                 return true;
             }

@@ -46,6 +46,8 @@ public class MTBehaviour : MonoBehaviour
         if (MTInputState.I == null)
         {
             this.gameObject.AddComponent<MTInputState>();
+            GetComponent<AutoSubscriber>().enabled = false; // subscribes the added state too
+            GetComponent<AutoSubscriber>().enabled = true;
 
         }
 

@@ -121,7 +121,7 @@ public class PickingHelper : MonoBehaviour
 
 		if (ev.Filter == null) {
 			RaycastHit hit;
-			if (Physics.Raycast(ray, out hit)) {
+			if (Physics.Raycast(ray, out hit) && RefineHits(new [] { hit }).Count > 0) {
 				result = hit.collider.gameObject;
 			}
 		}

@@ -22,7 +22,7 @@ public class MTInputState : MonoBehaviour
 
     public static MTInputState I
     {
-        get { throw new System.Exception("MTInputState currently isn't used"); }
+        get { return m_instance; }
     }
 
     public List<Touch> Touches = new List<Touch>();
@@ -61,6 +61,56 @@ public class MTInputState : MonoBehaviour
     private Touch GetTouch(int uid)
     {
         return Touches.Find(t => t.Uid == uid);
+    }
+
+    private bool m_isChanged;
+
+    [EventHandler]
+    private void HandleTouchBegan(InputEvents.TouchBegan ev)
+    {
+        Touches.Add(new Touch() { Uid = ev.TouchUid, Index = ev.TouchIndex, Phase = TouchPhase.Began, Position = ev.Position });
+        m_isChanged = true;
+    }
+
+    [EventHandler]
+    private void HandleTouchUpdated(InputEvents.TouchUpdated ev)
+    {
+        var t = GetTouch(ev.TouchUid);
+        if (t == null)
+            return;
+        t.Phase = t.Phase == TouchPhase.Began ? TouchPhase.Began : TouchPhase.Updated;
+        t.Delta += ev.Delta;
+        t.Position = ev.Position;
+        m_isChanged = true;
+    }
+
+    [EventHandler]
+    private void HandleTouchEnded(InputEvents.TouchEnded ev)
+    {
+        var t = GetTouch(ev.TouchUid);
+        if (t == null)
+            return;
+        t.Phase = TouchPhase.Ended;
+        t.Position = ev.Position;
+        if (m_endedList == null)
+            m_endedList = new List<int>();
+        m_endedList.Add(t.Uid);
+        m_isChanged = true;
+    }
+
+    // all touches of the frame are notified together, then ended touches are dropped
+    private void LateUpdate()
+    {
+        if (!m_isChanged)
+            return;
+        m_isChanged = false;
+        ActionEvent<TouchingStateChanged>.Call(new TouchingStateChanged() { Touches = new List<Touch>(Touches) });
+        Touches.ForEach(t => t.Delta = Vector2.zero);
+        if (m_endedList != null)
+        {
+            Touches.RemoveAll(t => m_endedList.Contains(t.Uid));
+            m_endedList.Clear();
+        }
     }
 
     public class Touch

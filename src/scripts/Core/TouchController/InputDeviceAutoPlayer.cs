@@ -25,7 +25,7 @@ public class InputDeviceAutoPlayer : TouchController.InputDevice
 				var floats = new float[strs.Length];
 				for (int i = 0; i < floats.Length; i++) 
 				{
-					floats[i] = float.Parse(strs[i]);
+					floats[i] = float.Parse(strs[i], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				return floats;
 			};
@@ -125,7 +125,7 @@ public class InputDeviceAutoPlayer : TouchController.InputDevice
 			float t = time;
 			while (t > 0) {
 				t -= Time.deltaTime;
-				yield return new TouchData {
+				yield return m_lastPosition.x == float.PositiveInfinity ? null : new TouchData {
 					Position = m_lastPosition,
 					DeltaPosition = Vector2.zero,
 					Uid = DefaultTouchUid,
@@ -153,7 +153,7 @@ public class InputDeviceAutoPlayer : TouchController.InputDevice
 			}
 			var td = m_commands.Current as TouchData;
 			if (td != null) {
-				m_lastPosition = td.Position;
+				m_lastPosition = td.State == TouchState.Ended ? new Vector2(float.PositiveInfinity, float.PositiveInfinity) : td.Position;
 				inputCallback(new TouchData[] {td});
 			}
 			return true;

@@ -1,0 +1,41 @@
+using System.IO;
+using System.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The input jobs as the player runs them: scenes and input scripts in Input/ (screen = world + (512, 384)).
+    [Collection("Engine")]
+    public class InputTests
+    {
+        static void Play(string scene, string input, float time)
+        {
+            string dir = System.AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "tests", "Game.Tests", "Input"))) dir = Path.GetDirectoryName(dir);
+            dir = Path.Combine(dir, "tests", "Game.Tests", "Input");
+            var args = new[] { "--time", time.ToString(System.Globalization.CultureInfo.InvariantCulture), Path.Combine(dir, scene) };
+            if (input != null) args = new[] { "--input", Path.Combine(dir, input) }.Concat(args).ToArray();
+            Assert.Equal(0, Program.Main(args));
+        }
+
+        static bool Logged(string text) { return EngineHost.Log.Any(l => l.Contains(text)); }
+
+        [Fact]
+        public void MouseDragOfAppleIntoBasketIsCollected()
+        {
+            Play("drag.json", "drag-accept.input", 1);
+            Assert.True(Logged("'collected'") && Logged("'drag perform'"));
+            Assert.Equal(new Vector3(200, 0, 0), GameObject.Find("Apple").transform.position);
+        }
+
+        [Fact]
+        public void MouseDragOfAppleOntoPearBoxIsRejectedAndReturns()
+        {
+            Play("drag.json", "drag-reject.input", 2);
+            Assert.True(Logged("'wrong item'") && Logged("'drag stop'") && !Logged("'collected'"));
+            Assert.Equal(new Vector3(-200, 0, 0), GameObject.Find("Apple").transform.position);
+        }
+    }
+}
