@@ -185,7 +185,7 @@ public class Page : MonoBehaviour
     [GEvents.EventHandler]
     private void HandlePageAppear(PageAppear ev)
     {
-        Debug.Log(Logs.Fmt("Page {0} appeared", CurrentSceneIndex));
+        Debug.Log(Logs.Fmt("Page {0}: faded in, the page appears", CurrentSceneIndex));
     }
 
     [GEvents.EventHandler]
@@ -223,6 +223,40 @@ public class Page : MonoBehaviour
             nextIndex = 0;
         }
         LoadScene(nextIndex.ToString(), () => Application.LoadLevel(nextIndex));
+    }
+
+    #endregion
+
+    #region Page log
+
+    [GEvents.EventHandler]
+    private void HandleFadeInDone(ScreenFader.FadeInDone ev)
+    {
+        Debug.Log(Logs.Fmt("Page {0}: faded out", CurrentSceneIndex));
+    }
+
+    [GEvents.EventHandler]
+    private void HandleSetTale(TellerControl.SetTale ev)
+    {
+        Debug.Log(Logs.Fmt("Page {0}: tale '{1}' ({2})", CurrentSceneIndex, ev.TaleText, ev.TaleSound));
+    }
+
+    [GEvents.EventHandler]
+    private void HandleTellerStarted(TellerControl.TellerStarted ev)
+    {
+        Debug.Log(Logs.Fmt("Page {0}: the teller tells", CurrentSceneIndex));
+    }
+
+    [GEvents.EventHandler]
+    private void HandleSetTaskText(ServiceText.SetTaskText ev)
+    {
+        Debug.Log(Logs.Fmt("Page {0}: task '{1}'", CurrentSceneIndex, ev.Text));
+    }
+
+    [GEvents.EventHandler]
+    private void HandleSetDefaultProgress(ServiceText.SetDefaultProgress ev)
+    {
+        Debug.Log(Logs.Fmt("Page {0}: progress {1} of {2}", CurrentSceneIndex, ev.Processed, ev.Total));
     }
 
     #endregion

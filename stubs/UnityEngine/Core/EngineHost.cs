@@ -34,6 +34,8 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            // The scene goes as on a level load (OnDisable, OnDestroy), so that its scripts unsubscribe from the game's events.
+            foreach (GameObject go in SceneRoots()) DestroyNow(go);
             foreach (GameObject go in s_objects) MarkDestroyed(go);
             s_objects.Clear();
             s_toStart.Clear();

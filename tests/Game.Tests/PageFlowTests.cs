@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Issue J: the page flow, played from the scenes in Pages/ (screen = world + (512, 384)): page1 is a hidden
+    // objects page, page2 a page of two stars with a hint hand, built from event points.
+    [Collection("Engine")]
+    public class PageFlowTests
+    {
+        static string Dir
+        {
+            get
+            {
+                string dir = AppContext.BaseDirectory;
+                while (!Directory.Exists(Path.Combine(dir, "tests", "Game.Tests", "Pages"))) dir = Path.GetDirectoryName(dir);
+                return Path.Combine(dir, "tests", "Game.Tests", "Pages");
+            }
+        }
+
+        // Loads the levels as the player does.
+        static void Open(params string[] levels)
+        {
+            EngineHost.Reset();
+            var loader = new SceneFile(Dir);
+            EngineHost.ResourceLoader = loader.LoadResource;
+            EngineHost.LevelNames = levels;
+            EngineHost.LevelLoader = level => loader.Load(Path.Combine(Dir, levels[level] + ".json"));
+            loader.Load(Path.Combine(Dir, levels[0] + ".json"));
+        }
+
+        static void Play(float seconds) { EngineHost.Run((int)Math.Round(seconds * 30), 1f / 30f); }
+
+        static void Click(float x, float y)
+        {
+            EngineHost.SetMousePosition(x, y);
+            EngineHost.SetMouseButton(0, true);
+            EngineHost.Step(1f / 30f);
+            EngineHost.SetMouseButton(0, false);
+            EngineHost.Step(1f / 30f);
+        }
+
+        static bool Logged(string text) { return EngineHost.Log.Any(l => l.Contains(text)); }
+
+        // Finds inactive objects too: the root by name, then the path below it.
+        static GameObject Get(string path)
+        {
+            string[] parts = path.Split(new[] { '/' }, 2);
+            Transform root = GameObject.Find(parts[0]).transform;
+            return parts.Length == 1 ? root.gameObject : root.Find(parts[1]).gameObject;
+        }
+
+        static bool Active(string path) { return Get(path).activeInHierarchy; }
+
+        [Fact]
+        public void PlayerRunFadesInTellsTheTaskCountsFoundBirdsAndLoadsTheNextPage()
+        {
+            var args = new[] { "--time", "11", "--input", Path.Combine(Dir, "page1.input"), Path.Combine(Dir, "page1.json"), Path.Combine(Dir, "page2.json") };
+            Assert.Equal(0, Program.Main(args));
+            foreach (string line in new[] { "Page 0: faded in", "tale 'Find the three hidden birds!'", "task 'FIND THE BIRDS'",
+                "Page 0: progress 3 of 3", "Page 0: the game is done", "Page 0: activate scene 1", "Page 0: faded out", "Page 1: faded in" })
+                Assert.True(Logged(line), line);
+            Assert.Equal(1, Application.loadedLevel);
+        }
+
+        [Fact]
+        public void TellersEndStartsTheHintHandWhichAClickStops()
+        {
+            Open("page2");
+            Play(2.5f);
+            Assert.True(Active("Page Rig/Teller/Bubble") && !Active("Hint/Hand"));
+            Play(1f);
+            Assert.True(!Active("Page Rig/Teller/Bubble") && Active("Hint/Hand"));
+            Click(0, 0);
+            Assert.False(Active("Hint/Hand"));
+        }
+
+        [Fact]
+        public void TapsOnStarsCountProgressToDoneAndRaiseTheNamedPageEvent()
+        {
+            Open("page2");
+            Play(3.5f);
+            Click(412, 384);
+            Assert.Equal("1 / 2", GameObject.Find("Page Rig/Service/Progress").GetComponent<TextArea>().GetText());
+            Click(612, 384);
+            Assert.Equal("2 / 2", GameObject.Find("Page Rig/Service/Progress").GetComponent<TextArea>().GetText());
+            Assert.True(Logged("'all stars'") && Logged("Page event 'Star tapped'"));
+            Assert.Equal(2, EngineHost.Log.Count(l => l.Contains("'a star'")));
+        }
+
+        [Fact]
+        public void WithPageInputOffOnlyAcquiringObjectsAreTouched()
+        {
+            Open("page1");
+            Play(3.5f);
+            PageInput.EnablePageInput.Call(new PageInput.EnablePageInput { Enable = false });
+            Click(312, 384);
+            Assert.False(Logged("progress 1 of 3"));
+            Click(962, 54);
+            Assert.True(Active("Page Rig/Help/Bubble"));
+            Assert.Equal("Tap a bird when you see it.", Get("Page Rig/Help/Bubble").GetComponent<TextArea>().GetText());
+        }
+
+        [Fact]
+        public void TellerIconTellsTheTaleAgain()
+        {
+            Open("page2");
+            Play(3.5f);
+            Click(112, 684);
+            Assert.True(Active("Page Rig/Teller/Bubble"));
+            Assert.Equal(2, EngineHost.Log.Count(l => l.Contains("the teller tells")));
+        }
+    }
+}
