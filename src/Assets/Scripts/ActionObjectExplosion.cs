@@ -26,8 +26,9 @@ public class ActionObjectExplosion : ActionBase {
 						sprite.atlas.elements[sprite.index].coords
 					);
 				var rotationValue = Mathf.Deg2Rad*Random.Range(-180f, 180f);
+				var x = translateDirection.x;
 				translateDirection.x = -translateDirection.y*Mathf.Sin(rotationValue) + translateDirection.x*Mathf.Cos(rotationValue);
-				translateDirection.y = translateDirection.y*Mathf.Cos(rotationValue) + translateDirection.x*Mathf.Sin(rotationValue);
+				translateDirection.y = translateDirection.y*Mathf.Cos(rotationValue) + x*Mathf.Sin(rotationValue);
 				StartCoroutine(MoveParticle(part, translateDirection.normalized));
 			}
 		}

@@ -12,7 +12,7 @@ public class ActionPulsationSprite : ActionBase
 	{
 		GameObject target = (TargetObject == null) ? sender : TargetObject;
 
-		iTween.ScaleTo(target, Utils.Hash("scale", target.transform.localScale * 1.25f, "time", 0.1, "easetype",
+		iTween.ScaleTo(target, Utils.Hash("scale", target.transform.localScale * ScaleValue, "time", UpTime, "easetype",
 		                                  iTween.EaseType.linear,
 		                                  "oncomplete", "OnUpComplete",
 		                                  "oncompletetarget", gameObject,
@@ -21,7 +21,7 @@ public class ActionPulsationSprite : ActionBase
 
 	void OnUpComplete(GameObject icon)
 	{
-		iTween.ScaleTo(icon, Utils.Hash("scale", icon.transform.localScale / 1.25f, "time", 0.25f, "easetype",
+		iTween.ScaleTo(icon, Utils.Hash("scale", icon.transform.localScale / ScaleValue, "time", DownTime, "easetype",
 		                                iTween.EaseType.linear));
 	}
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System;
 
 
 [ComponentDescriptionAttribute(Name = "Rotate To")]
@@ -20,7 +21,7 @@ public class ActionRotateTo : ActionBase
 		GameObject src = (Source != null) ? Source : sender;
 		GameObject dst = (Destination != null) ? Destination : sender;
 		
-		if (Source == Destination)
+		if (src == Destination)
 		{
 			Debug.LogWarning(Logs.Fmt("Attempt to move object to itself '{0}'", src));
 			return;
