@@ -191,10 +191,10 @@ namespace UnityEngine
                     }
                 fire.ForEach(Fire);
             }
-            if (state.enabled && state.time == to && !loops && to >= len)
+            if (state.enabled && state.time == to && !loops && (to >= len || to < 0))
             {
                 if (mode == WrapMode.ClampForever)
-                    state.time = len;
+                    state.time = to < 0 ? 0 : len;
                 else
                     Stop(state);
             }
