@@ -34,6 +34,9 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            // The old scene goes as in a level load (OnDisable/OnDestroy run), so no handler of it stays subscribed.
+            foreach (GameObject go in SceneObjects())
+                if (!go.m_destroyed && go.transform.parent == null) DestroyNow(go);
             foreach (GameObject go in s_objects) MarkDestroyed(go);
             s_objects.Clear();
             s_toStart.Clear();
