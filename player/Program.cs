@@ -45,6 +45,7 @@ namespace Player
             }
 
             EngineHost.Reset();
+            EditorWebAuthentication.Register();
             UnityEngine.Random.seed = seed;
             Screen.width = width;
             Screen.height = height;

@@ -35,6 +35,7 @@ namespace GameServer
         public int MenuShowsPerAdvert = 2;    // Advert/showOtherGames goes with every Nth MainMenu/show (0: never)
         public bool UseYoutubePlayer;
         public readonly List<string> Requests = new List<string>();
+        public readonly StandInStore Store = new StandInStore();
 
         readonly HttpListener m_listener = new HttpListener();
         readonly Dictionary<string, byte[]> m_content = new Dictionary<string, byte[]>();
@@ -91,7 +92,9 @@ namespace GameServer
                     body = reader.ReadToEnd();
                 byte[] bytes;
                 var status = 200;
-                if (path == "ping" || path.StartsWith("store/"))
+                if (Store.Serves(path))
+                    bytes = Store.Answer(path, context.Request.QueryString, body, response, out status);
+                else if (path == "ping" || path.StartsWith("store/"))
                     bytes = Encoding.UTF8.GetBytes(path == "ping" ? "ok" : "<html><body>" + path + "</body></html>");
                 else if (path.StartsWith("content/"))
                     status = m_content.TryGetValue(path.Substring(8), out bytes) ? 200 : 404;

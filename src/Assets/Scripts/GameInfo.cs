@@ -126,6 +126,10 @@ public partial class GameInfo : Singleton<GameInfo>
 
     public void ProcessParentalControl(Action<bool> isOk)
     {
-        Singleton<ParentalControl2>.Instance.ShowControl(isOk);
+        // The ex2D gate where a scene has one, otherwise the NGUI gate from its prefab.
+        if (Singleton<ParentalControlUi>.Exists)
+            Singleton<ParentalControlUi>.Instance.ShowWindow(isOk);
+        else
+            Singleton<ParentalControl2>.Instance.ShowControl(isOk);
     }
 }

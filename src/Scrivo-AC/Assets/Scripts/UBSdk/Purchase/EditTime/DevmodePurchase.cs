@@ -5,6 +5,7 @@ using UnityEngine;
 using Tornevio;
 using Tornevio.Purchase;
 using Tornevio.Network;
+using Tornevio.Threading;
 using Tornevio.Serialization;
 using Tornevio.Cryptography;
 using Tornevio.Web;
@@ -82,9 +83,9 @@ namespace Tornevio.Purchase.Edittime
 		private Coroutine m_loadRoutine = null;
 
 		// 256 bit key
-		private static readonly string ServerPSK = "SERVER_PSK_HEX_PLACEHOLDER";
+		private static readonly string ServerPSK = "00112233445566778899aabbccddeeff00112233445566778899aabbccddeeff";
 
-		private static readonly string IV = "IV_HEX_PLACEHOLDER";
+		private static readonly string IV = "0f0e0d0c0b0a09080706050403020100";
 
 		Coroutine IPurchaseApi.GetCatalog(Action<ProductsCatalog> callback)
 		{
@@ -113,7 +114,7 @@ namespace Tornevio.Purchase.Edittime
 			Debug.Log(Logs.Fmt("Load products catalog: [{0}]", url));
 
 			var req = new RequestBase(url);
-			var opResponse = req.GetResponse();
+			var opResponse = req.GetResponse(new RequestAsyncState());
 
 			yield return opResponse.Wait(this);
 
@@ -263,6 +264,7 @@ namespace Tornevio.Purchase.Edittime
 			{
 				postData.AddField("r", aesOut.EncryptStringToBase64String(TestReceiptBase64));     
 				postData.AddField("k", aesOut.EncryptToBase64String(sessionKey));    
+				postData.AddField("p", productId);
 			}
 
 			var www = new WWW(ValidationScript, postData);
@@ -307,12 +309,17 @@ namespace Tornevio.Purchase.Edittime
 
 			if(catalog != null)
 			{
+				var restored = new List<string>();
 				foreach(var product in catalog.Products)
 				{
+					var owned = false;
+					yield return ValidateTransaction(product.PlatformCode, isValid => owned = isValid);
+					if(!owned) continue;
+					restored.Add(product.PlatformCode);
 					managerApi.ProcessPurchase(product.PlatformCode, () => Debug.Log(Logs.Fmt("Dev mode restored product's ({0}) transaction is finalized", product.PlatformCode)));
 				}
 
-				managerApi.ProcessFinishRestoreTransactions(FUtils.Map(catalog.Products, pp => pp.PlatformCode));
+				managerApi.ProcessFinishRestoreTransactions(restored.ToArray());
 			}
 			else
 			{
