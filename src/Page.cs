@@ -222,6 +222,18 @@ public class Page : MonoBehaviour
             GameInfo.GameIsCompleted = true;
             nextIndex = 0;
         }
+        else if (GameInfo.GetGameProgress() < nextIndex)
+        {
+            GameInfo.SetGameProgress(nextIndex);
+        }
+
+        var gameInfo = Singleton<GameInfo>.Instance;
+        if (!gameInfo.GameIsUnlocked && nextIndex > gameInfo.FreeLevelsCount)
+        {
+            // the shop brings the player to the first paid page after the purchase
+            LoadScene(gameInfo.Scene_Shop, () => Application.LoadLevel(gameInfo.Scene_Shop));
+            return;
+        }
         LoadScene(nextIndex.ToString(), () => Application.LoadLevel(nextIndex));
     }
 

@@ -26,6 +26,7 @@ namespace Game.Tests
         static void Open(params string[] levels)
         {
             EngineHost.Reset();
+            GameInfo.SetGameProgress(1);
             var loader = new SceneFile(Dir);
             EngineHost.ResourceLoader = loader.LoadResource;
             EngineHost.LevelNames = levels;
@@ -57,13 +58,34 @@ namespace Game.Tests
         static bool Active(string path) { return Get(path).activeInHierarchy; }
 
         [Fact]
-        public void PlayerRunFadesInTellsTheTaskCountsFoundBirdsAndLoadsTheNextPage()
+        public void PlayerRunGoesFromTheMenuToPageOneAndWhenItsGameIsDoneToPageTwo()
         {
-            var args = new[] { "--time", "11", "--input", Path.Combine(Dir, "page1.input"), Path.Combine(Dir, "page1.json"), Path.Combine(Dir, "page2.json") };
+            string prefs = Path.GetTempFileName();
+            File.WriteAllText(prefs, "{ \"GameProgress\": 1 }");
+            var levels = new[] { "menu", "page1", "page2" }.Select(l => Path.Combine(Dir, l + ".json"));
+            var args = new[] { "--time", "11", "--prefs", prefs, "--input", Path.Combine(Dir, "run.input") }.Concat(levels).ToArray();
             Assert.Equal(0, Program.Main(args));
-            foreach (string line in new[] { "Page 0: faded in", "tale 'Find the three hidden birds!'", "task 'FIND THE BIRDS'",
-                "Page 0: progress 3 of 3", "Page 0: the game is done", "Page 0: activate scene 1", "Page 0: faded out", "Page 1: faded in" })
+            File.Delete(prefs);
+            foreach (string line in new[] { "Page 0: faded in", "Page 0: activate scene 1", "Page 0: faded out", "Page 1: faded in",
+                "tale 'Find the three hidden birds!'", "task 'FIND THE BIRDS'", "Page 1: progress 3 of 3", "Page 1: the game is done",
+                "Page 1: activate scene 2", "Page 2: faded in" })
                 Assert.True(Logged(line), line);
+            Assert.Equal(2, Application.loadedLevel);
+            Assert.Equal(2, GameInfo.GetGameProgress());
+        }
+
+        [Fact]
+        public void MenuLocksPaidPagesAndGreysPagesNotReachedAndATapOnPageOneLoadsIt()
+        {
+            Open("menu", "page1", "page2");
+            Play(1.5f);
+            Assert.True(Active("Pages/Button Page 4/Lock(Clone)") && !Get("Pages/Button Page 2").GetComponent<PageSwitcher>().IsLocked());
+            Click(407, 384);
+            Click(267, 384);
+            Play(1f);
+            Assert.Equal(0, Application.loadedLevel);
+            Click(197, 384);
+            Play(1f);
             Assert.Equal(1, Application.loadedLevel);
         }
 
@@ -80,7 +102,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TapsOnStarsCountProgressToDoneAndRaiseTheNamedPageEvent()
+        public void TapsOnStarsCountProgressToDoneRaiseTheNamedPageEventAndFadeTheScreen()
         {
             Open("page2");
             Play(3.5f);
@@ -90,6 +112,8 @@ namespace Game.Tests
             Assert.Equal("2 / 2", GameObject.Find("Page Rig/Service/Progress").GetComponent<TextArea>().GetText());
             Assert.True(Logged("'all stars'") && Logged("Page event 'Star tapped'"));
             Assert.Equal(2, EngineHost.Log.Count(l => l.Contains("'a star'")));
+            Play(1f);
+            Assert.True(Logged("Page 0: faded out"));
         }
 
         [Fact]
