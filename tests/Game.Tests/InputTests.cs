@@ -37,5 +37,28 @@ namespace Game.Tests
             Assert.True(Logged("'wrong item'") && Logged("'drag stop'") && !Logged("'collected'"));
             Assert.Equal(new Vector3(-200, 0, 0), GameObject.Find("Apple").transform.position);
         }
+    
+        [Fact]
+        public void AutoplayScriptDragsAppleIntoBasket()
+        {
+            Play("autoplay.json", null, 2);
+            Assert.True(Logged("'collected'"));
+            Assert.Equal(new Vector3(200, 0, 0), GameObject.Find("Apple").transform.position);
+        }
+
+        [Fact]
+        public void DragFromClearPixelIsRefusedByTheRefiner()
+        {
+            Play("pick.json", "pick.input", 1);
+            Assert.Single(EngineHost.Log.Where(l => l.Contains("'drag start'")));
+            Assert.Equal(200f, GameObject.Find("HalfMoon").transform.position.y, 3);
+        }
+
+        [Fact]
+        public void MouseAndHelpingHandFingersPinchThePictureLarger()
+        {
+            Play("pinch.json", "pinch.input", 2.2f);
+            Assert.InRange(GameObject.Find("Picture").transform.localScale.x, 1.4f, 1.6f);
+        }
     }
 }

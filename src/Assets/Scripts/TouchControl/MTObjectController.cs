@@ -14,7 +14,7 @@ public class MTObjectController : MonoBehaviour
     public float MaxScaling = 4f;
     public float MinScaling = 0.2f;
 
-    private void Start()
+    private void Awake() // before the first TransformUpdated (MTBehaviour.Start)
     {
         m_initialBounds = BoundsEvaluator.GetBounds(gameObject);
         m_preTransform = Matrix4x4.TRS(new Vector3(-m_initialBounds.extents.x, -m_initialBounds.extents.y, 0f), Quaternion.identity, Vector3.one);
