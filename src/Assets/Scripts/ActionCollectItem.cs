@@ -5,6 +5,16 @@ using UnityEngine;
 public class ActionCollectItem : ActionBase {
 
     protected override void DoActionImpl(GameObject sender) {
-        throw new NotImplementedException("ActionCollectItem.DoActionImpl not implemented ");
+        CCollectedItem item = sender != null ? sender.GetComponent<CCollectedItem>() : null;
+        if (item == null || item.IsCollected || item.IsInvalid)
+            return;
+        foreach (CItemsCollector collector in FindObjectsOfType(typeof(CItemsCollector)))
+        {
+            if (collector.Items.Exists(desc => desc.ItemUid == item.ItemUid && !desc.IsDone))
+            {
+                collector.CollectItem(item);
+                return;
+            }
+        }
     }
 }
