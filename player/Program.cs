@@ -77,10 +77,21 @@ namespace Player
             return 0;
         }
 
-        // name [inactive] position, rotation (Euler angles), scale; children indented.
+        // A label's text (a component's public string field "text", as NGUI's UILabel and ex2D's exSpriteFont): "text".
+        static string Text(GameObject go)
+        {
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                var field = c == null ? null : c.GetType().GetField("text");
+                if (field != null && field.FieldType == typeof(string)) return " \"" + field.GetValue(c) + "\"";
+            }
+            return "";
+        }
+
+        // name [inactive] position, rotation (Euler angles), scale, a label's text; children indented.
         static void Print(Transform t, string indent)
         {
-            Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " [inactive]") + " " + t.position + " " + t.eulerAngles + " " + t.localScale);
+            Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " [inactive]") + " " + t.position + " " + t.eulerAngles + " " + t.localScale + Text(t.gameObject));
             foreach (Transform child in t) Print(child, indent + "  ");
         }
     }
