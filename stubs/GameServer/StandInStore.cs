@@ -1,9 +1,8 @@
-// Stand-in for the development store server (the edit-time purchase's store): products catalog, purchase page and receipt check under /store/; every purchase is unpaid unless a test's own code sets AnswersPaid.
+// Stand-in for the development store server (the edit-time purchase's store): products catalog, purchase page and receipt check (always refused) under /store/; every purchase is unpaid unless a test's own code sets AnswersPaid.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using System.Web;
 using Newtonsoft.Json;
@@ -13,12 +12,6 @@ namespace GameServer
     public class StandInStore
     {
         public const string UnlockProduct = "com.tornevio.fullgame";
-        // The transport key and IV the game's DevmodePurchase encrypts the receipt check with (hex; not a credential).
-        const string TransportKey = "00112233445566778899aabbccddeeff00112233445566778899aabbccddeeff";
-        const string TransportIv = "0f0e0d0c0b0a09080706050403020100";
-
-        readonly HashSet<string> m_bought = new HashSet<string>();
-
         // Only a test sets this (no option or setting does): the purchase page then answers paid.
         public bool AnswersPaid { get; set; }
 
@@ -31,7 +24,7 @@ namespace GameServer
         public byte[] Answer(string path, NameValueCollection query, string body, HttpListenerResponse response, out int status)
         {
             status = 200;
-            lock (m_bought)
+            lock (this)
             {
                 switch (path)
                 {
@@ -48,38 +41,21 @@ namespace GameServer
                         else if (!AnswersPaid)
                             result = "error=unpaid";
                         else
-                        {
-                            m_bought.Add(product);
                             result = "purchase=success";
-                        }
                         status = 302;
                         response.RedirectLocation = query["callback"] + "#" + result;
                         return Encoding.UTF8.GetBytes(result);
                     default:
-                        return Encoding.UTF8.GetBytes(CheckReceipt(HttpUtility.ParseQueryString(body)));
+                        return Encoding.UTF8.GetBytes(CheckReceipt());
                 }
             }
         }
 
-        // The receipt check: s = 0 only for a product bought here; the answer is encrypted with the client's session key.
-        string CheckReceipt(NameValueCollection form)
+        // The receipt check: the game encrypts it with its server's pre-shared key, which is not here (the first
+        // commit holds only a placeholder), so it is always refused.
+        string CheckReceipt()
         {
-            var key = Convert.FromHexString(TransportKey);
-            var sessionKey = Crypt(key, Convert.FromBase64String(form["k"] ?? ""), false);
-            var receipt = Crypt(key, Convert.FromBase64String(form["r"] ?? ""), false);
-            var valid = receipt.Length > 0 && form["p"] != null && m_bought.Contains(form["p"]);
-            var answer = JsonConvert.SerializeObject(new { r = 0, s = valid ? 0 : 21004, d = "", t = "", p = form["p"] ?? "" });
-            return Convert.ToBase64String(Crypt(sessionKey, Encoding.UTF8.GetBytes(answer), true));
-        }
-
-        static byte[] Crypt(byte[] key, byte[] data, bool encrypt)
-        {
-            using (var aes = Aes.Create())
-            {
-                aes.Key = key;
-                var iv = Convert.FromHexString(TransportIv);
-                return encrypt ? aes.EncryptCbc(data, iv, PaddingMode.Zeros) : aes.DecryptCbc(data, iv, PaddingMode.Zeros);
-            }
+            return JsonConvert.SerializeObject(new { r = 0, s = 21004 });
         }
     }
 }

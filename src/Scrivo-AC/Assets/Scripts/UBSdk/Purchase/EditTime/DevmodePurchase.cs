@@ -83,9 +83,9 @@ namespace Tornevio.Purchase.Edittime
 		private Coroutine m_loadRoutine = null;
 
 		// 256 bit key
-		private static readonly string ServerPSK = "00112233445566778899aabbccddeeff00112233445566778899aabbccddeeff";
+		private static readonly string ServerPSK = "SERVER_PSK_HEX_PLACEHOLDER";
 
-		private static readonly string IV = "0f0e0d0c0b0a09080706050403020100";
+		private static readonly string IV = "IV_HEX_PLACEHOLDER";
 
 		Coroutine IPurchaseApi.GetCatalog(Action<ProductsCatalog> callback)
 		{
@@ -264,7 +264,6 @@ namespace Tornevio.Purchase.Edittime
 			{
 				postData.AddField("r", aesOut.EncryptStringToBase64String(TestReceiptBase64));     
 				postData.AddField("k", aesOut.EncryptToBase64String(sessionKey));    
-				postData.AddField("p", productId);
 			}
 
 			var www = new WWW(ValidationScript, postData);
