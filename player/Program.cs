@@ -79,8 +79,29 @@ namespace Player
         // name [inactive] position, rotation (Euler angles), scale; children indented.
         static void Print(Transform t, string indent)
         {
-            Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " [inactive]") + " " + t.position + " " + t.eulerAngles + " " + t.localScale);
+            Console.WriteLine(indent + t.name + (t.gameObject.activeSelf ? "" : " [inactive]") + " " + t.position + " " + t.eulerAngles + " " + t.localScale + Looks(t.gameObject));
             foreach (Transform child in t) Print(child, indent + "  ");
+        }
+
+        // What a component shows beyond the transform: a camera's size and rect, a UI root's height, a colour, a texture.
+        static string Looks(GameObject go)
+        {
+            string s = "";
+            Camera cam = go.GetComponent<Camera>();
+            if (cam != null) s += " camera " + cam.orthographicSize.ToString("0.###", CultureInfo.InvariantCulture) + " " + cam.rect;
+            UIRoot root = go.GetComponent<UIRoot>();
+            if (root != null) s += " manualHeight " + root.manualHeight;
+            UIWidget widget = go.GetComponent<UIWidget>();
+            exSprite sprite = go.GetComponent<exSprite>();
+            SmoothMoves.Sprite smSprite = go.GetComponent<SmoothMoves.Sprite>();
+            Renderer r = go.GetComponent<Renderer>();
+            if (widget != null) s += " color " + widget.color;
+            else if (sprite != null) s += " color " + sprite.color;
+            else if (smSprite != null) s += " color " + smSprite.color;
+            else if (r != null && r.sharedMaterial != null) s += " color " + r.sharedMaterial.color;
+            Texture texture = go.GetComponent<UITexture>() != null ? go.GetComponent<UITexture>().mainTexture : r != null && r.sharedMaterial != null ? r.sharedMaterial.mainTexture : null;
+            if (texture != null) s += " texture " + texture.name;
+            return s;
         }
     }
 }

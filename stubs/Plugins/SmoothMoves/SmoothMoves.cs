@@ -1,4 +1,4 @@
-// Stand-in for SmoothMoves (Echo17, 2D bone animation): clips with a length and user triggers set in the scene play over game time and call the registered trigger delegates; nothing is drawn.
+// Stand-in for SmoothMoves (Echo17, 2D bone animation): clips with a length and user triggers set in the scene play over game time and call the registered trigger delegates; texture swaps are written to the log; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -117,10 +117,12 @@ namespace SmoothMoves
 
         public void SwapTexture(string originalAtlasName, string originalTextureName, string newAtlasName, string newTextureName)
         {
+            Debug.Log(name + ": texture " + originalAtlasName + "/" + originalTextureName + " swapped for " + newAtlasName + "/" + newTextureName);
         }
 
         public void RestoreTextures()
         {
+            Debug.Log(name + ": textures restored");
         }
 
         public void SetBoneColor(string boneName, Color color, float blendingWeight)
