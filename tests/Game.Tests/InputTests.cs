@@ -60,5 +60,12 @@ namespace Game.Tests
             Play("pinch.json", "pinch.input", 2.2f);
             Assert.InRange(GameObject.Find("Picture").transform.localScale.x, 1.4f, 1.6f);
         }
+    
+        [Fact]
+        public void HelpingHandTapOnBellReachesTheDrum()
+        {
+            Play("tap.json", null, 2);
+            Assert.True(Logged("'hand started'") && Logged("'drum touched'") && Logged("'hand stopped'"));
+        }
     }
 }
