@@ -18,7 +18,16 @@ namespace UnityEngine
         Quaternion m_localRotation = Quaternion.identity;
         Vector3 m_localScale = Vector3.one;
 
-        public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
+        // As Unity, a position with NaN in it is refused with an error (e.g. CompactZ over children that share one z).
+        public Vector3 localPosition
+        {
+            get { return m_localPosition; }
+            set
+            {
+                if (float.IsNaN(value.x) || float.IsNaN(value.y) || float.IsNaN(value.z)) Debug.LogError("localPosition assign attempt for '" + name + "' is not valid. Input localPosition is " + value + ".");
+                else m_localPosition = value;
+            }
+        }
         public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
         public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
 
