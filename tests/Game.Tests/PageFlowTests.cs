@@ -130,6 +130,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GameIsDoneHidesTheHintArrowAndAfterTheEndTaleLoadsTheNextPage()
+        {
+            Open("page1", "page2");
+            Play(1f);
+            GameObject arrow = Get("Arrow");
+            Assert.InRange(Get("Arrow/Tip").transform.localPosition.y, 1f, 50f);
+            Page.GameIsDone.Call();
+            Assert.False(arrow.activeSelf);
+            Play(1.2f);
+            Assert.Equal(0, Application.loadedLevel);
+            Play(1f);
+            Assert.Equal(1, Application.loadedLevel);
+        }
+
+        [Fact]
         public void TellerIconTellsTheTaleAgain()
         {
             Open("page2");
