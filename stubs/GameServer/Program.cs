@@ -12,6 +12,7 @@ namespace GameServer
             string contentDir = null;
             int rateAfter = -1, advertEvery = -1;
             var youtube = false;
+            var damaged = new System.Collections.Generic.List<string>();
             for (var i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -21,8 +22,9 @@ namespace GameServer
                     case "--rate-after": rateAfter = int.Parse(args[++i]); break;
                     case "--advert-every": advertEvery = int.Parse(args[++i]); break;
                     case "--youtube-player": youtube = true; break;
+                    case "--damage": damaged.Add(args[++i]); break;
                     default:
-                        Console.Error.WriteLine("usage: GameServer [--port N] [--content DIR] [--rate-after N] [--advert-every N] [--youtube-player]");
+                        Console.Error.WriteLine("usage: GameServer [--port N] [--content DIR] [--rate-after N] [--advert-every N] [--youtube-player] [--damage CONTENT-PATH]");
                         return 2;
                 }
             }
@@ -32,6 +34,7 @@ namespace GameServer
                 if (rateAfter >= 0) server.MenuShowsBeforeRate = rateAfter;
                 if (advertEvery >= 0) server.MenuShowsPerAdvert = advertEvery;
                 server.UseYoutubePlayer = youtube;
+                server.DamagedContent.AddRange(damaged);
                 server.RequestHandled += Console.WriteLine;
                 server.Start();
                 Console.WriteLine("Game server stand-in on {0} (Ctrl+C stops it)", server.Url);

@@ -34,6 +34,7 @@ namespace GameServer
         public int MenuShowsBeforeRate = 3;   // RateApp/show goes with the Nth MainMenu/show (again N shows after "Later")
         public int MenuShowsPerAdvert = 2;    // Advert/showOtherGames goes with every Nth MainMenu/show (0: never)
         public bool UseYoutubePlayer;
+        public readonly List<string> DamagedContent = new List<string>();   // content paths served with a wrong byte (their CRC32 fails)
         public readonly List<string> Requests = new List<string>();
 
         readonly HttpListener m_listener = new HttpListener();
@@ -94,7 +95,14 @@ namespace GameServer
                 if (path == "ping" || path.StartsWith("store/"))
                     bytes = Encoding.UTF8.GetBytes(path == "ping" ? "ok" : "<html><body>" + path + "</body></html>");
                 else if (path.StartsWith("content/"))
+                {
                     status = m_content.TryGetValue(path.Substring(8), out bytes) ? 200 : 404;
+                    if (bytes != null && DamagedContent.Contains(path.Substring(8)))
+                    {
+                        bytes = (byte[])bytes.Clone();
+                        bytes[bytes.Length - 1] ^= 0xFF;
+                    }
+                }
                 else
                 {
                     var messages = Answer(path, body);

@@ -14,7 +14,7 @@ namespace Game.Tests
     public class GameInfoTests
     {
         // The game's server stand-in in-process on a free loopback port, and the client pointed at it.
-        static StandInServer StartServer()
+        internal static StandInServer StartServer()
         {
             EngineHost.Reset();
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -27,7 +27,7 @@ namespace Game.Tests
             return server;
         }
 
-        static void RunUntil(Func<bool> done)
+        internal static void RunUntil(Func<bool> done)
         {
             var clock = Stopwatch.StartNew();
             while (!done() && clock.ElapsedMilliseconds < 5000)

@@ -112,7 +112,7 @@ public class OtherGamesSceneMaker : Singleton<OtherGamesSceneMaker> {
 			}
 			else {
 				// Update data
-				icon.SetIconTexture(entry.Texture);
+				icon.SetIconTexture(entry.Texture ?? LoadingIconStub);
 			}
 		});
 
