@@ -36,6 +36,7 @@ namespace GameServer
         public bool UseYoutubePlayer;
         public readonly List<string> DamagedContent = new List<string>();   // content paths served with a wrong byte (their CRC32 fails)
         public readonly List<string> Requests = new List<string>();
+        public readonly StandInStore Store = new StandInStore();
 
         readonly HttpListener m_listener = new HttpListener();
         readonly Dictionary<string, byte[]> m_content = new Dictionary<string, byte[]>();
@@ -92,7 +93,9 @@ namespace GameServer
                     body = reader.ReadToEnd();
                 byte[] bytes;
                 var status = 200;
-                if (path == "ping" || path.StartsWith("store/"))
+                if (Store.Serves(path))
+                    bytes = Store.Answer(path, context.Request.QueryString, body, response, out status);
+                else if (path == "ping" || path.StartsWith("store/"))
                     bytes = Encoding.UTF8.GetBytes(path == "ping" ? "ok" : "<html><body>" + path + "</body></html>");
                 else if (path.StartsWith("content/"))
                 {

@@ -38,7 +38,7 @@ namespace Game.Tests
         }
 
         // A scene object with its components, in the scene once they are all on it (as the scene loader does).
-        static GameObject Build(Action<GameObject> setup)
+        internal static GameObject Build(Action<GameObject> setup)
         {
             EngineHost.BeginBuild();
             var go = new GameObject("object");
