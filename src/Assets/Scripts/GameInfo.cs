@@ -50,9 +50,10 @@ public partial class GameInfo : Singleton<GameInfo>
 
     public bool GameSettingsIsReady { get { return GameSettings != null; } }
 
+    // The last page reached: the first page is open from the start.
     public static int GetGameProgress()
     {
-        return PlayerPrefs.GetInt(ProgressKey, 0);
+        return PlayerPrefs.GetInt(ProgressKey, 1);
     }
 
     public static void SetGameProgress(int progress)
