@@ -49,6 +49,8 @@ public class PuzzleHole : MonoBehaviour, IDragDestination
 
     public void DropPiece()
     {
+        if (m_piece != null && m_piece.PieceIndex == PieceIndex)
+            GEvents.ActionEvent<ProgressTextHelper.ProgressRemove>.Call();
         m_piece = null;
     }
 

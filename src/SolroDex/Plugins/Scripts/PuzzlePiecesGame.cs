@@ -105,7 +105,8 @@ public class PuzzlePiecesGame : ComponentBase
                     {
                         Placeholders.ForEach(p =>
                         {
-                            p.gameObject.renderer.material.color = p.gameObject.renderer.material.color.SetAlpha(a);
+                            if (p.gameObject.renderer != null)
+                                p.gameObject.renderer.material.color = p.gameObject.renderer.material.color.SetAlpha(a);
                         });
                     }));
                 }
