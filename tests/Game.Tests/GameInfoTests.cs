@@ -17,14 +17,19 @@ namespace Game.Tests
         internal static StandInServer StartServer()
         {
             EngineHost.Reset();
+            var server = new StandInServer(FreePort());
+            server.Start();
+            Singleton<ServerInteraction>.Instance.ServerUrl = server.Url;
+            return server;
+        }
+
+        internal static int FreePort()
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            var server = new StandInServer(port);
-            server.Start();
-            Singleton<ServerInteraction>.Instance.ServerUrl = server.Url;
-            return server;
+            return port;
         }
 
         internal static void RunUntil(Func<bool> done)
@@ -93,6 +98,20 @@ namespace Game.Tests
                 Assert.False(button.IsEnabled);
                 RunUntil(() => button.IsEnabled);
                 Assert.True(button.IsEnabled);
+            }
+        }
+
+        [Fact]
+        public void GameIsLockedAfterStartAndTheConsoleUnlockKeepsItLocked()
+        {
+            using (PurchaseTests.StartStore())
+            {
+                var info = Build(go => go.AddComponent<GameInfo>()).GetComponent<GameInfo>();
+                EngineHost.Run(50, 0.02f);
+                Assert.False(info.GameIsUnlocked);
+                GameDebugHelper.CommandUnlockGame();
+                Assert.Contains(EngineHost.Log, l => l.Contains("Error: [unpaid]"));
+                Assert.False(info.GameIsUnlocked);
             }
         }
 

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using Tornevio.Serialization;
 using UnityEngine;
 using Xunit;
@@ -47,6 +49,31 @@ namespace Game.Tests
             Assert.InRange(xs[79], 4f, 6f);
             Assert.True(xs[79] < xs[78]);
             Assert.Equal(-1f, walker.transform.right.x, 3);
+        }
+
+        [Fact]
+        public void ConsolePageCompleteEndsThePage()
+        {
+            int port = GameInfoTests.FreePort();
+            Environment.SetEnvironmentVariable("CUDLR_PORT", port.ToString());
+            try
+            {
+                EngineHost.Reset();
+                GameInfoTests.Build(go => go.AddComponent<InitDebug>().DebugIsEnabled = true);
+                GameInfoTests.Build(go => go.AddComponent<Page>().gameObject.AddComponent<AutoSubscriber>());
+                EngineHost.Step(0.02f);
+                using (var client = new HttpClient())
+                {
+                    var reply = client.GetStringAsync("http://localhost:" + port + "/console/run?command=page.complete");
+                    GameInfoTests.RunUntil(() => reply.IsCompleted);
+                    Assert.Contains("Page 0: the game is done", reply.Result);
+                    Assert.Contains("Send Page.GameIsDone event", reply.Result);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CUDLR_PORT", null);
+            }
         }
 
         [Fact]

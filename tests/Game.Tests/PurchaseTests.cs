@@ -24,7 +24,7 @@ namespace Game.Tests
         }
 
         // The store's stand-in on a free port, the editor's web login, and the Devmode Purchase prefab pointed at it.
-        static StandInServer StartStore()
+        internal static StandInServer StartStore()
         {
             var server = GameInfoTests.StartServer();
             UseSceneResources();

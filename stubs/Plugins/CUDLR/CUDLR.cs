@@ -1,4 +1,4 @@
-// Stand-in for CUDLR (proletariatgames, remote debug console): Server serves a small HTTP console on localhost at its Port; a command sent to it runs its [Command] static method (on the main thread through QueuedCommand) and the console's log comes back.
+// Stand-in for CUDLR (proletariatgames, remote debug console): Server serves a small HTTP console on localhost at its Port (55055, or CUDLR_PORT); a command sent to it runs its [Command] static method (on the main thread through QueuedCommand) and the console's log comes back.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -178,7 +178,8 @@ namespace CUDLR
     {
         private const string ConsolePage = "<html><body><h3>CUDLR console</h3><form onsubmit=\"fetch('/console/run?command='+encodeURIComponent(c.value)).then(r=>r.text()).then(t=>o.textContent+=t);c.value='';return false\"><input id=c size=60></form><pre id=o></pre></body></html>";
 
-        public int Port = 55055;
+        // Upstream's default port; the environment variable CUDLR_PORT sets another.
+        public int Port = int.TryParse(Environment.GetEnvironmentVariable("CUDLR_PORT"), out int port) ? port : 55055;
 
         private HttpListener m_listener;
 
