@@ -81,6 +81,7 @@ public class CSimplePath : ComponentBase
             var index = PathSteps.IndexOf(step);
             undestroyedStep = WalkPath[index];
         }
+        step = undestroyedStep;
 
         var offset = step.GetComponentInChildren<LocalOffset>();
         var destination = (offset == null) ? new Vector3(step.transform.position.x, step.transform.position.y, step.transform.position.z):

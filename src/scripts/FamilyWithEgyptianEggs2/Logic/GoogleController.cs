@@ -48,10 +48,12 @@ public class GoogleController : ComponentBase {
 
   [EventHandler]
   private void OnTouchBegan(InputEvents.TouchBegan ev) {
+    if (System.Array.Exists(this.Physics, p => p.gameObject == PickingHelper.PickAtScreen.Call(new PickingHelper.PickAtScreen { PickAt = ev.Position }))) return;
     this.OnFalseAction.Raise(base.gameObject);
   }
 
   private void Touch(int id) {
+    if (m_currentGoogle >= Googles.Length) return;
     if (id == this.m_indexes[this.m_currentGoogle]) {
       this.OnTrueAction.Raise(base.gameObject);
 

@@ -72,7 +72,7 @@ using UnityEngine;
     }
 
     private System.Collections.IEnumerator FadeObject_Routine(GameObject obj, bool fadeOut, float time) {
-      yield return StartCoroutine(MotionHelper.ChangeLinear(fadeOut==true ? 0f : 1f, fadeOut==true ? 1f : 0f, 
+      yield return StartCoroutine(MotionHelper.ChangeLinear(fadeOut==true ? 1f : 0f, fadeOut==true ? 0f : 1f, 
                                                             time, null, a => SetAlpha(obj, a))
       );
       if (fadeOut == true) {
