@@ -40,6 +40,7 @@ public class SimpleIndicatorGame : MonoBehaviour
         {
             Indicator.OnProgressDone += () =>
             {
+                m_isDone = true;
                 if (IndicatorDone != null) { IndicatorDone(); }
                 SendMessage("OnIndicatorDone", SendMessageOptions.DontRequireReceiver);
             };
