@@ -185,7 +185,7 @@ public class Page : MonoBehaviour
     [GEvents.EventHandler]
     private void HandlePageAppear(PageAppear ev)
     {
-        Debug.Log(Logs.Fmt("Page {0} appeared", CurrentSceneIndex));
+        Debug.Log(Logs.Fmt("Page {0}: faded in, the page appears", CurrentSceneIndex));
     }
 
     [GEvents.EventHandler]
@@ -222,7 +222,53 @@ public class Page : MonoBehaviour
             GameInfo.GameIsCompleted = true;
             nextIndex = 0;
         }
+        else if (GameInfo.GetGameProgress() < nextIndex)
+        {
+            GameInfo.SetGameProgress(nextIndex);
+        }
+
+        var gameInfo = Singleton<GameInfo>.Instance;
+        if (!gameInfo.GameIsUnlocked && nextIndex > gameInfo.FreeLevelsCount)
+        {
+            // the shop brings the player to the first paid page after the purchase
+            LoadScene(gameInfo.Scene_Shop, () => Application.LoadLevel(gameInfo.Scene_Shop));
+            return;
+        }
         LoadScene(nextIndex.ToString(), () => Application.LoadLevel(nextIndex));
+    }
+
+    #endregion
+
+    #region Page log
+
+    [GEvents.EventHandler]
+    private void HandleFadeInDone(ScreenFader.FadeInDone ev)
+    {
+        Debug.Log(Logs.Fmt("Page {0}: faded out", CurrentSceneIndex));
+    }
+
+    [GEvents.EventHandler]
+    private void HandleSetTale(TellerControl.SetTale ev)
+    {
+        Debug.Log(Logs.Fmt("Page {0}: tale '{1}' ({2})", CurrentSceneIndex, ev.TaleText, ev.TaleSound));
+    }
+
+    [GEvents.EventHandler]
+    private void HandleTellerStarted(TellerControl.TellerStarted ev)
+    {
+        Debug.Log(Logs.Fmt("Page {0}: the teller tells", CurrentSceneIndex));
+    }
+
+    [GEvents.EventHandler]
+    private void HandleSetTaskText(ServiceText.SetTaskText ev)
+    {
+        Debug.Log(Logs.Fmt("Page {0}: task '{1}'", CurrentSceneIndex, ev.Text));
+    }
+
+    [GEvents.EventHandler]
+    private void HandleSetDefaultProgress(ServiceText.SetDefaultProgress ev)
+    {
+        Debug.Log(Logs.Fmt("Page {0}: progress {1} of {2}", CurrentSceneIndex, ev.Processed, ev.Total));
     }
 
     #endregion
