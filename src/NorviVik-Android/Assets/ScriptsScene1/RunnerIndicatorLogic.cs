@@ -52,7 +52,7 @@ public class RunnerIndicatorLogic : ComponentBase
 	
 	private void IncreaseSpeed()
 	{
-		iTween.Stop( this.gameObject );
+		iTween.Stop( Runner );
 		iTween.MoveTo( Runner, Utils.Hash("position",  LowerBoard.position, "time", 0.1f, "easetype", iTween.EaseType.linear, "oncomplete", "OnPrepareComplete", "force_ignore_physics", true, "oncompletetarget", this.gameObject) );
 	}
 	

@@ -84,7 +84,7 @@ public class CPersonageLogic : ComponentBase
     [GEvents.EventHandler]
     void OnRestartGame(ActionRestartGame.RestartGame ev)
     {
-        iTween.Stop(gameObject);
+        iTween.Stop(Personage);
         Personage.transform.eulerAngles = new Vector3(0, 0, 0);
         Personage.transform.position = m_storePosition;
         
