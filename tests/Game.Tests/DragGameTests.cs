@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Issue N: the drag games of scenes/draggames, played through their own classes: each drop goes as
+    // DragAndDropController makes it (StartDrag, AcceptDrag, PerformDrag, then DragPerformed or DragRejected/DragStoped).
+    [Collection("Engine")]
+    public class DragGameTests
+    {
+        static void Open(string scene, float seconds)
+        {
+            string dir = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "scenes", "draggames"))) dir = Path.GetDirectoryName(dir);
+            dir = Path.Combine(dir, "scenes", "draggames");
+            EngineHost.Reset();
+            UnityEngine.Random.seed = 0;
+            var loader = new SceneFile(dir);
+            EngineHost.ResourceLoader = loader.LoadResource;
+            loader.Load(Path.Combine(dir, scene + ".json"));
+            Play(seconds);
+        }
+
+        static void Play(float seconds) { EngineHost.Run((int)Math.Round(seconds * 30), 1f / 30f); }
+
+        static bool Logged(string text) { return EngineHost.Log.Any(l => l.Contains(text)); }
+
+        static T Get<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
+
+        static bool Drop(Component source, Component destination, float seconds = 1)
+        {
+            IDragSource src = ((IDragSource)source).StartDrag();
+            var dst = (IDragDestination)destination;
+            bool performed = dst.AcceptDrag(src) && dst.PerformDrag(src);
+            if (performed)
+                src.DragPerformed(dst);
+            else
+            {
+                if (src is IDragSource2)
+                    ((IDragSource2)src).DragRejected();
+                src.DragStoped();
+            }
+            Play(seconds);
+            return performed;
+        }
+
+        [Fact]
+        public void ChainTakesWagonsInOrderUntilTheTrainIsComplete()
+        {
+            Open("chain", 0.2f);
+            Assert.False(Drop(Get<CChainItem>("Cart"), Get<CChainItem>("Engine")));
+            Assert.True(Drop(Get<CChainItem>("Wagon1"), Get<CChainItem>("Engine")));
+            Assert.True(Logged("'good link'") && !Logged("game over"));
+            Assert.True(Drop(Get<CChainItem>("Wagon2"), Get<CChainItem>("Wagon1")));
+            Assert.True(Logged("game over: the train is complete") && Get<CChainItem>("Engine").ChainIsComplete);
+        }
+
+        [Fact]
+        public void CollectorTakesItsItemsByDropAndByActionCollectItem()
+        {
+            Open("collect", 0.2f);
+            var basket = Get<CItemsCollector>("Basket");
+            Assert.False(Drop(Get<CCollectedItem>("Stone"), basket));
+            Assert.True(Logged("'wrong item'") && !Get<CCollectedItem>("Stone").IsCollected);
+            Assert.True(Drop(Get<CCollectedItem>("Apple1"), basket));
+            Get<ActionCollectItem>("Log").DoAction(GameObject.Find("Pear"));
+            Assert.True(Get<CCollectedItem>("Pear").IsCollected && Logged("'the pear collected'") && !Logged("game over"));
+            Assert.True(Drop(Get<CCollectedItem>("Apple2"), basket));
+            Assert.True(Logged("game over: all collected"));
+        }
+
+        [Fact]
+        public void PegsRefuseStrangeItemsAndEndWhenAllHoldGoodOnes()
+        {
+            Open("pegs", 3.5f);
+            var peg1 = Get<CItemsPeg>("Peg1");
+            Assert.False(Drop(Get<CPinnedItem>("Ball"), peg1));
+            Assert.True(Drop(Get<CPinnedItem>("Sock"), peg1));
+            Assert.Equal(CPegCollector.SinglePegState.UsedBad, peg1.GetState());
+            Assert.True(Drop(Get<CPinnedItem>("Shirt1"), peg1));
+            Assert.Equal(new Vector3(100, -200, 0), GameObject.Find("Sock").transform.position);
+            Assert.True(Logged("progress 1 of 2") && !Logged("game over"));
+            Assert.True(Drop(Get<CPinnedItem>("Shirt2"), Get<CItemsPeg>("Peg2")));
+            Assert.True(Logged("game over: all shirts hang"));
+        }
+
+        [Fact]
+        public void PaintTakesOnlyTheRightColourAndEndsWhenAllIsPainted()
+        {
+            Open("paint", 4.5f);
+            Assert.False(Drop(Get<PaintColorSource>("Red"), Get<PaintDestinationHideOnCorrect>("Sea")));
+            Assert.True(Logged("'wrong colour'"));
+            Assert.True(Drop(Get<PaintColorSource>("Red"), Get<PaintDestinationGeneric>("Roof")));
+            Assert.Equal(Color.red, GameObject.Find("Roof").GetColor());
+            Assert.True(Logged("progress 1 of 2") && !Logged("game over"));
+            Assert.True(Drop(Get<PaintColorSource>("Blue"), Get<PaintDestinationHideOnCorrect>("Sea")));
+            Assert.True(Logged("game over: all painted"));
+        }
+
+        [Fact]
+        public void SwapPuzzleEndsWhenEveryCellIsInPlace()
+        {
+            Open("swap", 0.2f);
+            var cells = UnityEngine.Object.FindObjectsOfType(typeof(PuzzleCell)).Cast<PuzzleCell>().ToArray();
+            Func<PuzzleCell, int> home = c => (c.name[7] - '0') * 2 + (c.name[5] - '0');
+            var cell = cells.First(c => c.CellIndex != home(c));
+            Vector3 place = cell.transform.position;
+            cell.transform.position = new Vector3(400, 300, 0);
+            ((IDragSource)cell).DragStoped();
+            Play(1);
+            Assert.True((cell.transform.position - place).magnitude < 1);
+            while ((cell = cells.FirstOrDefault(c => c.CellIndex != home(c))) != null)
+            {
+                Assert.False(Logged("game over"));
+                Assert.True(Drop(cell, cells.First(c => c.CellIndex == home(cell))));
+                Assert.True(Logged("'cells swapped'"));
+            }
+            Play(1);
+            Assert.True(Logged("game over: the picture is whole"));
+        }
+
+        [Fact]
+        public void JigsawCountsRightPiecesOnlyAndEndsWhenAllAreIn()
+        {
+            Open("jigsaw", 2);
+            var sun = Get<PuzzlePiece>("Piece (Sun)");
+            var house = Get<PuzzlePiece>("Piece (House)");
+            Assert.True(Drop(house, Get<PuzzleHole>("Hole (Sun)"), 3));
+            Assert.False(Logged("progress 1 of 2"));
+            Assert.True(Drop(sun, Get<PuzzleHole>("Hole (Sun)"), 3));
+            Assert.True(Logged("progress 1 of 2") && Get<PuzzleHole>("Hole (Sun)").InstalledPiece == sun);
+            Assert.True(Drop(house, Get<PuzzleHole>("Hole (House)"), 4));
+            Assert.True(Logged("progress 2 of 2") && Logged("game over: the jigsaw is done"));
+        }
+    }
+}
