@@ -139,7 +139,7 @@ public class CPaintGame : ComponentBase
 		StartCoroutine(ShowColored_HintRoutine());
 		if (AutoSetProgressText)
 		{
-			int n = FindObjectsOfType(typeof(PaintColorDestinationBase)).Length;
+			int n = FindObjectsOfType(typeof(PaintColorDestinationBase)).Length + FindObjectsOfType(typeof(PaintColorDestination)).Length;
 			ProgressTextHelper.InitializeProgress.Call(n);
 		}
 	}

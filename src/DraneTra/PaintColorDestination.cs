@@ -83,7 +83,7 @@ public class PaintColorDestination : MonoBehaviour, IDragDestination
 		else
 		{
 			Color newColor = CPaintGame.I.GetColor(ColorIndex);
-			StartCoroutine(MotionHelper.ChangeColor(newColor, current, t, SetColor));
+			StartCoroutine(MotionHelper.ChangeColor(newColor, Color.white, t, SetColor));
 		}
 	}
 

@@ -29,6 +29,9 @@ namespace Game.Tests
 
         static bool Logged(string text) { return EngineHost.Log.Any(l => l.Contains(text)); }
 
+        // The first right drop is counted, the game goes on.
+        static void OneCounted() { Assert.True(Logged("progress 1 of 2") && !Logged("game over")); }
+
         static T Get<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
 
         static bool Drop(Component source, Component destination, float seconds = 1)
@@ -83,7 +86,7 @@ namespace Game.Tests
             Assert.Equal(CPegCollector.SinglePegState.UsedBad, peg1.GetState());
             Assert.True(Drop(Get<CPinnedItem>("Shirt1"), peg1));
             Assert.Equal(new Vector3(100, -200, 0), GameObject.Find("Sock").transform.position);
-            Assert.True(Logged("progress 1 of 2") && !Logged("game over"));
+            OneCounted();
             Assert.True(Drop(Get<CPinnedItem>("Shirt2"), Get<CItemsPeg>("Peg2")));
             Assert.True(Logged("game over: all shirts hang"));
         }
@@ -92,11 +95,12 @@ namespace Game.Tests
         public void PaintTakesOnlyTheRightColourAndEndsWhenAllIsPainted()
         {
             Open("paint", 4.5f);
+            Assert.Equal(Color.white, GameObject.Find("Roof").GetColor());
             Assert.False(Drop(Get<PaintColorSource>("Red"), Get<PaintDestinationHideOnCorrect>("Sea")));
             Assert.True(Logged("'wrong colour'"));
-            Assert.True(Drop(Get<PaintColorSource>("Red"), Get<PaintDestinationGeneric>("Roof")));
+            Assert.True(Drop(Get<PaintColorSource>("Red"), Get<PaintColorDestination>("Roof")));
             Assert.Equal(Color.red, GameObject.Find("Roof").GetColor());
-            Assert.True(Logged("progress 1 of 2") && !Logged("game over"));
+            OneCounted();
             Assert.True(Drop(Get<PaintColorSource>("Blue"), Get<PaintDestinationHideOnCorrect>("Sea")));
             Assert.True(Logged("game over: all painted"));
         }
@@ -132,7 +136,8 @@ namespace Game.Tests
             Assert.True(Drop(house, Get<PuzzleHole>("Hole (Sun)"), 3));
             Assert.False(Logged("progress 1 of 2"));
             Assert.True(Drop(sun, Get<PuzzleHole>("Hole (Sun)"), 3));
-            Assert.True(Logged("progress 1 of 2") && Get<PuzzleHole>("Hole (Sun)").InstalledPiece == sun);
+            OneCounted();
+            Assert.Equal(sun, Get<PuzzleHole>("Hole (Sun)").InstalledPiece);
             Assert.True(Drop(house, Get<PuzzleHole>("Hole (House)"), 4));
             Assert.True(Logged("progress 2 of 2") && Logged("game over: the jigsaw is done"));
         }
