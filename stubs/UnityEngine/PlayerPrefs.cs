@@ -44,8 +44,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
-        public static void SetString(string key, string value) { Set(key, value); }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
@@ -63,8 +61,6 @@ namespace UnityEngine
         {
             return Get(key).ValueKind == JsonValueKind.String ? Get(key).GetString() : defaultValue;
         }
-
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
         public static void DeleteKey(string key)
         {

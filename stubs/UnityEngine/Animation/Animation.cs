@@ -32,16 +32,8 @@ namespace UnityEngine
     {
         /// <summary>Length in seconds (a designer sets it in the scene file, with the events).</summary>
         public float length;
-        public float frameRate = 60f;
         public WrapMode wrapMode;
         public AnimationEvent[] events = new AnimationEvent[0];
-
-        public void AddEvent(AnimationEvent evt)
-        {
-            var list = new List<AnimationEvent>(events) { evt };
-            list.Sort((a, b) => a.time.CompareTo(b.time));
-            events = list.ToArray();
-        }
     }
 
     public class AnimationState

@@ -55,20 +55,6 @@ namespace UnityEngine
             bounds = new Bounds((min + max) * 0.5f, max - min);
         }
 
-        public void RecalculateNormals()
-        {
-            normals = new Vector3[m_vertices.Length];
-            for (int i = 0; i + 2 < triangles.Length; i += 3)
-            {
-                var n = Vector3.Cross(m_vertices[triangles[i + 1]] - m_vertices[triangles[i]],
-                    m_vertices[triangles[i + 2]] - m_vertices[triangles[i]]);
-                for (int k = 0; k < 3; k++)
-                    normals[triangles[i + k]] += n;
-            }
-            for (int i = 0; i < normals.Length; i++)
-                normals[i] = normals[i].normalized;
-        }
-
         internal Mesh Copy()
         {
             var copy = (Mesh)MemberwiseClone();
@@ -157,7 +143,6 @@ namespace UnityEngine
 
         public void SetVertexCount(int count) { System.Array.Resize(ref m_positions, count); }
         public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_positions[index]; }
         public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
         public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
     }

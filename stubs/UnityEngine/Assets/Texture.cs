@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7 }
 
     public class Texture : Object
@@ -11,7 +10,6 @@ namespace UnityEngine
         public int width;
         public int height;
         public TextureWrapMode wrapMode;
-        public FilterMode filterMode = FilterMode.Bilinear;
     }
 
     public class Texture2D : Texture

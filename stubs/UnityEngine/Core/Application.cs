@@ -50,6 +50,5 @@ namespace UnityEngine
         static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "", "", "", "Gui 2D", "Fader" };
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(s_names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_names.Length ? s_names[layer] : ""; }
     }
 }

@@ -23,21 +23,11 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_gameObject.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return m_gameObject.GetComponentInParent(type); }
-        public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
 
         public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName) { m_gameObject.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object parameter) { m_gameObject.BroadcastMessage(methodName, parameter); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, parameter, options); }
-        public void SendMessageUpwards(string methodName) { m_gameObject.SendMessageUpwards(methodName); }
-        public void SendMessageUpwards(string methodName, object value) { m_gameObject.SendMessageUpwards(methodName, value); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, value, options); }
     }
 
     public partial class Behaviour : Component
@@ -78,11 +68,7 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(c => c.m_owner == this && c.m_routine == routine); }
-        public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutines(c => c == routine); }
-        public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(c => c.m_owner == this && c.m_methodName == methodName); }
         public void StopAllCoroutines() { EngineHost.StopCoroutines(c => c.m_owner == this); }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -76,25 +76,18 @@ namespace UnityEngine
             return null;
         }
 
-        public Component[] GetComponents(Type type) { return Collect(type, false, true, false); }
+        public Component[] GetComponents(Type type) { return Collect(type, false, true); }
         public T[] GetComponents<T>() { return ToArray<T>(GetComponents(typeof(T))); }
         public Component GetComponentInChildren(Type type)
         {
-            Component[] all = Collect(type, true, false, false);
+            Component[] all = Collect(type, true, false);
             return all.Length > 0 ? all[0] : null;
         }
         public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Collect(type, true, includeInactive, false); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Collect(type, true, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return ToArray<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
-        public Component GetComponentInParent(Type type)
-        {
-            Component[] all = Collect(type, false, false, true);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-
-        // Components of the type on this object, then (depth first) its active children, or its parents.
-        Component[] Collect(Type type, bool children, bool includeInactive, bool parents)
+        // Components of the type on this object, then (depth first) its active children.
+        Component[] Collect(Type type, bool children, bool includeInactive)
         {
             List<Component> found = new List<Component>();
             if (includeInactive || m_activeSelf || !children)
@@ -102,8 +95,7 @@ namespace UnityEngine
                     if (type.IsInstanceOfType(c) && !c.m_destroyed) found.Add(c);
             if (children && (includeInactive || m_activeSelf))
                 foreach (Transform child in transform.m_children)
-                    found.AddRange(child.gameObject.Collect(type, true, includeInactive, false));
-            if (parents && transform.parent != null) found.AddRange(transform.parent.gameObject.Collect(type, false, true, true));
+                    found.AddRange(child.gameObject.Collect(type, true, includeInactive));
             return found.ToArray();
         }
 
@@ -139,11 +131,6 @@ namespace UnityEngine
             foreach (GameObject go in EngineHost.SceneObjects())
                 if (go.activeInHierarchy && go.tag == tag) found.Add(go);
             return found.ToArray();
-        }
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
         }
     }
 }

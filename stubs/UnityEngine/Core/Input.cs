@@ -29,9 +29,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return s_held.Contains(Mouse + button); }
         public static bool GetMouseButtonDown(int button) { return s_down.Contains(Mouse + button); }
         public static bool GetMouseButtonUp(int button) { return s_up.Contains(Mouse + button); }
-        public static bool GetKey(KeyCode key) { return s_held.Contains((int)key); }
         public static bool GetKeyDown(KeyCode key) { return s_down.Contains((int)key); }
-        public static bool GetKeyUp(KeyCode key) { return s_up.Contains((int)key); }
 
         internal static void SetMouseButton(int button, bool pressed) { Set(Mouse + button, pressed); }
         internal static void SetKey(KeyCode key, bool pressed) { Set((int)key, pressed); }

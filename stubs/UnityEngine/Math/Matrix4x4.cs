@@ -47,9 +47,7 @@ namespace UnityEngine
         public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; } }
 
         public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-        public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
         public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-        public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
 
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
         {
@@ -83,14 +81,6 @@ namespace UnityEngine
                 m20 * v.x + m21 * v.y + m22 * v.z + m23);
         }
 
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
         public static Matrix4x4 Scale(Vector3 v) { return new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1f }; }
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -102,43 +92,6 @@ namespace UnityEngine
             m.SetColumn(3, new Vector4(pos.x, pos.y, pos.z, 1f));
             return m;
         }
-
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            Matrix4x4 m = identity;
-            m.m00 = 2f / (right - left); m.m03 = -(right + left) / (right - left);
-            m.m11 = 2f / (top - bottom); m.m13 = -(top + bottom) / (top - bottom);
-            m.m22 = -2f / (zFar - zNear); m.m23 = -(zFar + zNear) / (zFar - zNear);
-            return m;
-        }
-
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-        {
-            float cot = 1f / Mathf.Tan(fov * Mathf.Deg2Rad / 2f);
-            Matrix4x4 m = new Matrix4x4();
-            m.m00 = cot / aspect; m.m11 = cot;
-            m.m22 = (zFar + zNear) / (zNear - zFar); m.m23 = 2f * zFar * zNear / (zNear - zFar);
-            m.m32 = -1f;
-            return m;
-        }
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 r = new Matrix4x4();
-                for (int i = 0; i < 4; i++)
-                    for (int j = 0; j < 4; j++)
-                        r[i, j] = this[j, i];
-                return r;
-            }
-        }
-
-        public bool isIdentity { get { return this == identity; } }
-
-        public float determinant { get { double[] a = ToArray(); return (float)Det(a, out _); } }
 
         public Matrix4x4 inverse
         {
@@ -152,9 +105,6 @@ namespace UnityEngine
                 return r;
             }
         }
-
-        public static Matrix4x4 Inverse(Matrix4x4 m) { return m.inverse; }
-        public static Matrix4x4 Transpose(Matrix4x4 m) { return m.transpose; }
 
         double[] ToArray()
         {

@@ -5,13 +5,11 @@ namespace UnityEngine
     public partial class Component
     {
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
     }
 
     public partial class GameObject
     {
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
     }
 
     public class Collider : Component

@@ -18,7 +18,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
@@ -59,8 +58,6 @@ namespace UnityEngine
             return list;
         }
 
-        static float[] Xyz(Vector3 v) { return new[] { v.x, v.y, v.z }; }
-
         /// <summary>Ray against the collider's box in its local space (slab test); the ray must start outside.</summary>
         static bool HitBox(Collider c, Ray ray, out RaycastHit hit)
         {
@@ -68,17 +65,17 @@ namespace UnityEngine
             var w2l = c.transform.worldToLocalMatrix;
             Vector3 lo = w2l.MultiplyPoint(ray.origin), ld = w2l.MultiplyPoint(ray.origin + ray.direction) - lo;
             var box = c.LocalBox;
-            float[] o = Xyz(lo), d = Xyz(ld), min = Xyz(box.min), max = Xyz(box.max);
+            Vector3 min = box.min, max = box.max;
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
             for (int k = 0; k < 3; k++)
             {
-                if (System.Math.Abs(d[k]) < 1e-9f)
+                if (System.Math.Abs(ld[k]) < 1e-9f)
                 {
-                    if (o[k] < min[k] || o[k] > max[k])
+                    if (lo[k] < min[k] || lo[k] > max[k])
                         return false;
                     continue;
                 }
-                float t1 = (min[k] - o[k]) / d[k], t2 = (max[k] - o[k]) / d[k];
+                float t1 = (min[k] - lo[k]) / ld[k], t2 = (max[k] - lo[k]) / ld[k];
                 tmin = System.Math.Max(tmin, System.Math.Min(t1, t2));
                 tmax = System.Math.Min(tmax, System.Math.Max(t1, t2));
             }
@@ -95,13 +92,6 @@ namespace UnityEngine
 
         static List<(Collider, Collider)> s_touching = new List<(Collider, Collider)>();
 
-        static bool Overlap(Bounds a, Bounds b)
-        {
-            Vector3 amin = a.min, amax = a.max, bmin = b.min, bmax = b.max;
-            return amin.x <= bmax.x && amax.x >= bmin.x && amin.y <= bmax.y && amax.y >= bmin.y
-                && amin.z <= bmax.z && amax.z >= bmin.z;
-        }
-
         /// <summary>Trigger checks of one fixed step (called by the engine loop after FixedUpdate).</summary>
         internal static void FixedStep()
         {
@@ -111,7 +101,7 @@ namespace UnityEngine
             for (int i = 0; i < live.Count; i++)
                 for (int j = i + 1; j < live.Count; j++)
                     if ((live[i].isTrigger || live[j].isTrigger) && live[i].gameObject != live[j].gameObject
-                        && Overlap(bounds[i], bounds[j]))
+                        && bounds[i].Intersects(bounds[j]))
                         now.Add((live[i], live[j]));
             var before = s_touching;
             var was = new HashSet<(Collider, Collider)>(before);
