@@ -6,6 +6,7 @@ public class UICamera : MonoBehaviour
 {
     public int eventReceiverMask = -1;
     public float mouseDragThreshold = 4f;
+    public float mouseClickThreshold = 10f;
 
     private GameObject m_pressed;
     private Vector2 m_pressPosition;

@@ -52,11 +52,6 @@ namespace UnityEngine
             float m = d.magnitude;
             return (m <= maxDistanceDelta || m == 0f) ? target : current + d / m * maxDistanceDelta;
         }
-        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-        {
-            float num = Dot(onNormal, onNormal);
-            return num < float.Epsilon ? zero : onNormal * Dot(vector, onNormal) / num;
-        }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
         public static Vector3 Min(Vector3 lhs, Vector3 rhs) { return new Vector3(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y), Mathf.Min(lhs.z, rhs.z)); }
