@@ -9,7 +9,6 @@ namespace UnityEngine
         }
 
         public T Call<T>(string methodName, params object[] args) { throw new System.NotSupportedException(); }
-        public void Call(string methodName, params object[] args) { throw new System.NotSupportedException(); }
         public T GetStatic<T>(string fieldName) { throw new System.NotSupportedException(); }
         public void Dispose() { }
     }

@@ -69,12 +69,6 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_components)
-                if (c.GetType().Name == type && !c.m_destroyed) return c;
-            return null;
-        }
 
         public Component[] GetComponents(Type type) { return Collect(type, false, true); }
         public T[] GetComponents<T>() { return ToArray<T>(GetComponents(typeof(T))); }
