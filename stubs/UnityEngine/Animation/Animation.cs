@@ -97,12 +97,6 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() { return States.ToArray().GetEnumerator(); }
 
-        public AnimationClip GetClip(string name)
-        {
-            var state = this[name];
-            return state != null ? state.clip : null;
-        }
-
         public void AddClip(AnimationClip clip, string newName)
         {
             States.RemoveAll(s => s.name == newName);
@@ -139,13 +133,6 @@ namespace UnityEngine
         }
 
         public void Stop() { States.ForEach(Stop); }
-
-        public void Stop(string name)
-        {
-            var state = this[name];
-            if (state != null)
-                Stop(state);
-        }
 
         static void Stop(AnimationState state)
         {

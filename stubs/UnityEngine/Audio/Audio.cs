@@ -51,7 +51,6 @@ namespace UnityEngine
             m_playing = clip != null;
         }
 
-        public void Play(ulong delay) { Play(); }
 
         public void Stop()
         {
@@ -59,7 +58,6 @@ namespace UnityEngine
             m_time = 0;
         }
 
-        public void Pause() { m_playing = false; }
 
         internal override void EngineEnabled()
         {

@@ -36,7 +36,6 @@ namespace UnityEngine
         // Unity 3/4 names.
         public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
         public float near { get { return nearClipPlane; } set { nearClipPlane = value; } }
-        public float far { get { return farClipPlane; } set { farClipPlane = value; } }
 
         // The first enabled camera tagged MainCamera.
         public static Camera main

@@ -124,7 +124,6 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.Euler(eulerAngles);
             else rotation = Quaternion.Euler(eulerAngles) * rotation;
         }
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
@@ -133,11 +132,5 @@ namespace UnityEngine
 
         // The old form: angle in radians about a world axis through the object's position.
         public void RotateAround(Vector3 axis, float angle) { Rotate(axis, angle * Mathf.Rad2Deg, Space.World); }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
     }
 }
