@@ -51,27 +51,9 @@ namespace UnityEngine
             return Get(key).ValueKind == JsonValueKind.Number && Get(key).TryGetInt32(out value) ? value : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0)
-        {
-            float value;
-            return Get(key).ValueKind == JsonValueKind.Number && Get(key).TryGetSingle(out value) ? value : defaultValue;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return Get(key).ValueKind == JsonValueKind.String ? Get(key).GetString() : defaultValue;
-        }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key))
-                Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
         }
 
         public static void Save()
