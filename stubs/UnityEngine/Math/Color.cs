@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Color (Unity 4 API): RGBA colour of floats 0..1.
-using System;
 using System.Globalization;
 
 namespace UnityEngine

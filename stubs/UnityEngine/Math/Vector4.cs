@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Vector4 (Unity 4 API): 4D vector with Unity's semantics.
-using System;
 using System.Globalization;
 
 namespace UnityEngine
