@@ -4,11 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public partial class Component
-    {
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-    }
-
     public partial class GameObject
     {
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
