@@ -46,8 +46,6 @@ public class MTBehaviour : MonoBehaviour
         if (MTInputState.I == null)
         {
             this.gameObject.AddComponent<MTInputState>();
-            GetComponent<AutoSubscriber>().enabled = false; // subscribes the added state too
-            GetComponent<AutoSubscriber>().enabled = true;
 
         }
 
