@@ -1,23 +1,15 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    // Issue B: physics, assets, audio, animation and saved prefs of the engine stand-in, through the game's scripts.
+    // Issue B: physics, assets, audio, animation and saved prefs of the engine stand-in, through the game's scripts
+    // (a sound's end: SoundTests; PlayerPrefs across a reload: GameInfoTests).
     [Collection("Engine")]
     public class EngineSecondHalfTests
     {
-        // Records the trigger and animation-event messages its object gets.
-        public class Recorder : MonoBehaviour
-        {
-            public List<string> Seen = new List<string>();
-            void OnTriggerEnter(Collider other) { Seen.Add("enter " + other.name); }
-            void OnTriggerExit(Collider other) { Seen.Add("exit " + other.name); }
-            void Footstep(string foot) { Seen.Add(foot); }
-        }
-
         static GameObject Make(string name, Vector3 position, params Type[] components)
         {
             var go = new GameObject(name, components);
@@ -33,20 +25,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TriggerEntersAndExitsOnceAsTwoObjectsPass()
+        public void TriggerEntersOncePerPassAsTwoObjectsPassAndComeBack()
         {
-            EngineHost.Reset();
-            var a = Make("A", new Vector3(-3, 0, 0), typeof(BoxCollider), typeof(Recorder));
-            var b = Make("B", new Vector3(3, 0, 0), typeof(BoxCollider), typeof(Recorder));
-            a.GetComponent<BoxCollider>().isTrigger = true;
-            for (int i = 0; i < 30; i++)
+            var objects = EngineCoreTests.Load(@"{ 'objects': [
+                { 'name': 'A', 'tag': 'Player', 'position': [-3, 0, 0], 'components': [ { 'type': 'BoxCollider', 'isTrigger': true },
+                    { 'type': 'RedirectOnTrigger', 'OnTrigger': { 'AttachedActions': [ 'A:ActionToLog' ] } }, { 'type': 'ActionToLog', 'Text': 'A entered' } ] },
+                { 'name': 'B', 'position': [3, 0, 0], 'components': [ { 'type': 'BoxCollider' },
+                    { 'type': 'RedirectOnTrigger', 'Tag': 'Player', 'OnTrigger': { 'AttachedActions': [ 'B:ActionToLog' ] } }, { 'type': 'ActionToLog', 'Text': 'B entered' } ] } ] }");
+            for (int i = 0; i < 60; i++)
             {
-                a.transform.position += new Vector3(0.2f, 0, 0);
-                b.transform.position -= new Vector3(0.2f, 0, 0);
+                float step = i < 30 ? 0.2f : -0.2f;
+                objects[0].transform.position += new Vector3(step, 0, 0);
+                objects[1].transform.position -= new Vector3(step, 0, 0);
                 EngineHost.Step(0.02f);
             }
-            Assert.Equal(new[] { "enter B", "exit B" }, a.GetComponent<Recorder>().Seen);
-            Assert.Equal(new[] { "enter A", "exit A" }, b.GetComponent<Recorder>().Seen);
+            // Entered again on the way back: the first pass's overlap ended (exit), staying in it entered nothing.
+            Assert.Equal(2, EngineHost.Log.Count(l => l.EndsWith("'A entered'")));
+            Assert.Equal(2, EngineHost.Log.Count(l => l.EndsWith("'B entered'")));
         }
 
         [Fact]
@@ -87,42 +82,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SoundStopsAfterItsClipLength()
-        {
-            EngineHost.Reset();
-            var source = Make("Voice", Vector3.zero, typeof(AudioSource)).audio;
-            source.clip = new AudioClip { length = 1f };
-            source.Play();
-            EngineHost.Run(45, 0.02f);
-            Assert.True(source.isPlaying);
-            EngineHost.Run(10, 0.02f);
-            Assert.False(source.isPlaying);
-        }
-
-        [Fact]
         public void AnimationEventReachesAnimationEventsOncePerLoop()
         {
             var walker = EngineCoreTests.Load(@"{ 'objects': [ { 'name': 'Walker', 'components': [
                 { 'type': 'Animation', 'clip': { '$animation': 'walk', 'length': 1, 'wrapMode': 'Loop',
                     'events': [ { 'time': 0.5, 'functionName': 'ANIMATION_EVENT', 'stringParameter': 'step' } ] } },
                 { 'type': 'CAnimationEvents', 'EventEntries': [ { 'EventName': 'step',
-                    'OnEvent': { 'AttachedActions': [ 'Walker:ActionUnityMessage' ] } } ] },
-                { 'type': 'ActionUnityMessage', 'MethodName': 'Footstep', 'ParamType': 'String', 'StringParam': 'left' } ] } ] }")[0];
-            var recorder = walker.AddComponent<Recorder>();
+                    'OnEvent': { 'AttachedActions': [ 'Walker:ActionToLog' ] } } ] },
+                { 'type': 'ActionToLog', 'Text': 'footstep' } ] } ] }")[0];
             EngineHost.Run(32, 0.1f);
-            Assert.Equal(new[] { "left", "left", "left" }, recorder.Seen);
+            Assert.Equal(3, EngineHost.Log.Count(l => l.EndsWith("'footstep'")));
             Assert.True(walker.animation.IsPlaying("walk"));
-        }
-
-        [Fact]
-        public void SavedProgressSurvivesAReload()
-        {
-            EngineHost.Reset();
-            PlayerPrefs.FilePath = System.IO.Path.GetTempFileName();
-            GameInfo.SetGameProgress(7);
-            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
-            Assert.Equal(7, GameInfo.GetGameProgress());
-            System.IO.File.Delete(PlayerPrefs.FilePath);
         }
     }
 }

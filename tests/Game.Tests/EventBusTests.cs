@@ -28,6 +28,7 @@ namespace Game.Tests
     {
         static BusListener Subscribed()
         {
+            EngineHost.Reset();
             var go = new GameObject("listener");
             go.SetActive(false);
             var listener = go.AddComponent<BusListener>();
@@ -50,9 +51,8 @@ namespace Game.Tests
         [Fact]
         public void FuncEventReturnsHandlerValue()
         {
-            var listener = Subscribed();
+            Subscribed();
             Assert.Equal(42, GEvents.FuncEvent<BusAsk, int>.Call(new BusAsk { Value = 21 }));
-            listener.gameObject.SetActive(false);
         }
 
         [Fact]
@@ -67,7 +67,6 @@ namespace Game.Tests
             var listener = Subscribed();
             GEvents.ActionEvent<BusBasePing>.Call();
             Assert.Equal(1, listener.BasePings);
-            listener.gameObject.SetActive(false);
         }
 
         [Fact]

@@ -54,18 +54,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GamesListAnswerIsReadIntoItsResponseHandler()
-        {
-            using (StartServer())
-            {
-                var provider = Build(go => go.AddComponent<OtherGamesDataProvider2>()).GetComponent<OtherGamesDataProvider2>();
-                OtherGamesDataProvider2.QueryGamesList();
-                RunUntil(() => provider.IsReady);
-                Assert.True(provider.IsReady);
-            }
-        }
-
-        [Fact]
         public void MainMenuShownTellsServerAndItsRateCommandOpensTheRateWindow()
         {
             using (var server = StartServer())

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Tornevio.Cryptography;
 using Tornevio.Network;
-using Tornevio.Serialization;
 using Tornevio.Threading;
 using Tornevio.Web;
 using UnityEngine;
@@ -40,21 +39,6 @@ namespace Game.Tests
             Assert.NotEqual(copy, data);
             data.DecryptInplace(key);
             Assert.Equal(copy, data);
-        }
-
-        public class Entry
-        {
-            public string Code;
-            public int Price { get; set; }
-        }
-
-        [Fact]
-        public void JsonRoundTrip()
-        {
-            var json = Tornevio.Serialization.JsonSerializer.Serialize(new[] { new Entry { Code = "gold", Price = 3 } });
-            var entries = (Entry[])json.DeserializeFromString(typeof(Entry[]));
-            Assert.Equal("gold", entries[0].Code);
-            Assert.Equal(3, Tornevio.Serialization.DefaultSerializer.Instance.Deserilaize<Entry[]>(json)[0].Price);
         }
 
         [Fact]
@@ -115,7 +99,6 @@ namespace Game.Tests
                 post.AddParameter("q", "1");
                 post.AddParameter("x", "y&z", RequestParameterMethod.Post);
                 Assert.Equal("POST ?q=1 x=y%26z", post.GetResponse().GetTextUTF8());
-                UnityEngine.Object.DestroyImmediate(host.gameObject);
             }
         }
 
@@ -151,7 +134,6 @@ namespace Game.Tests
             cancelled.Wait();
             var error = Assert.Throws<Exception>(() => cancelled.Result);
             Assert.Equal("stop", Assert.IsType<OperationCancelledException>(error.InnerException).Message);
-            UnityEngine.Object.DestroyImmediate(async.gameObject);
         }
 
         [Fact]

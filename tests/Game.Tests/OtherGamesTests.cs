@@ -10,14 +10,8 @@ namespace Game.Tests
 {
     // Other games, the panel and the rate window against the game server's stand-in, with the scenes of scenes/othergames.
     [Collection("Engine")]
-    public class OtherGamesTests : System.IDisposable
+    public class OtherGamesTests
     {
-        // The scene's objects leave the event bus (EngineHost.Reset drops them without OnDisable).
-        public void Dispose()
-        {
-            foreach (var root in EngineHost.SceneRoots()) root.SetActive(false);
-        }
-
         // The scenes of scenes/othergames: their Resources serve Resources.Load.
         static string ScenesDir()
         {

@@ -11,10 +11,9 @@ namespace Game.Tests
             "{'Name': 'knock', 'Clips': [{'$clip': 'knock', 'length': 0.5}]}, {'Name': 'tune', 'Clips': [{'$clip': 'tune', 'length': 3}]}]}," +
             "{'type': 'SoundManager2'}, {'type': 'SoundChannel2', 'ChannelName': 'Music'}, {'type': 'SoundChannel2', 'ChannelName': 'Effects'}]}";
 
-        // Loads the sound objects and the given ones; the last test's objects are disabled first (off the bus).
+        // Loads the sound objects and the given ones.
         static void Load(string objects)
         {
-            foreach (GameObject root in EngineHost.SceneRoots()) root.SetActive(false);
             EngineCoreTests.Load("{'objects': [" + Manager + objects + "]}");
         }
 
