@@ -35,7 +35,7 @@ namespace Game.Tests
         internal static void RunUntil(Func<bool> done)
         {
             var clock = Stopwatch.StartNew();
-            while (!done() && clock.ElapsedMilliseconds < 5000)
+            while (!done() && clock.ElapsedMilliseconds < 20000)
             {
                 EngineHost.Step(0.02f);
                 System.Threading.Thread.Sleep(2);

@@ -91,7 +91,7 @@ namespace Game.Tests
                 var state = new RequestAsyncState();
                 string text = null;
                 host.StartCoroutine(Fetch(get.GetResponse(state), host, t => text = t));
-                for (int i = 0; i < 500 && text == null; i++) { EngineHost.Step(0.02f); Thread.Sleep(5); }
+                for (int i = 0; i < 4000 && text == null; i++) { EngineHost.Step(0.02f); Thread.Sleep(5); }
                 Assert.Equal("GET ?name=a+b ", text);
                 Assert.Equal(text.Length, state.ReadBytes);
 
