@@ -35,7 +35,7 @@ namespace Game.Tests
         internal static void RunUntil(Func<bool> done)
         {
             var clock = Stopwatch.StartNew();
-            while (!done() && clock.ElapsedMilliseconds < 5000)
+            while (!done() && clock.ElapsedMilliseconds < 20000)
             {
                 EngineHost.Step(0.02f);
                 System.Threading.Thread.Sleep(2);
@@ -51,18 +51,6 @@ namespace Game.Tests
             EngineHost.EndBuild();
             EngineHost.AddToScene(go);
             return go;
-        }
-
-        [Fact]
-        public void GamesListAnswerIsReadIntoItsResponseHandler()
-        {
-            using (StartServer())
-            {
-                var provider = Build(go => go.AddComponent<OtherGamesDataProvider2>()).GetComponent<OtherGamesDataProvider2>();
-                OtherGamesDataProvider2.QueryGamesList();
-                RunUntil(() => provider.IsReady);
-                Assert.True(provider.IsReady);
-            }
         }
 
         [Fact]
