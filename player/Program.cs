@@ -50,14 +50,10 @@ namespace Player
             Screen.width = width;
             Screen.height = height;
             if (prefs != null) PlayerPrefs.FilePath = prefs;
-            SceneFile loader = new SceneFile(Path.GetDirectoryName(Path.GetFullPath(scenes[0])));
-            EngineHost.ResourceLoader = loader.LoadResource;
-            EngineHost.LevelNames = scenes.Select(Path.GetFileNameWithoutExtension).ToArray();
-            EngineHost.LevelLoader = level => loader.Load(scenes[level]);
             try
             {
                 InputScript script = input == null ? null : InputScript.Load(input);
-                loader.Load(scenes[0]);
+                OpenLevels(scenes.ToArray());
                 int frames = (int)Math.Round(time / step);
                 for (int i = 0; i < frames; i++)
                 {
@@ -75,6 +71,18 @@ namespace Player
             if (hierarchy)
                 foreach (GameObject root in EngineHost.SceneRoots()) Print(root.transform, "");
             return 0;
+        }
+
+        // The levels in build order (Application.LoadLevel takes them by index or by file name), Resources beside the
+        // first one; level 0 loads.
+        public static SceneFile OpenLevels(params string[] scenes)
+        {
+            SceneFile loader = new SceneFile(Path.GetDirectoryName(Path.GetFullPath(scenes[0])));
+            EngineHost.ResourceLoader = loader.LoadResource;
+            EngineHost.LevelNames = scenes.Select(Path.GetFileNameWithoutExtension).ToArray();
+            EngineHost.LevelLoader = level => loader.Load(scenes[level]);
+            loader.Load(scenes[0]);
+            return loader;
         }
 
         // A label's text (a component's public string field "text", as NGUI's UILabel and ex2D's exSpriteFont): "text".

@@ -14,14 +14,9 @@ namespace Game.Tests
     {
         static void Open(string scene, float seconds)
         {
-            string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "scenes", "draggames"))) dir = Path.GetDirectoryName(dir);
-            dir = Path.Combine(dir, "scenes", "draggames");
             EngineHost.Reset();
             UnityEngine.Random.seed = 0;
-            var loader = new SceneFile(dir);
-            EngineHost.ResourceLoader = loader.LoadResource;
-            loader.Load(Path.Combine(dir, scene + ".json"));
+            Program.OpenLevels(EngineCoreTests.RepoPath("scenes", "draggames", scene + ".json"));
             Play(seconds);
         }
 

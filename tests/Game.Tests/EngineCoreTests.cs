@@ -62,12 +62,18 @@ namespace Game.Tests
             return new SceneFile(".").LoadJson(json.Replace('\'', '"'));
         }
 
+        // A file or folder of the repository, found upwards from the test's build folder.
+        public static string RepoPath(params string[] parts)
+        {
+            string dir = System.AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, Path.Combine(parts))) && !Directory.Exists(Path.Combine(dir, Path.Combine(parts)))) dir = Path.GetDirectoryName(dir);
+            return Path.Combine(dir, Path.Combine(parts));
+        }
+
         [Fact]
         public void PlayerRunsTheExampleSceneAndLoadingIndicatorTurns()
         {
-            string dir = System.AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "player", "example.json"))) dir = Path.GetDirectoryName(dir);
-            Assert.Equal(0, Program.Main(new[] { "--time", "1", "--step", "0.1", Path.Combine(dir, "player", "example.json") }));
+            Assert.Equal(0, Program.Main(new[] { "--time", "1", "--step", "0.1", RepoPath("player", "example.json") }));
             Assert.Equal(270f, GameObject.Find("Spinner").transform.eulerAngles.z, 3);
             Assert.Equal(0.625f, GameObject.Find("Far").transform.localScale.x, 3);
         }

@@ -12,9 +12,7 @@ namespace Game.Tests
     {
         static void Play(string scene, string input, float time)
         {
-            string dir = System.AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "tests", "Game.Tests", "Input"))) dir = Path.GetDirectoryName(dir);
-            dir = Path.Combine(dir, "tests", "Game.Tests", "Input");
+            string dir = EngineCoreTests.RepoPath("tests", "Game.Tests", "Input");
             var args = new[] { "--time", time.ToString(System.Globalization.CultureInfo.InvariantCulture), Path.Combine(dir, scene) };
             if (input != null) args = new[] { "--input", Path.Combine(dir, input) }.Concat(args).ToArray();
             Assert.Equal(0, Program.Main(args));

@@ -15,9 +15,7 @@ namespace Game.Tests
         // The scenes of scenes/othergames: their Resources serve Resources.Load.
         static string ScenesDir()
         {
-            var dir = System.AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "scenes", "othergames"))) dir = Path.GetDirectoryName(dir);
-            dir = Path.Combine(dir, "scenes", "othergames");
+            var dir = EngineCoreTests.RepoPath("scenes", "othergames");
             EngineHost.ResourceLoader = new SceneFile(dir).LoadResource;
             return dir;
         }

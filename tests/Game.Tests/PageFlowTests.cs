@@ -12,26 +12,14 @@ namespace Game.Tests
     [Collection("Engine")]
     public class PageFlowTests
     {
-        static string Dir
-        {
-            get
-            {
-                string dir = AppContext.BaseDirectory;
-                while (!Directory.Exists(Path.Combine(dir, "tests", "Game.Tests", "Pages"))) dir = Path.GetDirectoryName(dir);
-                return Path.Combine(dir, "tests", "Game.Tests", "Pages");
-            }
-        }
+        static string Dir { get { return EngineCoreTests.RepoPath("tests", "Game.Tests", "Pages"); } }
 
         // Loads the levels as the player does.
         static void Open(params string[] levels)
         {
             EngineHost.Reset();
             GameInfo.SetGameProgress(1);
-            var loader = new SceneFile(Dir);
-            EngineHost.ResourceLoader = loader.LoadResource;
-            EngineHost.LevelNames = levels;
-            EngineHost.LevelLoader = level => loader.Load(Path.Combine(Dir, levels[level] + ".json"));
-            loader.Load(Path.Combine(Dir, levels[0] + ".json"));
+            Program.OpenLevels(levels.Select(l => Path.Combine(Dir, l + ".json")).ToArray());
         }
 
         static void Play(float seconds) { EngineHost.Run((int)Math.Round(seconds * 30), 1f / 30f); }

@@ -16,9 +16,7 @@ namespace Game.Tests
     {
         static SceneFile UseSceneResources()
         {
-            string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "scenes", "purchase"))) dir = Path.GetDirectoryName(dir);
-            var loader = new SceneFile(Path.Combine(dir, "scenes", "purchase"));
+            var loader = new SceneFile(EngineCoreTests.RepoPath("scenes", "purchase"));
             EngineHost.ResourceLoader = loader.LoadResource;
             return loader;
         }

@@ -23,24 +23,9 @@ namespace Game.Tests
         [InlineData("runner", 15, "the runner hit an obstacle")]               // no jump
         public void FailingMoveThenWinningMovesDoTheProgress(string scene, float seconds, string failed)
         {
-            string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "scenes", "scenegames"))) dir = Path.GetDirectoryName(dir);
-            dir = Path.Combine(dir, "scenes", "scenegames");
-            EngineHost.Reset();
-            UnityEngine.Random.seed = 0;
-            Screen.width = 1024;
-            Screen.height = 768;
-            var loader = new SceneFile(dir);
-            EngineHost.ResourceLoader = loader.LoadResource;
-            EngineHost.LevelNames = new[] { scene };
-            EngineHost.LevelLoader = level => loader.Load(Path.Combine(dir, scene + ".json"));
-            var input = InputScript.Load(Path.Combine(dir, scene + ".input"));
-            loader.Load(Path.Combine(dir, scene + ".json"));
-            for (int i = 0; i < seconds * 30; i++)
-            {
-                input.BeforeFrame();
-                EngineHost.Step(1f / 30f);
-            }
+            string dir = EngineCoreTests.RepoPath("scenes", "scenegames");
+            string time = seconds.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            Assert.Equal(0, Program.Main(new[] { "--time", time, "--input", Path.Combine(dir, scene + ".input"), Path.Combine(dir, scene + ".json") }));
             var log = EngineHost.Log.ToList();
             int fail = log.FindIndex(l => l.Contains(failed)), won = log.FindIndex(l => l.Contains("progress done: the game is won"));
             Assert.True(fail >= 0 && won > fail, string.Join("\n", log));

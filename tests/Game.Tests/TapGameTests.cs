@@ -15,18 +15,9 @@ namespace Game.Tests
         // Loads the scene as the player does (level 1 is "end") and lets the teller's tale end.
         static void Open(string scene)
         {
-            string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "scenes", "tapgames"))) dir = Path.GetDirectoryName(dir);
-            dir = Path.Combine(dir, "scenes", "tapgames");
             EngineHost.Reset();
             UnityEngine.Random.seed = 0;
-            Screen.width = 1024;
-            Screen.height = 768;
-            var loader = new SceneFile(dir);
-            EngineHost.ResourceLoader = loader.LoadResource;
-            EngineHost.LevelNames = new[] { scene, "end" };
-            EngineHost.LevelLoader = level => loader.Load(Path.Combine(dir, EngineHost.LevelNames[level] + ".json"));
-            loader.Load(Path.Combine(dir, scene + ".json"));
+            Program.OpenLevels(EngineCoreTests.RepoPath("scenes", "tapgames", scene + ".json"), EngineCoreTests.RepoPath("scenes", "tapgames", "end.json"));
             Play("", 4);
         }
 
