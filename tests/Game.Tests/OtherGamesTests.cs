@@ -81,6 +81,8 @@ namespace Game.Tests
             {
                 LoadScene("other-games");
                 GameInfoTests.RunUntil(() => GameObject.Find("0 Icon - The Turnip") != null);
+                Assert.Equal("new", GameObject.Find("0 Icon - The Turnip").transform.Find("Status").renderer.material.mainTexture.name);
+                Assert.Equal("soon", GameObject.Find("2 Icon - Gingerbread Man").transform.Find("Status").renderer.material.mainTexture.name);
                 Click(373, 395);
                 Assert.True(Singleton<ParentalControl2>.Instance.IsOpened);
                 Assert.False(Logged("OpenURL"));

@@ -66,7 +66,7 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        bool m_own;
+        [System.NonSerialized] bool m_own;
 
         /// <summary>As in Unity, the first read gives this filter its own copy of a shared mesh.</summary>
         public Mesh mesh
@@ -88,7 +88,7 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material sharedMaterial;
-        bool m_own;
+        [System.NonSerialized] bool m_own;
 
         /// <summary>As in Unity, the first read gives this renderer its own copy of a shared material.</summary>
         public Material material

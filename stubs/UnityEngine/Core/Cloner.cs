@@ -80,14 +80,14 @@ namespace UnityEngine
             return go;
         }
 
-        // Copies the fields declared between `type` and `stop`: all of them for engine types, else Unity's serialized
-        // ones (public or [SerializeField], not static/readonly/[NonSerialized]); the rest keep their initial values.
+        // Copies the fields declared between `type` and `stop`: all but [NonSerialized] ones for engine types, else Unity's
+        // serialized ones (public or [SerializeField], not static/readonly/[NonSerialized]); the rest keep their initial values.
         static void CopyFields(object from, object to, Type type, Type stop, Dictionary<object, object> map, bool all)
         {
             for (Type t = type; t != null && t != stop && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly && !all || f.IsDefined(typeof(NonSerializedAttribute), false) && !all) continue;
+                    if (f.IsInitOnly && !all || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!all && !f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
                     object value;
                     if (Copy(f.GetValue(from), f.FieldType, map, all, out value)) f.SetValue(to, value);
