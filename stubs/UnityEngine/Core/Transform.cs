@@ -43,11 +43,14 @@ namespace UnityEngine
                 if (was && !will) EngineHost.Deactivate(go);
                 Vector3 p = position;
                 Quaternion r = rotation;
+                Vector3 s = WorldScale();
                 if (m_parent != null) m_parent.m_children.Remove(this);
                 m_parent = value;
                 if (value != null) value.m_children.Add(this);
                 position = p;
                 rotation = r;
+                Vector3 ps = value == null ? Vector3.one : value.WorldScale();
+                localScale = new Vector3(ps.x == 0 ? 0 : s.x / ps.x, ps.y == 0 ? 0 : s.y / ps.y, ps.z == 0 ? 0 : s.z / ps.z);
                 if (!was && will) EngineHost.Activate(go);
             }
         }
@@ -72,6 +75,9 @@ namespace UnityEngine
             }
             return t;
         }
+
+        // The product of the local scales up to the root (Unity's lossyScale, without the shear of rotated parents).
+        Vector3 WorldScale() { return m_parent == null ? localScale : Vector3.Scale(m_parent.WorldScale(), localScale); }
 
         internal string Path() { return m_parent == null ? name : m_parent.Path() + "/" + name; }
 
