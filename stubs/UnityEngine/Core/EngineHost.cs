@@ -188,8 +188,9 @@ namespace UnityEngine
         internal static void Activate(GameObject go)
         {
             if (!go.activeInHierarchy) return;
+            Transform[] children = go.transform.m_children.ToArray(); // as before enabling: a child an Awake adds is activated by it
             foreach (Component c in go.m_components.ToArray()) Enable(c);
-            foreach (Transform child in go.transform) Activate(child.gameObject);
+            foreach (Transform child in children) Activate(child.gameObject);
         }
 
         internal static void Enable(Component c)
