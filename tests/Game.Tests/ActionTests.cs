@@ -70,6 +70,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SplitActionsRaisesTheBranchOfAColliderBeingEnabled()
+        {
+            var box = Load(@"{ 'name': 'Box', 'components': [ { 'type': 'BoxCollider' }, { 'type': 'ActionProbe' },
+                { 'type': 'ActionChangeColliderState', 'Enabled': false },
+                { 'type': 'ActionSplitActions', 'ObjectClass': 'Box:BoxCollider', 'SplitCheckMethod': 'get_enabled',
+                    'OnTrueAction': { 'AttachedActions': [ 'Box:ActionUnityMessage' ] }, 'OnFalseAction': { 'AttachedActions': [ 'Box:ActionUnityMessage#1' ] } },
+                { 'type': 'ActionUnityMessage', 'MethodName': 'Tick' }, { 'type': 'ActionUnityMessage', 'MethodName': 'Done' } ] }");
+            box.GetComponent<ActionSplitActions>().DoAction(box);
+            box.GetComponent<ActionChangeColliderState>().DoAction(box);
+            box.GetComponent<ActionSplitActions>().DoAction(box);
+            Assert.Equal(new[] { "tick", "done" }, box.GetComponent<ActionProbe>().Seen);
+        }
+
+        [Fact]
         public void BroadcastMessageReachesAChildWithItsArgument()
         {
             var parent = Load(@"{ 'name': 'Parent', 'components': [ { 'type': 'ActionUnityMessage', 'HowToSend': 'Broadcast',

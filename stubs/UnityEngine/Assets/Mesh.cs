@@ -86,7 +86,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
+        public bool enabled { get; set; } = true;
         public Material sharedMaterial;
         [System.NonSerialized] bool m_own;
 

@@ -14,8 +14,8 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled = true;
-        public bool isTrigger;
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
 
         /// <summary>The collider's box in local space (center, size).</summary>
         internal virtual Bounds LocalBox { get { return new Bounds(Vector3.zero, Vector3.zero); } }
