@@ -255,7 +255,6 @@ public class iTween : MonoBehaviour
                 if (m_args.Contains("path"))
                 {
                     m_path = MovePath(Positions((Transform[])m_args["path"]));
-                    m_method = "path";
                     SpeedToTime(PathLength(m_path));
                     return;
                 }
@@ -304,7 +303,7 @@ public class iTween : MonoBehaviour
         Transform t = transform;
         float eased = m_ease(m_percentage);
         Vector3 current = m_from + (m_to - m_from) * eased;
-        switch (m_type + m_method)
+        switch (m_path != null ? "movepath" : m_type + m_method)
         {
             case "moveto":
                 if (m_isLocal)
