@@ -47,8 +47,8 @@ namespace Player
                 case "move": break;
                 case "down": EngineHost.SetMouseButton(0, true); break;
                 case "up": EngineHost.SetMouseButton(0, false); break;
-                case "key": EngineHost.SetKey((KeyCode)System.Enum.Parse(typeof(KeyCode), a[1]), true); break;
-                case "release": EngineHost.SetKey((KeyCode)System.Enum.Parse(typeof(KeyCode), a[1]), false); break;
+                case "key": EngineHost.SetKey((KeyCode)SceneFile.ParseEnum(typeof(KeyCode), a[1]), true); break;
+                case "release": EngineHost.SetKey((KeyCode)SceneFile.ParseEnum(typeof(KeyCode), a[1]), false); break;
                 default: throw new InvalidDataException("unknown input action " + a[0]);
             }
         }
