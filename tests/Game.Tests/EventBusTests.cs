@@ -72,9 +72,11 @@ namespace Game.Tests
         [Fact]
         public void GEventsComponentDisablesWithoutServices()
         {
+            EngineHost.Reset();
             var go = new GameObject("events");
             go.AddComponent<GEventsComponent>();
             go.SetActive(false);
+            Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception"));
         }
 
         [Fact]
