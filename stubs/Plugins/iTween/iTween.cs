@@ -17,8 +17,6 @@ public class iTween : MonoBehaviour
     private Func<float, float> m_ease;
     private LoopType m_loopType;
     private float m_time;
-    private float m_delay;
-    private float m_startAt = float.MaxValue;
     private float m_runningTime;
     private float m_percentage;
     private float m_value;
@@ -116,11 +114,9 @@ public class iTween : MonoBehaviour
     private void Start()
     {
         m_time = m_args.Contains("time") ? (float)m_args["time"] : 1f;
-        m_delay = m_args.Contains("delay") ? (float)m_args["delay"] : 0f;
         m_isLocal = m_args.Contains("islocal") && (bool)m_args["islocal"];
         m_loopType = m_args.Contains("looptype") ? ParseEnum<LoopType>(m_args["looptype"]) : LoopType.none;
         m_ease = Easing(m_args.Contains("easetype") ? ParseEnum<EaseType>(m_args["easetype"]) : EaseType.easeOutExpo);
-        m_startAt = Time.time + m_delay;
     }
 
     private void Update()
@@ -131,10 +127,6 @@ public class iTween : MonoBehaviour
         }
         if (!m_isRunning)
         {
-            if (Time.time < m_startAt)
-            {
-                return;
-            }
             TweenStart();
             if (m_disposed)
             {
@@ -165,11 +157,6 @@ public class iTween : MonoBehaviour
                 return;
             }
             GenerateTargets();
-            Rigidbody body = GetComponent<Rigidbody>();
-            if (m_type != "value" && body != null && !m_args.Contains("force_ignore_physics"))
-            {
-                body.isKinematic = true;
-            }
         }
         m_isRunning = true;
     }
@@ -200,7 +187,6 @@ public class iTween : MonoBehaviour
             }
             m_runningTime = 0f;
             m_loop = true;
-            m_startAt = Time.time + m_delay;
         }
         CallBack("oncomplete");
     }
@@ -263,7 +249,7 @@ public class iTween : MonoBehaviour
                 break;
             case "rotateto":
                 m_from = m_isLocal ? t.localEulerAngles : t.eulerAngles;
-                Vector3 rotation = m_args["rotation"] is Transform ? ((Transform)m_args["rotation"]).eulerAngles : (Vector3)m_args["rotation"];
+                Vector3 rotation = (Vector3)m_args["rotation"];
                 m_to = new Vector3(Clerp(m_from.x, rotation.x), Clerp(m_from.y, rotation.y), Clerp(m_from.z, rotation.z));
                 break;
             case "rotateby":
@@ -272,7 +258,7 @@ public class iTween : MonoBehaviour
                 break;
             case "scaleto":
                 m_from = t.localScale;
-                m_to = m_args["scale"] is Transform ? ((Transform)m_args["scale"]).localScale : (Vector3)m_args["scale"];
+                m_to = (Vector3)m_args["scale"];
                 break;
             case "punchscale":
                 m_from = t.localScale;

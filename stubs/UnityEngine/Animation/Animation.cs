@@ -43,7 +43,6 @@ namespace UnityEngine
         public bool enabled;
         public float speed = 1f;
         public float time;
-        public float weight = 1f;
         public WrapMode wrapMode;
 
         public float length { get { return clip != null ? clip.length : 0; } }
@@ -128,7 +127,6 @@ namespace UnityEngine
             if (state != null)
             {
                 state.enabled = true;
-                state.weight = targetWeight;
             }
         }
 

@@ -1,9 +1,9 @@
 // Stand-in for UnityEngine (Unity 4 API): textures. Texture2D keeps real pixels (white until set); nothing is drawn.
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
+    public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7 }
+    public enum RenderTextureFormat { Default = 7 }
 
     public class Texture : Object
     {

@@ -56,9 +56,7 @@ namespace UnityEngine
         }
         public Coroutine StartCoroutine(string methodName)
         {
-            Coroutine c = StartCoroutine((IEnumerator)Messages.Find(GetType(), methodName).Invoke(this, null));
-            if (c != null) c.m_methodName = methodName;
-            return c;
+            return StartCoroutine((IEnumerator)Messages.Find(GetType(), methodName).Invoke(this, null));
         }
 
         public void StopAllCoroutines() { EngineHost.StopCoroutines(c => c.m_owner == this); }

@@ -25,7 +25,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour m_owner;
         internal readonly IEnumerator m_routine;
-        internal string m_methodName;
         internal bool m_done;
         internal object m_wait;
         internal float m_resumeTime;

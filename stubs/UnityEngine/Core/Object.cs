@@ -21,10 +21,9 @@ namespace UnityEngine
         public override bool Equals(object o) { return o is Object ? this == (Object)o : o == null && IsNull(this); }
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        // Destroy happens at the end of the frame; DestroyImmediate at once.
+        // Destroy happens at the end of the frame.
         public static void Destroy(Object obj) { EngineHost.QueueDestroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { EngineHost.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj is Component ? ((Component)obj).gameObject : obj as GameObject;

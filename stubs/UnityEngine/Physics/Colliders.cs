@@ -32,13 +32,6 @@ namespace UnityEngine
         internal override Bounds LocalBox { get { return new Bounds(center, size); } }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-        internal override Bounds LocalBox { get { return new Bounds(center, Vector3.one * (2 * radius)); } }
-    }
-
     public class CapsuleCollider : Collider
     {
         public Vector3 center = Vector3.zero;
