@@ -24,8 +24,10 @@ namespace Game.Tests
 
         static bool Logged(string text) { return EngineHost.Log.Any(l => l.Contains(text)); }
 
+        static string Progress() { return GameObject.Find("Page Rig/Service/Progress").GetComponent<TextArea>().GetText(); }
+
         // The first right drop is counted, the game goes on.
-        static void OneCounted() { Assert.True(Logged("progress 1 of 2") && !Logged("game over")); }
+        static void OneCounted() { Assert.True(Progress() == "1 / 2" && !Logged("game over")); }
 
         static T Get<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
 
@@ -129,12 +131,20 @@ namespace Game.Tests
             var sun = Get<PuzzlePiece>("Piece (Sun)");
             var house = Get<PuzzlePiece>("Piece (House)");
             Assert.True(Drop(house, Get<PuzzleHole>("Hole (Sun)"), 3));
-            Assert.False(Logged("progress 1 of 2"));
-            Assert.True(Drop(sun, Get<PuzzleHole>("Hole (Sun)"), 3));
+            Assert.Equal("0 / 2", Progress());
+            // the sun piece grabbed by the mouse while it glides into its hole, held, and dropped into it again
+            Assert.True(Drop(sun, Get<PuzzleHole>("Hole (Sun)"), 0.1f));
+            EngineHost.SetMousePosition(sun.transform.position.x + 512, sun.transform.position.y + 384);
+            EngineHost.SetMouseButton(0, true);
+            Play(0.1f);
+            EngineHost.SetMousePosition(412, 534);
+            Play(3);
+            EngineHost.SetMouseButton(0, false);
+            Play(3);
             OneCounted();
             Assert.Equal(sun, Get<PuzzleHole>("Hole (Sun)").InstalledPiece);
             Assert.True(Drop(house, Get<PuzzleHole>("Hole (House)"), 4));
-            Assert.True(Logged("progress 2 of 2") && Logged("game over: the jigsaw is done"));
+            Assert.True(Progress() == "2 / 2" && Logged("game over: the jigsaw is done"));
         }
     }
 }

@@ -23,6 +23,8 @@ public class PuzzleHole : MonoBehaviour, IDragDestination
         if (m_piece != null)
             m_piece.LeaveHole();
         m_piece = piece;
+        if (piece.PieceIndex == PieceIndex)
+            GEvents.ActionEvent<ProgressTextHelper.ProgressAdd>.Call();
 
         PuzzlePiecesGame.Instance.CheckPuzzle();
         return true;

@@ -55,7 +55,6 @@ public class PuzzlePiece : MonoBehaviour, IDragSource
                 if(pg.SoundInstallPieceGood != null)
                     pg.SoundInstallPieceGood.Play();
                 Utils.DoWithDelay(this, 0.5f, () => { TellerIcon.IconAction.Good(); });
-                GEvents.ActionEvent<ProgressTextHelper.ProgressAdd>.Call();
             }
             else
             {
