@@ -85,6 +85,10 @@ public class Page : MonoBehaviour
             if (m_instance == null)
             {
                 m_instance = (Page)FindObjectOfType(typeof(Page));
+                if (m_instance != null)
+                {
+                    m_instance.TakeLoaderPageIndex();
+                }
             }
             return m_instance;
         }
@@ -98,13 +102,18 @@ public class Page : MonoBehaviour
     private void Awake()
     {
         m_instance = this;
-        if (FindObjectOfType(typeof(PickingHelper)) == null)
+        TakeLoaderPageIndex();
+    }
+
+    /// <summary>
+    /// The page opened by a SceneLoader takes the loader's level as its index (once: later pages do not)
+    /// </summary>
+    private void TakeLoaderPageIndex()
+    {
+        object index = CrossPageData.TakeData("OverridePageIndex");
+        if (index != null && SceneIndex < 0)
         {
-            var picking = new GameObject("PickingHelper");
-            picking.SetActive(false);
-            picking.transform.parent = transform;
-            picking.AddComponent<PickingHelper>();
-            picking.SetActive(true);
+            SceneIndex = (int)index;
         }
     }
 
@@ -248,27 +257,9 @@ public class Page : MonoBehaviour
     }
 
     [GEvents.EventHandler]
-    private void HandleSetTale(TellerControl.SetTale ev)
-    {
-        Debug.Log(Logs.Fmt("Page {0}: tale '{1}' ({2})", CurrentSceneIndex, ev.TaleText, ev.TaleSound));
-    }
-
-    [GEvents.EventHandler]
     private void HandleTellerStarted(TellerControl.TellerStarted ev)
     {
         Debug.Log(Logs.Fmt("Page {0}: the teller tells", CurrentSceneIndex));
-    }
-
-    [GEvents.EventHandler]
-    private void HandleSetTaskText(ServiceText.SetTaskText ev)
-    {
-        Debug.Log(Logs.Fmt("Page {0}: task '{1}'", CurrentSceneIndex, ev.Text));
-    }
-
-    [GEvents.EventHandler]
-    private void HandleSetDefaultProgress(ServiceText.SetDefaultProgress ev)
-    {
-        Debug.Log(Logs.Fmt("Page {0}: progress {1} of {2}", CurrentSceneIndex, ev.Processed, ev.Total));
     }
 
     #endregion

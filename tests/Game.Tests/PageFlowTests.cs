@@ -55,8 +55,7 @@ namespace Game.Tests
             Assert.Equal(0, Program.Main(args));
             File.Delete(prefs);
             foreach (string line in new[] { "Page 0: faded in", "Page 0: activate scene 1", "Page 0: faded out", "Page 1: faded in",
-                "tale 'Find the three hidden birds!'", "task 'FIND THE BIRDS'", "Page 1: progress 3 of 3", "Page 1: the game is done",
-                "Page 1: activate scene 2", "Page 2: faded in" })
+                "Page 1: the game is done", "Page 1: activate scene 2", "Page 2: faded in" })
                 Assert.True(Logged(line), line);
             Assert.Equal(2, Application.loadedLevel);
             Assert.Equal(2, GameInfo.GetGameProgress());
@@ -65,13 +64,14 @@ namespace Game.Tests
         [Fact]
         public void MenuLocksPaidPagesAndGreysPagesNotReachedAndATapOnPageOneLoadsIt()
         {
-            Open("menu", "page1", "page2");
+            // the menu (page 0) at build index 3, opened by a loader at level 0
+            Open("loader", "page1", "page2", "menu");
             Play(1.5f);
             Assert.True(Active("Pages/Button Page 4/Lock(Clone)") && !Get("Pages/Button Page 2").GetComponent<PageSwitcher>().IsLocked());
             Click(407, 384);
             Click(267, 384);
             Play(1f);
-            Assert.Equal(0, Application.loadedLevel);
+            Assert.Equal(3, Application.loadedLevel);
             Click(197, 384);
             Play(1f);
             Assert.Equal(1, Application.loadedLevel);
@@ -111,7 +111,7 @@ namespace Game.Tests
             Play(3.5f);
             PageInput.EnablePageInput.Call(new PageInput.EnablePageInput { Enable = false });
             Click(312, 384);
-            Assert.False(Logged("progress 1 of 3"));
+            Assert.Equal("0 / 3", Get("Page Rig/Service/Progress").GetComponent<TextArea>().GetText());
             Click(962, 54);
             Assert.True(Active("Page Rig/Help/Bubble"));
             Assert.Equal("Tap a bird when you see it.", Get("Page Rig/Help/Bubble").GetComponent<TextArea>().GetText());

@@ -11,4 +11,17 @@ public static class CrossPageData
     {
         m_data[key] = value;
     }
+
+    /// <summary>
+    /// Takes the value out (null if there is none): it is read once
+    /// </summary>
+    public static object TakeData(string key)
+    {
+        object value;
+        if (m_data.TryGetValue(key, out value))
+        {
+            m_data.Remove(key);
+        }
+        return value;
+    }
 }
