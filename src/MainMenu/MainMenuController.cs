@@ -18,7 +18,9 @@ public class MainMenuController : MonoBehaviour
     [GEvents.EventHandler]
     void HandleMenuShowed(AppLaunchState.MainMenuShowed ev)
     {
-        Singleton<ServerInteraction>.Instance.DoRequest("MainMenu", "show", null);
+        // until NetworkManager has seen the server, its NetworkAvailabilityChanged sends the request
+        if (NetworkManager.Instance.IsConnected)
+            Singleton<ServerInteraction>.Instance.DoRequest("MainMenu", "show", null);
     }
 
     [GEvents.EventHandler]

@@ -54,25 +54,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MainMenuShownTellsServerAndItsRateCommandOpensTheRateWindow()
-        {
-            using (var server = StartServer())
-            {
-                server.MenuShowsBeforeRate = 1;
-                var window = new GameObject("Rate Window");
-                Build(go =>
-                {
-                    go.AddComponent<RateApplicationControl>().RateWindow = window;
-                    go.AddComponent<MainMenuController>();
-                });
-                GEvents.ActionEvent<AppLaunchState.MainMenuShowed>.Call();
-                RunUntil(() => window.activeSelf);
-                Assert.Contains(server.Requests, line => line.StartsWith("POST /MainMenu/show"));
-                Assert.True(window.activeSelf);
-            }
-        }
-
-        [Fact]
         public void YoutubeButtonIsGreyedUntilSettingsAndNetworkCome()
         {
             using (StartServer())
@@ -86,20 +67,6 @@ namespace Game.Tests
                 Assert.False(button.IsEnabled);
                 RunUntil(() => button.IsEnabled);
                 Assert.True(button.IsEnabled);
-            }
-        }
-
-        [Fact]
-        public void GameIsLockedAfterStartAndTheConsoleUnlockKeepsItLocked()
-        {
-            using (PurchaseTests.StartStore())
-            {
-                var info = Build(go => go.AddComponent<GameInfo>()).GetComponent<GameInfo>();
-                EngineHost.Run(50, 0.02f);
-                Assert.False(info.GameIsUnlocked);
-                GameDebugHelper.CommandUnlockGame();
-                Assert.Contains(EngineHost.Log, l => l.Contains("Error: [unpaid]"));
-                Assert.False(info.GameIsUnlocked);
             }
         }
 

@@ -22,8 +22,7 @@ namespace Game.Tests
 
         static void LoadScene(string name)
         {
-            var dir = ScenesDir();
-            new SceneFile(dir).Load(Path.Combine(dir, name + ".json"));
+            Player.Program.OpenLevels(Path.Combine(ScenesDir(), name + ".json"));
         }
 
         static void Click(float x, float y)
@@ -103,6 +102,7 @@ namespace Game.Tests
             }
         }
 
+        // Each display of the menu (the first, and a return to it) tells the server once.
         [Fact]
         public void RateChoiceReachesTheServer()
         {
@@ -110,11 +110,16 @@ namespace Game.Tests
             {
                 server.MenuShowsBeforeRate = 1;
                 LoadScene("menu");
+                EngineHost.Step(0.02f);
+                System.Threading.Thread.Sleep(300); // the first answers (the ping's too) come in together
                 GameInfoTests.RunUntil(() => Singleton<RateApplicationControl>.Instance.IsVisible);
                 Click(712, 384); // Rated
                 GameInfoTests.RunUntil(() => server.Requests.Any(r => r.Contains("/RateApp/rateChoice")));
                 Assert.True(Logged("OpenURL: " + server.Url + "/store/rate"));
                 Assert.Contains(server.Requests, r => r.StartsWith("POST /RateApp/rateChoice {\"Value\":\"Rated\"}"));
+                Application.LoadLevel(0);
+                GameInfoTests.RunUntil(() => EngineHost.Log.Count(l => l.Contains("Server message MainMenu/show")) == 2);
+                Assert.Equal(2, server.Requests.Count(r => r.StartsWith("POST /MainMenu/show")));
             }
         }
     }

@@ -85,7 +85,8 @@ public partial class GameInfo : Singleton<GameInfo>
 
     private void OnLevelWasLoaded(int level)
     {
-        if (level == 0)
+        // a menu's own GameInfo that the kept one replaces does not report the menu again
+        if (level == 0 && Instance == this)
             GEvents.ActionEvent<AppLaunchState.MainMenuShowed>.Call();
     }
 
