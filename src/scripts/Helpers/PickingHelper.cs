@@ -120,9 +120,9 @@ public class PickingHelper : MonoBehaviour
 		var ray = camera.ScreenPointToRay(pickAtPos);
 
 		if (ev.Filter == null) {
-			RaycastHit hit;
-			if (Physics.Raycast(ray, out hit) && RefineHits(new [] { hit }).Count > 0) {
-				result = hit.collider.gameObject;
+			var rayHits = RefineHits(Physics.RaycastAll(ray));
+			if (rayHits.Count > 0) {
+				result = rayHits.OrderBy(hit => hit.distance).First().collider.gameObject;
 			}
 		}
 		else {

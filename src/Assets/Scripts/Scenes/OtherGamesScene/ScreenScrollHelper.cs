@@ -132,6 +132,10 @@ public class ScreenScrollHelper : MonoBehaviour {
 
 	[GEvents.EventHandler]
 	void HandleQuickSlide(QuickSlide ev) {
+		if (!Enabled) {
+			return;
+		}
+
 		var motions = ev.GetMotions();
 
 		var m0 = motions.Find(m => m.Direction == QuickSlide.DirectionType.Left);
