@@ -6,10 +6,11 @@ using UnityEngine;
 namespace Player
 {
     // The editor's web login for the edit-time purchase (Tornevio.Web.EditTime.IWebAuthentication): opens the store's
-    // page, follows it to the address it ends on (the callback with "#purchase=success" or "#error=...") and returns that.
+    // page and returns the address the page redirects it to when that is the callback (with "#purchase=success" or
+    // "#error=..."); any other answer returns nothing.
     public class EditorWebAuthentication : IWebAuthentication
     {
-        static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(10) };
 
         public static void Register()
         {
@@ -22,9 +23,10 @@ namespace Player
             {
                 using (HttpResponseMessage response = s_client.GetAsync(requestUrl).GetAwaiter().GetResult())
                 {
-                    string address = response.RequestMessage.RequestUri.AbsoluteUri;
-                    Debug.Log("Store page " + requestUrl + " ended on " + address);
-                    return address.StartsWith(callbackUrl) ? address : null;
+                    var status = (int)response.StatusCode;
+                    string address = status / 100 == 3 && response.Headers.Location != null ? response.Headers.Location.OriginalString : null;
+                    Debug.Log("Store page " + requestUrl + " answered " + status + (address != null ? " redirecting to " + address : ""));
+                    return address != null && address.StartsWith(callbackUrl) ? address : null;
                 }
             }
             catch (Exception e) when (e is HttpRequestException || e is OperationCanceledException)

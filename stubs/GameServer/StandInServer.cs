@@ -94,7 +94,7 @@ namespace GameServer
                 byte[] bytes;
                 var status = 200;
                 if (Store.Serves(path))
-                    bytes = Store.Answer(path, context.Request.QueryString, body, response, out status);
+                    bytes = Store.Answer(path, context.Request.QueryString, response, out status);
                 else if (path == "ping" || path.StartsWith("store/"))
                     bytes = Encoding.UTF8.GetBytes(path == "ping" ? "ok" : "<html><body>" + path + "</body></html>");
                 else if (path.StartsWith("content/"))

@@ -1,10 +1,7 @@
-// Stand-in for the development store server (the edit-time purchase's store): products catalog, purchase page and receipt check (always refused) under /store/; every purchase is unpaid unless a test's own code sets AnswersPaid.
-using System;
-using System.Collections.Generic;
+// Stand-in for the development store server (the edit-time purchase's store): products catalog and purchase page under /store/; every purchase is unpaid unless a test's own code sets AnswersPaid.
 using System.Collections.Specialized;
 using System.Net;
 using System.Text;
-using System.Web;
 using Newtonsoft.Json;
 
 namespace GameServer
@@ -17,11 +14,11 @@ namespace GameServer
 
         public bool Serves(string path)
         {
-            return path == "store/products_catalog.json" || path == "store/dev_purchase_page.php" || path == "store/verifyReceipt";
+            return path == "store/products_catalog.json" || path == "store/dev_purchase_page.php";
         }
 
         // The answer's bytes; a purchase page answer is a redirect to the callback with the result after '#'.
-        public byte[] Answer(string path, NameValueCollection query, string body, HttpListenerResponse response, out int status)
+        public byte[] Answer(string path, NameValueCollection query, HttpListenerResponse response, out int status)
         {
             status = 200;
             lock (this)
@@ -33,7 +30,7 @@ namespace GameServer
                         {
                             new { ProductCode = UnlockProduct, Quantity = 1, Description = "The full game", Price = 149, CurrencyText = "RUB" },
                         }));
-                    case "store/dev_purchase_page.php":
+                    default:   // store/dev_purchase_page.php
                         var product = query["product"];
                         string result;
                         if (product != UnlockProduct)
@@ -45,17 +42,8 @@ namespace GameServer
                         status = 302;
                         response.RedirectLocation = query["callback"] + "#" + result;
                         return Encoding.UTF8.GetBytes(result);
-                    default:
-                        return Encoding.UTF8.GetBytes(CheckReceipt());
                 }
             }
-        }
-
-        // The receipt check: the game encrypts it with its server's pre-shared key, which is not here (the first
-        // commit holds only a placeholder), so it is always refused.
-        string CheckReceipt()
-        {
-            return JsonConvert.SerializeObject(new { r = 0, s = 21004 });
         }
     }
 }

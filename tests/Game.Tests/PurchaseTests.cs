@@ -21,25 +21,25 @@ namespace Game.Tests
             return loader;
         }
 
-        // The store's stand-in on a free port, the editor's web login, and the Devmode Purchase prefab pointed at it.
+        // The store's stand-in on a free port (the game's server address, so the store's too) and the editor's web login.
         internal static StandInServer StartStore()
         {
             var server = GameInfoTests.StartServer();
             UseSceneResources();
             EditorWebAuthentication.Register();
-            var devmode = Singleton<DevmodePurchase>.Instance;
-            devmode.ServerPath = server.Url + "/store";
-            devmode.CallbackPage = server.Url + "/store/blank.html";
             return server;
         }
 
         [Fact]
-        public void BuyEndsUnpaidAndTheGameStaysLocked()
+        public void BuyEndsUnpaidAndAForgedPurchasePageDoesNotUnlock()
         {
-            using (StartStore())
+            using (var server = StartStore())
             {
                 PurchaseManager.Instance.PurchaseProduct(UnlockGamePurchase.ProductCode);
                 Assert.Contains(EngineHost.Log, l => l.Contains("Error: [unpaid]"));
+                Singleton<DevmodePurchase>.Instance.PurchasePage = "blank.html#purchase=success&";
+                PurchaseManager.Instance.PurchaseProduct(UnlockGamePurchase.ProductCode);
+                Assert.Contains(server.Requests, l => l.StartsWith("GET /store/blank.html"));
                 Assert.False(Singleton<GameInfo>.Instance.GameIsUnlocked);
             }
         }

@@ -11,6 +11,7 @@ using Tornevio.Cryptography;
 using Tornevio.Web;
 using Tornevio.Web.EditTime;
 using Tornevio.Purchase.ApiLayer;
+using QUADARIO.ClientServer;
 
 namespace Tornevio.Purchase.Edittime
 {
@@ -74,10 +75,10 @@ namespace Tornevio.Purchase.Edittime
 		public string TestReceiptBase64 = 
 					"TEST_RECEIPT_BASE64_PLACEHOLDER";
 		public string ValidationScript = "http://validation.example/apps/services/iap/verifyReceipt.php";
-		public string ServerPath = "http://devserver.example:8088/store";
+		public string ServerPath;	// default: the game's server's /store
 		public string CatalogFile = "products_catalog.json";
 		public string PurchasePage = "dev_purchase_page.php";
-		public string CallbackPage = "http://devserver.example:8088/store/blank.html";
+		public string CallbackPage;	// default: the game's server's /store/blank.html
 
 		private bool m_catalogIsLoaded = false;
 		private Coroutine m_loadRoutine = null;
@@ -86,6 +87,13 @@ namespace Tornevio.Purchase.Edittime
 		private static readonly string ServerPSK = "SERVER_PSK_HEX_PLACEHOLDER";
 
 		private static readonly string IV = "IV_HEX_PLACEHOLDER";
+
+		protected override void OnAwake()
+		{
+			var store = Singleton<ServerInteraction>.Instance.ServerUrl + "/store";
+			if(string.IsNullOrEmpty(ServerPath)) ServerPath = store;
+			if(string.IsNullOrEmpty(CallbackPage)) CallbackPage = store + "/blank.html";
+		}
 
 		Coroutine IPurchaseApi.GetCatalog(Action<ProductsCatalog> callback)
 		{
