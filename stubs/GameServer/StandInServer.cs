@@ -40,6 +40,7 @@ namespace GameServer
 
         readonly HttpListener m_listener = new HttpListener();
         readonly Dictionary<string, byte[]> m_content = new Dictionary<string, byte[]>();
+        readonly List<string[]> m_games = new List<string[]>(Games);
         int m_menuShows;
         int m_rateShownAt = -1;
         bool m_rateDone;
@@ -47,7 +48,19 @@ namespace GameServer
         public StandInServer(int port, string contentDir = null)
         {
             Port = port;
-            foreach (var game in Games)
+            var icons = contentDir == null ? null : Path.Combine(contentDir, "icons");
+            if (icons != null && Directory.Exists(icons))
+            {
+                // beside the three games, a game for each other icon: its uid and title are the file's name
+                var files = Directory.GetFiles(icons, "*.png");
+                Array.Sort(files, StringComparer.Ordinal);
+                foreach (var file in files)
+                {
+                    var uid = Path.GetFileNameWithoutExtension(file);
+                    if (!m_games.Exists(game => game[0] == uid)) m_games.Add(new[] { uid, uid, "none" });
+                }
+            }
+            foreach (var game in m_games)
             {
                 var path = "icons/" + game[0] + ".png";
                 var file = contentDir == null ? null : Path.Combine(contentDir, path);
@@ -164,7 +177,7 @@ namespace GameServer
         List<object> GamesList()
         {
             var games = new List<object>();
-            foreach (var game in Games)
+            foreach (var game in m_games)
             {
                 var path = "icons/" + game[0] + ".png";
                 games.Add(new
