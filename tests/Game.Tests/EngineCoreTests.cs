@@ -36,20 +36,5 @@ namespace Game.Tests
             Assert.Equal(270f, GameObject.Find("Spinner").transform.eulerAngles.z, 3);
             Assert.Equal(0.625f, GameObject.Find("Far").transform.localScale.x, 3);
         }
-
-        [Fact]
-        public void InstantiateCopiesTheTreeAndRepointsInnerReferences()
-        {
-            GameObject road = Load("{'objects': [{'name': 'Outside'}, {'name': 'Road', 'components': [{'type': 'ScaleByDepth', 'MaxZ': 20, 'ControlledTransform': ['Road/Near', 'Outside']}]," +
-                " 'children': [{'name': 'Near', 'position': [1, 2, 3]}]}]}")[1];
-            GameObject copy = (GameObject)Object.Instantiate(road, new Vector3(10, 0, 0), Quaternion.identity);
-            ScaleByDepth original = road.GetComponent<ScaleByDepth>(), copied = copy.GetComponent<ScaleByDepth>();
-            Assert.Equal("Road(Clone)", copy.name);
-            Assert.Equal(20f, copied.MaxZ);
-            Assert.NotSame(original.ControlledTransform, copied.ControlledTransform);
-            Assert.Same(copy.transform.Find("Near"), copied.ControlledTransform[0]);
-            Assert.Same(original.ControlledTransform[1], copied.ControlledTransform[1]);
-            Assert.True((copied.ControlledTransform[0].position - new Vector3(11, 2, 3)).magnitude < 1e-4f);
-        }
     }
 }

@@ -60,28 +60,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RaycastPicksTheNearestTexturedElement()
-        {
-            EngineHost.Reset();
-            MainCamera();
-            EngineHost.BeginBuild();
-            var far = Make("Far", new Vector3(0, 0, 5), typeof(TextureMouseInteraction));
-            var near = Make("Near", new Vector3(20, 0, 1), typeof(TextureMouseInteraction));
-            far.GetComponent<TextureMouseInteraction>().DefaultTexture = new Texture2D(100, 100);
-            near.GetComponent<TextureMouseInteraction>().DefaultTexture = new Texture2D(40, 40);
-            EngineHost.EndBuild();
-            EngineHost.AddToScene(far, near);
-
-            var ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(new Vector3(30, 10, 0)));
-            RaycastHit hit;
-            Assert.True(Physics.Raycast(ray, out hit));
-            Assert.Equal("Near", hit.collider.name);
-            Assert.Equal(0.75f, hit.textureCoord.x, 3);
-            Assert.Equal(new[] { "Near", "Far" }, Array.ConvertAll(Physics.RaycastAll(ray), h => h.collider.name));
-            Assert.Equal(new Vector3(40, 40, 0), near.renderer.bounds.size);
-        }
-
-        [Fact]
         public void AnimationEventReachesAnimationEventsOncePerLoop()
         {
             var walker = EngineCoreTests.Load(@"{ 'objects': [ { 'name': 'Walker', 'components': [

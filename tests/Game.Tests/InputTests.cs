@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Player;
@@ -6,6 +7,13 @@ using Xunit;
 
 namespace Game.Tests
 {
+    // Records the touch phases of each TouchingStateChanged that MTInputState raises.
+    public class TouchPhaseProbe : MonoBehaviour
+    {
+        public List<string> Seen = new List<string>();
+        [GEvents.EventHandler] void OnTouching(MTInputState.TouchingStateChanged e) { Seen.Add(string.Join(",", e.Touches.Select(t => t.Phase))); }
+    }
+
     // The input jobs as the player runs them: scenes and input scripts in Input/ (screen = world + (512, 384)).
     [Collection("Engine")]
     public class InputTests
@@ -64,6 +72,20 @@ namespace Game.Tests
         {
             Play("tap.json", null, 2);
             Assert.True(Logged("'hand started'") && Logged("'drum touched'") && Logged("'hand stopped'"));
+        }
+    
+        [Fact]
+        public void TouchHeldAndMovedIsBeganOnceThenUpdatedThenEnded()
+        {
+            var input = EngineCoreTests.Load(@"{ 'objects': [ { 'name': 'Input', 'components': [ { 'type': 'TouchController' }, { 'type': 'MTInputState' }, { 'type': 'TouchPhaseProbe' } ] } ] }")[0];
+            EngineHost.SetMousePosition(100, 100);
+            EngineHost.SetMouseButton(0, true);
+            EngineHost.Run(1, 0.02f);
+            EngineHost.SetMousePosition(150, 120);
+            EngineHost.Run(2, 0.02f);
+            EngineHost.SetMouseButton(0, false);
+            EngineHost.Run(1, 0.02f);
+            Assert.Equal(new[] { "Began", "Updated", "Updated", "Ended" }, input.GetComponent<TouchPhaseProbe>().Seen);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 [ComponentDescription(Name="Collect Item")]
@@ -8,10 +7,8 @@ public class ActionCollectItem : ActionBase {
         CCollectedItem item = sender != null ? sender.GetComponent<CCollectedItem>() : null;
         if (item == null || item.IsCollected || item.IsInvalid)
             return;
-        foreach (CItemsCollector collector in FindObjectsOfType(typeof(CItemsCollector)))
-        {
-            if (collector.Items.Exists(desc => desc.ItemUid == item.ItemUid && !desc.IsDone))
-            {
+        foreach (CItemsCollector collector in FindObjectsOfType(typeof(CItemsCollector))) {
+            if (collector.Items.Exists(desc => desc.ItemUid == item.ItemUid && !desc.IsDone)) {
                 collector.CollectItem(item);
                 return;
             }

@@ -78,7 +78,7 @@ public class MTInputState : MonoBehaviour
         var t = GetTouch(ev.TouchUid);
         if (t == null)
             return;
-        t.Phase = t.Phase == TouchPhase.Began ? TouchPhase.Began : TouchPhase.Updated;
+        t.Phase = TouchPhase.Updated;
         t.Delta += ev.Delta;
         t.Position = ev.Position;
         m_isChanged = true;

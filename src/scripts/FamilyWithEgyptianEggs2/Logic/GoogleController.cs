@@ -48,7 +48,8 @@ public class GoogleController : ComponentBase {
 
   [EventHandler]
   private void OnTouchBegan(InputEvents.TouchBegan ev) {
-    if (System.Array.Exists(this.Physics, p => p.gameObject == PickingHelper.PickAtScreen.Call(new PickingHelper.PickAtScreen { PickAt = ev.Position }))) return;
+    GameObject picked = PickingHelper.PickAtScreen.Call(new PickingHelper.PickAtScreen { PickAt = ev.Position });
+    if (System.Array.Exists(this.Physics, p => p.gameObject == picked)) return;
     this.OnFalseAction.Raise(base.gameObject);
   }
 
