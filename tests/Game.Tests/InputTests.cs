@@ -73,7 +73,7 @@ namespace Game.Tests
             Play("tap.json", null, 2);
             Assert.True(Logged("'hand started'") && Logged("'drum touched'") && Logged("'hand stopped'"));
         }
-    
+
         [Fact]
         public void TouchHeldAndMovedIsBeganOnceThenUpdatedThenEnded()
         {
