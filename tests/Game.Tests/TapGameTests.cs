@@ -82,7 +82,7 @@ namespace Game.Tests
             Tap(212, 284, 0.5f);
             Tap(412, 284, 1.5f);
             Assert.Equal(0, Progress.Processed);
-            Assert.Equal(0f, GameObject.Find("Bubble 1 - Sun Bubble(Clone)").GetComponent<exSprite>().color.a);
+            Assert.Equal(0f, GameObject.Find("Bubble 1 - sun").GetComponent<exSprite>().color.a);
             Tap(412, 284, 0.5f);
             Tap(612, 284, 1.5f);
             Assert.Equal(1, Progress.Processed);

@@ -31,7 +31,6 @@ public class YoutubePlayer : Singleton<YoutubePlayer> {
         if (comp == null) {
             var go = new GameObject(IYoutube_Name);
             comp = go.AddComponent<IYoutubeDelegate>();
-            gameObject.AddComponent<IYoutubeDelegate>();
         }
         if (comp != null) {
             f.Invoke(comp);
@@ -79,6 +78,8 @@ public class YoutubePlayer : Singleton<YoutubePlayer> {
         var quality = "medium";
         if (!IYoutubeBinding.PlayVideo(url, quality)) {
             Debug.LogWarning(Logs.Fmt("Fail to start youtube playback. url:[{0}], quality:[{1}]", url, quality));
+            m_lastId = string.Empty;
+            Singleton<OpenedWindowManager>.Instance.CloseWindow(this);
         } else {
             Singleton<StatManager>.Instance.SimpleEvent(statEvent, "url", id);
             IsVisible = true;

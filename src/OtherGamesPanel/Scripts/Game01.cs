@@ -20,9 +20,9 @@ public class Game01 : Singleton<Game01>
         BubblesPrefabs.ForEach(prefab =>
         {
             var bubble1go = (GameObject) Instantiate(prefab);
-            bubble1go.name = Logs.Fmt("Bubble 1 - {0}", bubble1go.GetComponent<Bubble01>().name);
+            bubble1go.name = Logs.Fmt("Bubble 1 - {0}", bubble1go.GetComponent<Bubble01>().Name);
             var bubble2go = (GameObject) Instantiate(prefab);
-            bubble2go.name = Logs.Fmt("Bubble 2 - {0}", bubble2go.GetComponent<Bubble01>().name);
+            bubble2go.name = Logs.Fmt("Bubble 2 - {0}", bubble2go.GetComponent<Bubble01>().Name);
 
             randomBubbles.Add(bubble1go);
             randomBubbles.Add(bubble2go);

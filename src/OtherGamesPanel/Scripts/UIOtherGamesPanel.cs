@@ -10,6 +10,7 @@ public class UIOtherGamesPanel : iTweenHelper
     private VelocityCalculator m_velocity = null;
     private float m_lastOffset = 0;
     private bool tweenIsProcessed;
+    private System.Collections.IEnumerator m_scrollbarFade;
 
     void Start()
     {
@@ -30,8 +31,12 @@ public class UIOtherGamesPanel : iTweenHelper
     {
         float initialValue = Scrollbar.alpha;
         float endValue = show ? 1f : 0f;
-        Singleton<CoroutineHost>.Instance.StartCoroutine(
-            MotionHelper.ChangeLinear(initialValue, endValue, 0.2f, MotionHelper.GetRealtimeDelta(), a => Scrollbar.alpha = a));
+        if (m_scrollbarFade != null)
+        {
+            Singleton<CoroutineHost>.Instance.StopCoroutine(m_scrollbarFade);
+        }
+        m_scrollbarFade = MotionHelper.ChangeLinear(initialValue, endValue, 0.2f, MotionHelper.GetRealtimeDelta(), a => Scrollbar.alpha = a);
+        Singleton<CoroutineHost>.Instance.StartCoroutine(m_scrollbarFade);
     }
 
     public void DragStart()
@@ -57,7 +62,7 @@ public class UIOtherGamesPanel : iTweenHelper
         float minPos = m_initialPosition - MaxIconIndex * m_hostPanel.IconOffset;
 
         float newX = Mathf.Clamp(transform.localPosition.x + delta.x, minPos, maxPos);
-        transform.localPosition = new Vector3(newX, 0f);
+        transform.localPosition = new Vector3(newX, transform.localPosition.y, transform.localPosition.z);
 
         if (delta.x != 0)
         {
@@ -211,7 +216,7 @@ public class UIOtherGamesPanel : iTweenHelper
             float minPosition = -m_initialPosition;
             float maxPosition = MaxIconIndex * m_hostPanel.IconOffset;
             float currentPosition = Mathf.Clamp(Mathf.Abs(transform.localPosition.x), minPosition, maxPosition);
-            Scrollbar.value = 1 - Mathf.Abs(maxPosition - currentPosition) / Mathf.Abs(maxPosition - minPosition);
+            Scrollbar.value = maxPosition == minPosition ? 0f : 1 - Mathf.Abs(maxPosition - currentPosition) / Mathf.Abs(maxPosition - minPosition);
         }
     }
 

@@ -60,6 +60,7 @@ namespace UnityEngine
         }
 
         public void StopAllCoroutines() { EngineHost.StopCoroutines(c => c.m_owner == this); }
+        public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(c => c.m_owner == this && c.m_routine == routine); }
 
     }
 }

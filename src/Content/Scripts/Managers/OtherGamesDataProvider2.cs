@@ -125,7 +125,9 @@ public class OtherGamesDataProvider2 : Singleton<OtherGamesDataProvider2>
 
     private IEnumerator Process_Routine()
     {
-        if (m_serverGamesList == null)
+        // the list this run processes: a refresh meanwhile replaces m_serverGamesList
+        var serverGamesList = m_serverGamesList;
+        if (serverGamesList == null)
         {
             Debug.Log("Can't process other game, because server's data isn't obtained");
             yield break;
@@ -135,7 +137,7 @@ public class OtherGamesDataProvider2 : Singleton<OtherGamesDataProvider2>
         GEvents.ActionEvent<OtherGamesEvents2.StartLoading>.Call();
 
         var gameEntries = new List<GameEntry>();
-        foreach (var serverGame in m_serverGamesList)
+        foreach (var serverGame in serverGamesList)
         {
             var gameEntry = new GameEntry();
             gameEntry.Uid = serverGame.Uid;
@@ -152,7 +154,7 @@ public class OtherGamesDataProvider2 : Singleton<OtherGamesDataProvider2>
 
         foreach (var gameEntry in gameEntries)
         {
-            var serverGame = m_serverGamesList.Find(sg => sg.Uid == gameEntry.Uid);
+            var serverGame = serverGamesList.Find(sg => sg.Uid == gameEntry.Uid);
 
             // here is the loop where downloading starts - we need to wait for the finish
             var gameEntryCaptured = gameEntry;
@@ -168,10 +170,11 @@ public class OtherGamesDataProvider2 : Singleton<OtherGamesDataProvider2>
             });
         }
                 
-        m_gameEntries = gameEntries;
+        if (serverGamesList == m_serverGamesList)
+            m_gameEntries = gameEntries;
 
         var evData = new OtherGamesEvents2.FinishInitializeData();
-        evData.GameEntries = m_gameEntries;
+        evData.GameEntries = gameEntries;
         GEvents.ActionEvent<OtherGamesEvents2.FinishInitializeData>.Call(evData);
 
         GEvents.ActionEvent<OtherGamesEvents2.FinishLoading>.Call();
@@ -199,6 +202,8 @@ public class OtherGamesDataProvider2 : Singleton<OtherGamesDataProvider2>
     void HandleRefreshGamesList(List<ServerGameEntry> games)
     {
         m_serverGamesList = games;
+        if (m_gameEntries != null)
+            m_gameEntries.ForEach(entry => Destroy(entry.Texture));
         m_gameEntries = null;
         GEvents.ActionEvent<OtherGamesEvents2.GamesCanBeProcessed>.Call();
     }

@@ -122,6 +122,9 @@ public class OtherGamesSceneMaker : Singleton<OtherGamesSceneMaker> {
 	}
 
 	int MakeGridMultiScreenLayout(float hSpace, float vSpace, IconElement[] allIcons) {
+		if (allIcons.Length == 0) {
+			return 0;
+		}
 		var fstIcon = allIcons[0];
 		var iconSize = fstIcon.Size;
 		int index = 0;

@@ -81,7 +81,7 @@ public class ScreenScrollHelper : MonoBehaviour {
 		var p1 = GetPagePosition(PagesCount - 1);
 
 		var xPos = Mathf.Clamp(ScrolledObject.position.x, p1.x, p0.x);
-		var ratio = (xPos - p1.x) / (p0.x - p1.x);
+		var ratio = PagesCount > 1 ? (xPos - p1.x) / (p0.x - p1.x) : 1;
 		var indicatorWidth = ScreenArea.width / PagesCount;
 		var xMin = ScreenArea.xMin;
 		var xMax = ScreenArea.xMax - indicatorWidth;
