@@ -42,6 +42,7 @@ public class MemoryGame : MonoBehaviour
 	{
 		public Texture Image;
 		public GameObject CellObject;
+		public bool IsOpening;
 
 		public void ForceBackSide()
 		{
@@ -222,12 +223,14 @@ public class MemoryGame : MonoBehaviour
 			{
 				return c.CellObject == pickedCell;
 			});
-			if (!cell.IsOpened)
+			if (!cell.IsOpened && !cell.IsOpening)
 			{
 				SoundPick.Play();
 				m_cellsInProcess++;
+				cell.IsOpening = true;
 				cell.Open(this, () =>
 				{
+					cell.IsOpening = false;
 					var openedCell = m_cells.Find(c => c != cell && c.IsOpened);
 					if (openedCell != null)
 					{

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -145,6 +147,19 @@ namespace Game.Tests
             Assert.Equal(sun, Get<PuzzleHole>("Hole (Sun)").InstalledPiece);
             Assert.True(Drop(house, Get<PuzzleHole>("Hole (House)"), 4));
             Assert.True(Progress() == "2 / 2" && Logged("game over: the jigsaw is done"));
+        }
+
+        // With one allowed angle, a piece taken out of its hole keeps that angle (no other to turn to).
+        [Fact]
+        public async Task JigsawPieceTakenOutWithOneAllowedAngleKeepsIt()
+        {
+            Open("jigsaw", 2);
+            var sun = Get<PuzzlePiece>("Piece (Sun)");
+            var hole = Get<PuzzleHole>("Hole (Sun)");
+            Get<PuzzlePiecesGame>("Jigsaw").AllowAngles = new List<float> { hole.transform.eulerAngles.z };
+            Assert.True(Drop(sun, hole, 2));
+            Assert.Same(sun, await Task.Run(() => ((IDragSource)sun).StartDrag()).WaitAsync(TimeSpan.FromSeconds(10)));
+            Assert.Equal(hole.transform.eulerAngles.z, sun.transform.eulerAngles.z, 1);
         }
     }
 }

@@ -30,5 +30,24 @@ namespace Game.Tests
             int fail = log.FindIndex(l => l.Contains(failed)), won = log.FindIndex(l => l.Contains("progress done: the game is won"));
             Assert.True(fail >= 0 && won > fail, string.Join("\n", log));
         }
+
+        // The won runner game restarted by its own actions: a tap jumps again and the progress counts again.
+        [Fact]
+        public void RunnerRestartedAfterItsWinJumpsAndCountsAgain()
+        {
+            string dir = EngineCoreTests.RepoPath("scenes", "scenegames");
+            Assert.Equal(0, Program.Main(new[] { "--time", "15", "--input", Path.Combine(dir, "runner.input"), Path.Combine(dir, "runner.json") }));
+            GameObject.Find("Game").GetComponent<ActionRestartGame>().DoAction(null);
+            GameObject.Find("Game").GetComponent<ActionProgressReset>().DoAction(null);
+            int jumps = EngineHost.Log.Count(l => l.Contains("'jump'"));
+            var script = new InputScript(new[] { "click 512 384" });
+            for (int i = 0; i < 45; i++)
+            {
+                script.BeforeFrame();
+                EngineHost.Step(1f / 30f);
+            }
+            Assert.Equal(jumps + 1, EngineHost.Log.Count(l => l.Contains("'jump'")));
+            Assert.Equal(1, GEvents.FuncEvent<ProgressTextHelper.GetProgressInfo, ProgressTextHelper.ProgressInfo>.Call().Processed);
+        }
     }
 }

@@ -61,6 +61,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MemoryIgnoresASecondTapOnACardStillTurningOpen()
+        {
+            Open("memory");
+            Tap(452, 384, 0.3f);
+            Tap(452, 384, 1.2f);
+            Tap(572, 384, 2);
+            Assert.Equal(1, Progress.Processed);
+        }
+
+        [Fact]
         public void CardsCountAPairNotAMismatchAndTheLastPairEndsTheGame()
         {
             Open("cards");
@@ -70,6 +80,7 @@ namespace Game.Tests
             Tap(212, 384, 0.5f);
             Tap(812, 384, 1.5f);
             Assert.Equal(1, Progress.Processed);
+            Assert.Equal(new[] { -100f, 100f }, new[] { Find("Hand1").position.x, Find("Hand2").position.x }.OrderBy(x => x));
             Tap(412, 384, 0.5f);
             Tap(612, 384, 3);
             Assert.True(Logged("'all done'") == 1 && GameObject.Find("Moon2") == null);
@@ -221,6 +232,25 @@ namespace Game.Tests
             EngineHost.Run(30, 0.02f);
             Assert.Equal(new[] { "done" }, ring.GetComponent<ActionProbe>().Seen);
             Assert.Equal(1, Logged("'ring full'"));
+        }
+
+        // A texture sequence of a fixed size shows its first texture and fills over its time; two discs of 64-pixel
+        // textures sized by them are 64 across (unit-radius discs scaled by 32).
+        [Fact]
+        public void RadialIndicatorsTakeTheirLookFromTheTextures()
+        {
+            var ring = EngineCoreTests.Load(@"{ 'objects': [ { 'name': 'Ring', 'components': [ { 'type': 'RadialProgressIndicatorLook', 'Settings': { 'LookStyle': 'TexturesSequence', 'AutoSize': false,
+                'ElementsMaterial': { '$material': 'seq' }, 'Textures': [ { '$texture': 'empty', 'width': 8, 'height': 8 }, { '$texture': 'full', 'width': 8, 'height': 8 } ] } },
+                { 'type': 'RadialProgressIndicator', 'LookSettings': 'Ring' }, { 'type': 'ActionProbe' },
+                { 'type': 'RadialProgressIndicatorHelper', 'ProgressTime': 1, 'NotificationMessage': 'Done', 'NotificationObject': 'Ring' } ] } ] }")[0];
+            Assert.Equal("empty", ring.GetComponentInChildren<MeshRenderer>().material.mainTexture.name);
+            ring.GetComponent<RadialProgressIndicatorHelper>().StartProgress();
+            EngineHost.Run(24, 0.02f);
+            Assert.Empty(ring.GetComponent<ActionProbe>().Seen);
+            var discs = EngineCoreTests.Load(@"{ 'objects': [ { 'name': 'Discs', 'components': [ { 'type': 'RadialProgressIndicatorLook', 'Settings': { 'AutoTextures': false, 'AutoSize': true,
+                'ElementsMaterial': { '$material': 'disc' }, 'Textures': [ { '$texture': 'back', 'width': 64, 'height': 64 }, { '$texture': 'front', 'width': 64, 'height': 64 } ] } },
+                { 'type': 'RadialProgressIndicator', 'LookSettings': 'Discs' } ] } ] }")[0];
+            Assert.Equal(32f, discs.transform.Find("Progress Indicator").localScale.x);
         }
     }
 }

@@ -111,5 +111,27 @@ namespace Game.Tests
             objects[0].transform.position = new Vector3(0, 10, 0);
             Assert.Equal(new Vector3(80, 10, 0), glove.position);
         }
+
+        [Fact]
+        public void CompactZLeavesChildrenThatShareOneZWhereTheyAre()
+        {
+            var row = EngineCoreTests.Load(@"{ 'objects': [ { 'name': 'Row', 'components': [ { 'type': 'CompactZ' } ],
+                'children': [ { 'name': 'A', 'position': [0, 0, 5] }, { 'name': 'B', 'position': [10, 0, 5] } ] } ] }")[0];
+            EngineHost.Step(0.1f);
+            Assert.Equal(new Vector3(10, 0, 5), row.transform.Find("B").localPosition);
+            Assert.DoesNotContain(EngineHost.Log, l => l.Contains("not valid"));
+        }
+
+        // The cells cover the whole view: with the lower row closed the fly goes to the upper one.
+        [Fact]
+        public void FlyWandersOverTheTopRowOfCellsToo()
+        {
+            var fly = EngineCoreTests.Load(@"{ 'objects': [
+                { 'name': 'Camera', 'tag': 'MainCamera', 'position': [0, 0, -100], 'components': [ { 'type': 'Camera', 'orthographic': true, 'orthographicSize': 384 } ] },
+                { 'name': 'Fly', 'components': [ { 'type': 'UniformSpaceProvider', 'CellWidth': 1024, 'CellHeight': 384 },
+                    { 'type': 'RegionsProvider', 'Regions': [ [-512, -384, 1024, 384] ] }, { 'type': 'RandomizedMotion' } ] } ] }")[1];
+            EngineHost.Run(10, 0.1f);
+            Assert.True(fly.transform.position.y > 0);
+        }
     }
 }

@@ -35,7 +35,7 @@ public class CompactZ : MonoBehaviour {
 			var normalizedMinZ = minZ / localDepth;
 			var normalizedMaxZ = maxZ / localDepth;
 			ForeachChild( root, child => {
-				if ( !exclude.Contains( child.gameObject ) ) {
+				if ( !exclude.Contains( child.gameObject ) && localDepth > 0 ) { // children on one z keep it
 					var pos = child.localPosition;
 					var newPos = pos;
 					var relativeValue = ( pos.z - minZ ) / localDepth;

@@ -88,6 +88,7 @@ public class CardController : ComponentBase
 
                     m_currentSet.Remove(go);
                     m_currentSet.Remove(m_currentCard);
+                    UpdateHelpPoint();
 
                     SetCardState(true);//Разрешаем обрабатывать карточку
                     m_currentCard = null;

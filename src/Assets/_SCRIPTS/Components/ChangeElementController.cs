@@ -59,7 +59,7 @@ public class ChangeElementController : ComponentBase
                 if (!part[j].isTrue)
                     falseVariant.Add(j);
             }
-            m_elementByPart.Add(falseVariant[Mathf.RoundToInt(Random.Range(0f, falseVariant.Count-1))]);
+            m_elementByPart.Add(falseVariant[Random.Range(0, falseVariant.Count)]);
         }
 
        m_currentElement =  m_elementByPart[m_currentPart];

@@ -103,6 +103,8 @@ public class PuzzlePiece : MonoBehaviour, IDragSource
         float angle = 0;
 
         var curAngle = transform.rotation.eulerAngles.z;
+        if (PuzzlePiecesGame.Instance.AllowAngles.TrueForAll(a => Mathf.Abs(a - curAngle) < 0.1f))
+            return; // no other angle to turn to
             
         do
         {

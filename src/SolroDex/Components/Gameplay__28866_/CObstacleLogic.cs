@@ -148,6 +148,7 @@ public class CObstacleLogic : ComponentBase
         }
         m_indexesObstacle = Randomizer.PermutateList(m_indexesObstacle);
 
+        m_gameStopped = false;
         StartCoroutine(WaitForObstacleBirth());
         StartCoroutine(WaitForProgressStepTime());
     }

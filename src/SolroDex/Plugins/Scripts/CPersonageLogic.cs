@@ -90,6 +90,7 @@ public class CPersonageLogic : ComponentBase
         
         m_jumping = false;
         m_collising = false;
+        m_autoJump = false;
         OnRestart.Raise(gameObject);
     }
 }

@@ -110,7 +110,10 @@ public class ComplexIndicator : ComponentBase
 
 	public void Reset()
 	{
-		m_progressIndicator.Progress = 0f;
+		if (m_progressIndicator != null) // the editor calls Reset before Awake
+		{
+			m_progressIndicator.Progress = 0f;
+		}
 		m_isDone = false;
 	}
 

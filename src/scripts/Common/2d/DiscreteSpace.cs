@@ -40,7 +40,7 @@ public static class DiscreteSpaceUtils
         int cellsYCount = Mathf.CeilToInt(worldBounds.size.y / uniformSpace.UniformCellHeight);
         float top = worldBounds.min.y;
 
-        for (int j = 0; j < cellsYCount-1; ++j)
+        for (int j = 0; j < cellsYCount; ++j)
         {
             float left = worldBounds.min.x;
 

@@ -99,6 +99,7 @@ public class KrakomotLogic:ComponentBase
     [GEvents.EventHandler]
     private void OnRestartGame(ActionRestartGame.RestartGame ev)
     {
+        StopAllCoroutines(); // a start wait still pending
         iTween.Stop(this.gameObject);
         m_collision = false;
         m_startGame = false;
@@ -111,6 +112,7 @@ public class KrakomotLogic:ComponentBase
     [GEvents.EventHandler]
     private void OnGameDone(Page.GameIsDone ev)
     {
+        StopAllCoroutines();
         iTween.Stop(this.gameObject);
         m_startGame = false;
     }

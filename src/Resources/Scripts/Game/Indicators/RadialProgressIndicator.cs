@@ -278,7 +278,7 @@ public class RadialProgressIndicator : MonoBehaviour
                     }
                     else
                     {
-                        size = width;
+                        size = width / 2.0f;
                         if (progressTexture.width != width || progressTexture.height != height)
                         {
                             Debug.LogWarning("Indicator texture sizes is different !");
@@ -383,7 +383,7 @@ public class RadialProgressIndicator : MonoBehaviour
             if (m != null)
             {
                 meshRenderer.material = m;
-                meshRenderer.material.color = Color.white;
+                meshRenderer.material.color = m_lookSettings.AutoTextures ? Color.white : color; // generated textures hold their colour
                 meshRenderer.material.mainTexture = tex;
             }
             return disk;
@@ -440,10 +440,7 @@ public class RadialProgressIndicator : MonoBehaviour
             {
                 SetSize(lookSettings.Size);
             }
-            else
-            {
-                Progress = 0.0f;
-            }
+            Progress = 0.0f;
         }
 
         /// <summary>
