@@ -78,7 +78,9 @@ namespace Game.Tests
             Tap(412, 384, 3);
             Assert.True(Progress.Processed == 0 && Logged("'no pair'") == 1);
             Tap(212, 384, 0.5f);
-            Tap(812, 384, 1.5f);
+            Tap(812, 384, 1);
+            Tap(212, 384, 0.2f);   // the found pair, fading out, is not counted again
+            Tap(812, 384, 1);
             Assert.Equal(1, Progress.Processed);
             Assert.Equal(new[] { -100f, 100f }, new[] { Find("Hand1").position.x, Find("Hand2").position.x }.OrderBy(x => x));
             Tap(412, 384, 0.5f);

@@ -117,7 +117,7 @@ public class CardController : ComponentBase
     //Turn on / off the processing of cards
     void SetCardState(bool state)
     {
-        foreach (GameObject card in Cards)
+        foreach (GameObject card in m_currentSet)
         {
             card.collider.enabled = state;
         }
