@@ -88,6 +88,7 @@ public class CardController : ComponentBase
 
                     m_currentSet.Remove(go);
                     m_currentSet.Remove(m_currentCard);
+                    UpdateHelpPoint();
 
                     SetCardState(true);//Разрешаем обрабатывать карточку
                     m_currentCard = null;
@@ -116,7 +117,7 @@ public class CardController : ComponentBase
     //Turn on / off the processing of cards
     void SetCardState(bool state)
     {
-        foreach (GameObject card in Cards)
+        foreach (GameObject card in m_currentSet)
         {
             card.collider.enabled = state;
         }
