@@ -91,14 +91,17 @@ public class ServiceText : MonoBehaviour
   [GEvents.EventHandler]
   void HandleSetTaskText(SetTaskText ev)
   {
-    ObjectUtils.SafeAccessComponent<TextArea>(TaskText, (TextArea text) => { text.SetText(ev.Text); });
+    if (TaskText != null)
+    {
+      ObjectUtils.SafeAccessComponent<TextArea>(TaskText, (TextArea text) => { text.SetText(ev.Text); });
+    }
   }
 
   [GEvents.EventHandler]
   void HandleSetProgressText(SetProgressText ev)
   {
     m_progressTextFormat = ev.FormattedText;
-    if (ev.Text != null)
+    if (ev.Text != null && ProgressText != null)
     {
       ObjectUtils.SafeAccessComponent<TextArea>(ProgressText, (TextArea text) => { text.SetText(ev.Text); });
     }
@@ -117,7 +120,10 @@ public class ServiceText : MonoBehaviour
     try
     {
       string progressText = string.Format(m_progressTextFormat, ev.Processed, ev.Total);
-      ObjectUtils.SafeAccessComponent<TextArea>(ProgressText, (TextArea text) => { text.SetText(progressText); });
+      if (ProgressText != null)
+      {
+        ObjectUtils.SafeAccessComponent<TextArea>(ProgressText, (TextArea text) => { text.SetText(progressText); });
+      }
     }
     catch (System.FormatException)
     {
@@ -128,12 +134,18 @@ public class ServiceText : MonoBehaviour
   [GEvents.EventHandler]
   void HandleShowTaskText(ShowTaskText ev)
   {
-    TaskText.GetComponent<TextArea>().IsVisible = ev.Show;
+    if (TaskText != null)
+    {
+      ObjectUtils.SafeAccessComponent<TextArea>(TaskText, (TextArea text) => { text.IsVisible = ev.Show; });
+    }
   }
 
   [GEvents.EventHandler]
   void HandleShowProgressText(ShowProgressText ev)
   {
-    ProgressText.GetComponent<TextArea>().IsVisible = ev.Show;
+    if (ProgressText != null)
+    {
+      ObjectUtils.SafeAccessComponent<TextArea>(ProgressText, (TextArea text) => { text.IsVisible = ev.Show; });
+    }
   }
 }

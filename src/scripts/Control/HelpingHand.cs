@@ -105,7 +105,10 @@ public class HelpingHand : MonoBehaviour
     public void ShowTouch(int count, Action callback)
     {
         if (PrepareAnimation())
+        {
+            m_touchInProgress = true;
             StartCoroutine(ShowTouch_Routine(count, callback));
+        }
     }
 
     // -------------------------------------------------------------------------------

@@ -108,14 +108,16 @@ public class HelpingHandControl : MonoBehaviour
         ShowHelpingTouches(1);
         Utils.DoWithDelay(this, 0.2f, () =>
         {
-            GetTouch().Begin();
+            if (m_inputListener != null)
+                GetTouch().Begin();
         });
     }
 
     // -------------------------------------------------------------------------------
     public void HelpingHandEndTouch()
     {
-        GetTouch().End();
+        if (m_inputListener != null)
+            GetTouch().End();
     }
 
     private IEnumerator ProcessInput_Routine()

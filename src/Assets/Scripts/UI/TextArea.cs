@@ -53,6 +53,9 @@ public class TextArea : MonoBehaviour
             }
 
             var text = GetComponentInChildren<exSpriteFont>();
+            if (text == null)
+                return;
+
             Action<float> changeAlpha = (alpha) =>
             {
                 text.botColor = Utils.SetAlpha(text.botColor, alpha);

@@ -50,7 +50,7 @@ public class TextHolder : ComponentBase
         if (Text != null)
         {
             string txt = Text.text;
-            if ((byte)txt[0] == 0xFF)
+            if (txt.Length > 0 && (byte)txt[0] == 0xFF)
             {
                 txt = txt.Substring(1);
             }
@@ -124,7 +124,10 @@ public class TextHolder : ComponentBase
                 if(m_currentLineName != string.Empty)
                 {
                     m_currentLineValue = m_currentLineValue.TrimEnd(trimChars);
-                    m_text.Add(m_currentLineName, m_currentLineValue);
+                    if (!m_text.ContainsKey(m_currentLineName))
+                        m_text.Add(m_currentLineName, m_currentLineValue);
+                    else
+                        Debug.LogError(Logs.Fmt("Text key duplication [{0}]", m_currentLineName));
                 }
                 m_currentLineValue = string.Empty;
 
@@ -133,7 +136,8 @@ public class TextHolder : ComponentBase
                 textOpt = textOpt.TrimStart(' ');
                 ParseTextOpt(textOpt);
 
-                m_textOptions.Add(m_currentLineName, m_currentOptions);
+                if (!m_textOptions.ContainsKey(m_currentLineName))
+                    m_textOptions.Add(m_currentLineName, m_currentOptions);
             }
             else
             {

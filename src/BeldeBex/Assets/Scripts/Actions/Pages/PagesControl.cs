@@ -104,7 +104,7 @@ public class PagesControl : Singleton<PagesControl>
 
                 if (!pageSettings.UseAtals)
                 {
-                    c.SetCustomIcon(PageIconMaterial, pageSettings.TextureDefaultIcon);
+                    c.SetCustomIcon(PageIconMaterial, isActiveIcon ? pageSettings.TextureActiveIcon : pageSettings.TextureDefaultIcon);
                     return;
                 }
 

@@ -48,6 +48,7 @@ public class HelperLogic : ComponentBase {
     if (this.m_helpPoint == null) return;
     if (this.m_helpPoint.Points.Length == 0) return;
 
+    this.StopHelper();
     this.m_currentState = true;
     this.m_currentPoint = 0;
     this.HelpHand.transform.position = this.m_helpPoint.Points[this.m_currentPoint].Point.position;

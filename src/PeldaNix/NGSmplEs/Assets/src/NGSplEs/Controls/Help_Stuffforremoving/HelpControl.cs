@@ -61,9 +61,15 @@ public class HelpControl : MonoBehaviour
 	[GEvents.EventHandler]
 	private void HandleEnableIcon(EnableIcon ev)
 	{
+		iTween.Stop(HelpArea);
+		m_helpIsVisible = false;
+		m_isProcessed = false;
 		HelpArea.transform.localScale = new Vector3(0, 0, 1);
 		HelpArea.SetActive(ev.Enable);
-		HelpIcon.GetComponent<HelpIcon>().IsEnabled = ev.Enable;
+		if(HelpIcon != null)
+		{
+			HelpIcon.GetComponent<HelpIcon>().IsEnabled = ev.Enable;
+		}
 	}
 	
 	[GEvents.EventHandler]
