@@ -133,6 +133,7 @@ public class TellerControl : MonoBehaviour
           gameObject));
 
       gameObject.SetActive(false);
+      return;
     }
 
     TaleArea.transform.localScale = new Vector3(0.0f, 0.0f, 1.0f);
@@ -357,9 +358,9 @@ public class TellerControl : MonoBehaviour
       m_currentDoneCallback = doneCallback;
       TaleArea.SetActive(true);
       var taleHead = m_tale.Count > 0 ? m_tale[0] : null;
-      if (m_tale.Count > 1)
+      if (m_tale.Count > 0)
       {
-        // Set text for multipart tale
+        // Set the head part's text (a multipart tale's later parts replace it)
         SetTaleText(taleHead.Text);
       }
 
@@ -383,6 +384,11 @@ public class TellerControl : MonoBehaviour
                              var callMe = m_currentDoneCallback;
                              m_currentDoneCallback = null;
                              callMe();
+                           }
+
+                           if (doneCallback != null)
+                           {
+                             doneCallback();
                            }
 
                            GEvents.ActionEvent<TellerFinished>.Call();

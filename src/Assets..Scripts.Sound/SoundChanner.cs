@@ -189,11 +189,11 @@ public class SoundChannel2 : MonoBehaviour
 
         public float Pitch
         {
-            get { return Sound.Pitch; }
+            get { return m_basePitch; }
             set
             {
-                Sound.Pitch = value;
-                Source.pitch = value;
+                m_basePitch = value;
+                Source.pitch = Sound.Pitch * value;
             }
         }
 
@@ -210,6 +210,7 @@ public class SoundChannel2 : MonoBehaviour
             }
         
             m_baseVolume = volume * sound.Volume;
+            m_basePitch = pitch;
             PlaybackUid = Guid.NewGuid();
             Sound = sound;
             
@@ -243,9 +244,6 @@ public class SoundChannel2 : MonoBehaviour
         System.Collections.IEnumerator Processing(int repeatsCount)
         {
             int repeat = 0;
-
-            var startedEvent = new SoundStarted {Channel = m_channel.ChannelName, GuidWrapper = PlaybackUid};
-            GEvents.ActionEvent<SoundStarted>.Call(startedEvent);
 
             do 
             {

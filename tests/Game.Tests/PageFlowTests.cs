@@ -141,5 +141,30 @@ namespace Game.Tests
             Assert.True(Active("Page Rig/Teller/Bubble"));
             Assert.Equal(2, EngineHost.Log.Count(l => l.Contains("the teller tells")));
         }
+
+        [Fact]
+        public void AStepPastTheTotalShowsTheTotalAndEndsTheGame()
+        {
+            Open("page2");
+            Play(3.5f);
+            Click(412, 384);
+            Get("Star2").GetComponent<ActionProgressStep>().Step = 2;
+            Click(612, 384);
+            Assert.Equal("2 / 2", Get("Page Rig/Service/Progress").GetComponent<TextArea>().GetText());
+            Assert.True(Logged("'all stars'"));
+        }
+
+        [Fact]
+        public void AOnePartTaleShowsItsTextAndItsHideCallsBack()
+        {
+            Open("page2");
+            Get("Page").GetComponent<PageInterfaceData>().MultipartTale.Add(new TellerControl.TalePart { Sound = "tale", Text = "tale" });
+            Play(2f);
+            Assert.Equal("Now count the stars.", Get("Page Rig/Teller/Bubble").GetComponent<TextArea>().GetText());
+            bool hidden = false;
+            TellerControl.TaleEvent.Hide(() => hidden = true);
+            Play(1f);
+            Assert.True(hidden && !Active("Page Rig/Teller/Bubble"));
+        }
     }
 }

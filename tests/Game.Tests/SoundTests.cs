@@ -61,5 +61,24 @@ namespace Game.Tests
             Sounds.SetLoudestChannel.Call(null);
             Assert.Equal(1f, effects.volume, 3);
         }
+
+        [Fact]
+        public void APlaybackIsStartedOnceAndItsPitchLeavesTheEntrysPitch()
+        {
+            Load("");
+            EngineHost.Step(0.1f);
+            int started = 0;
+            var subscriber = GEvents.I.Subscribe<Sounds.SoundStarted>(ev => started++);
+            var knock = new Sounds.StartSound { Channel = "Effects", Sound = "knock" };
+            Sounds.GetSoundParametersControl.Call(GEvents.FuncEvent<Sounds.StartSound, GuidWrapper>.Call(knock)).Pitch = 2f;
+            AudioSource effects = GameObject.Find("Sounds").GetComponent<AudioSource>();
+            Assert.Equal(2f, effects.pitch);
+            EngineHost.Run(10, 0.1f);
+            GEvents.FuncEvent<Sounds.StartSound, GuidWrapper>.Call(knock);
+            EngineHost.Step(0.1f);
+            subscriber.Unsubscribe();
+            Assert.Equal(1f, effects.pitch);
+            Assert.Equal(2, started);
+        }
     }
 }

@@ -111,5 +111,24 @@ namespace Game.Tests
             objects[0].transform.position = new Vector3(0, 10, 0);
             Assert.Equal(new Vector3(80, 10, 0), glove.position);
         }
+
+        [Fact]
+        public void HoverAgainDuringTheShrinkGrowsToTheSameSize()
+        {
+            var button = EngineCoreTests.Load(@"{ 'objects': [
+                { 'name': 'Camera', 'tag': 'MainCamera', 'position': [0, 0, -100], 'components': [ { 'type': 'Camera', 'orthographic': true, 'orthographicSize': 384 } ] },
+                { 'name': 'Input', 'components': [ { 'type': 'PickingHelper' }, { 'type': 'ScreenMouseInteractionHelper' } ] },
+                { 'name': 'Button', 'components': [ { 'type': 'BoxCollider', 'size': [64, 64, 1] }, { 'type': 'DefaultMouseInteraction' } ] } ] }")[2];
+            EngineHost.SetMousePosition(512, 384);
+            EngineHost.Run(10, 0.05f);
+            EngineHost.SetMousePosition(0, 0);
+            EngineHost.Run(2, 0.05f);
+            EngineHost.SetMousePosition(512, 384);
+            EngineHost.Run(10, 0.05f);
+            Assert.Equal(1.2f, button.transform.localScale.x, 3);
+            EngineHost.SetMousePosition(0, 0);
+            EngineHost.Run(10, 0.05f);
+            Assert.Equal(1f, button.transform.localScale.x, 3);
+        }
     }
 }

@@ -90,6 +90,11 @@ public class iTween : MonoBehaviour
         return Array.FindAll(target.GetComponents<iTween>(), t => !t.m_disposed).Length;
     }
 
+    public static int Count(GameObject target, string type)
+    {
+        return Array.FindAll(target.GetComponents<iTween>(), t => !t.m_disposed && (t.m_type + t.m_method).StartsWith(type, StringComparison.OrdinalIgnoreCase)).Length;
+    }
+
     private static Hashtable Args(string key, Vector3 value, float time)
     {
         Hashtable args = new Hashtable();

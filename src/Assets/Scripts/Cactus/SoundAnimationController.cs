@@ -12,7 +12,7 @@ public class SoundAnimationController : ComponentBase, IEventsProvider
         public EventPoint OnPlay;
         public EventPoint OnStop;
 
-        internal bool m_eventStop;
+        internal bool m_eventStop = true;
         internal bool m_eventStart;
     }
 

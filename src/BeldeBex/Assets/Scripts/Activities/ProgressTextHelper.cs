@@ -123,8 +123,12 @@ public class ProgressTextHelper : MonoBehaviour
 
         if (m_processed > m_total)
         {
+            bool wasDone = m_processed - ev.Count >= m_total;
             m_processed = m_total;
-            return;
+            if (wasDone)
+            {
+                return;
+            }
         }
 
         ServiceText.SetDefaultProgress ev2 = new ServiceText.SetDefaultProgress();

@@ -29,9 +29,12 @@ public class DefaultMouseInteraction : MonoBehaviour, IScreenMouseInteraction
 
 		if(m_isInteracted)
 		{
-			m_initialScale = transform.localScale;
-			Vector3 orig = new Vector3(m_initialScale.x * 1.2f, m_initialScale.y * 1.2f, 1);
-			iTween.ScaleTo(gameObject, orig, 0.2f);
+			if(iTween.Count(gameObject, "scale") == 0)
+			{
+				m_initialScale = transform.localScale;
+			}
+			Vector3 orig = new Vector3(m_initialScale.x * ScaleModulator, m_initialScale.y * ScaleModulator, m_initialScale.z);
+			iTween.ScaleTo(gameObject, orig, ScaleTime);
 		}
 	}
 	
@@ -39,7 +42,7 @@ public class DefaultMouseInteraction : MonoBehaviour, IScreenMouseInteraction
 	{
 		if(m_isInteracted)
 		{
-			iTween.ScaleTo(gameObject, m_initialScale, 0.2f);
+			iTween.ScaleTo(gameObject, m_initialScale, ScaleTime);
 		}
 	}
 }
