@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -42,6 +43,38 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MoveTurnAndScaleOfTheSenderCallBackWithTheSender()
+        {
+            var director = Load(@"{ 'name': 'Director', 'components': [ { 'type': 'ActionProbe' },
+                { 'type': 'ActionMoveTo', 'Destination': 'Goal', 'MoveTime': 0.2, 'OnComplete': { 'AttachedActions': [ 'Director:ActionUnityMessage' ] } },
+                { 'type': 'ActionRotateTo', 'Rotation': [0, 0, 90], 'MoveTime': 0.4, 'OnComplete': { 'AttachedActions': [ 'Director:ActionUnityMessage#1' ] } },
+                { 'type': 'ActionScaleTo', 'TargetScale': [2, 2, 1], 'ScaleTime': 0.6, 'OnComplete': { 'AttachedActions': [ 'Director:ActionUnityMessage#2' ] } },
+                { 'type': 'ActionUnityMessage', 'MethodName': 'Arrived' }, { 'type': 'ActionUnityMessage', 'MethodName': 'Tick' },
+                { 'type': 'ActionUnityMessage', 'MethodName': 'Done' } ] },
+                { 'name': 'Hero', 'components': [ { 'type': 'ActionProbe' } ] }, { 'name': 'Goal', 'position': [4, 2, 0] }");
+            var hero = GameObject.Find("Hero");
+            var point = new EventPoint();
+            point.AttachedActions.AddRange(director.GetComponents<ActionBase>().Where(a => !(a is ActionUnityMessage)));
+            point.Raise(hero);
+            EngineHost.Run(40, 0.02f);
+            Assert.Equal(new[] { "arrived", "tick", "done" }, hero.GetComponent<ActionProbe>().Seen);
+            Assert.Empty(director.GetComponent<ActionProbe>().Seen);
+        }
+
+        [Fact]
+        public void TimerWithZeroPeriodTicksOncePerFrame()
+        {
+            var clock = Load(@"{ 'name': 'Clock', 'components': [ { 'type': 'ActionProbe' },
+                { 'type': 'ActionStartTimer', 'Repeats': 3, 'Period': 0, 'OnTime': { 'AttachedActions': [ 'Clock:ActionUnityMessage' ] } },
+                { 'type': 'ActionUnityMessage', 'MethodName': 'Tick' } ] }");
+            clock.GetComponent<ActionStartTimer>().DoAction(clock);
+            EngineHost.Step(0.02f);
+            Assert.Single(clock.GetComponent<ActionProbe>().Seen);
+            EngineHost.Run(5, 0.02f);
+            Assert.Equal(3, clock.GetComponent<ActionProbe>().Seen.Count);
+        }
+
+        [Fact]
         public void TimerFiresThreeTimesAndStopsWhenTold()
         {
             var clock = Load(@"{ 'name': 'Clock', 'components': [ { 'type': 'ActionProbe' },
@@ -67,6 +100,24 @@ namespace Game.Tests
             caller.GetComponent<ActionCallMethod>().DoAction(caller);
             Assert.Equal(6, GameInfo.GetGameProgress());
             System.IO.File.Delete(PlayerPrefs.FilePath);
+        }
+
+        [Fact]
+        public void CallMethodSetsAndCallsAnOverloadedMethod()
+        {
+            var caller = Load(@"{ 'name': 'Caller', 'components': [ { 'type': 'ActionCallMethod',
+                'UsedType': { 'AssemblyOfType': 'Engine', 'TypeName': 'UnityEngine.Application' }, 'MethodName': 'LoadLevel',
+                'CallParameters': [ { 'Name': 'name', 'ParameterType': 'String', 'StringParam': 'next' } ] } ] }").GetComponent<ActionCallMethod>();
+            EngineHost.LevelNames = new[] { "menu", "next" };
+            int loaded = -1;
+            EngineHost.LevelLoader = level => loaded = level;
+            caller.DoAction(caller.gameObject);
+            EngineHost.Step(0.02f);
+            Assert.Equal(1, loaded);
+            caller.SetMethod("OpenURL");
+            caller.SetMethod("LoadLevel");
+            Assert.Equal("LoadLevel", caller.MethodName);
+            Assert.Single(caller.CallParameters);
         }
 
         [Fact]

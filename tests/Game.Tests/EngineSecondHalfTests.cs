@@ -57,6 +57,13 @@ namespace Game.Tests
             CapsuleCastHelper.CastAt(new Vector3(1, 0, 0), 1f, hits => found = hits);
             EngineHost.Run(5, 0.02f);
             Assert.Equal(new[] { "Near" }, Array.ConvertAll(found, c => c.name));
+            // Two casts asked for in one frame: each finds what is under its own point.
+            Collider[] second = null;
+            CapsuleCastHelper.CastAt(new Vector3(1, 0, 0), 1f, hits => found = hits);
+            CapsuleCastHelper.CastAt(new Vector3(40, 0, 0), 1f, hits => second = hits);
+            EngineHost.Run(10, 0.02f);
+            Assert.Equal(new[] { "Near" }, Array.ConvertAll(found, c => c.name));
+            Assert.Equal(new[] { "Far" }, Array.ConvertAll(second, c => c.name));
         }
 
         [Fact]

@@ -5,6 +5,7 @@ namespace Game.Tests
 {
     public class BusPing : GEvents.ActionEvent<BusPing> { }
     public class BusBasePing : GEvents.ActionEvent<BusBasePing> { }
+    public class BusUnheard : GEvents.ActionEvent<BusUnheard> { }
     public class BusAsk : GEvents.FuncEvent<BusAsk, int> { public int Value; }
 
     [GEvents.EventDescription(HandlerRequirement = GEvents.HandlerRequirementType.Required)]
@@ -59,6 +60,16 @@ namespace Game.Tests
         public void RequiredEventWithoutHandlerThrows()
         {
             Assert.Throws<GEvents.EventRequirementException>(() => GEvents.ActionEvent<BusMustHandle>.Call());
+        }
+
+        [Fact]
+        public void FilteredEventWithoutHandlersOnlyWarns()
+        {
+            EngineHost.Reset();
+            var filter = GEvents.I.RegisterEventsFilter<BusUnheard>(0, (e, hosts) => { });
+            GEvents.ActionEvent<BusUnheard>.Call();
+            GEvents.I.RemoveEventsFilter(filter);
+            Assert.Contains(EngineHost.Log, l => l.StartsWith("Warning: No Subscribers"));
         }
 
         [Fact]

@@ -14,6 +14,13 @@ namespace Game.Tests
         [GEvents.EventHandler] void OnTouching(MTInputState.TouchingStateChanged e) { Seen.Add(string.Join(",", e.Touches.Select(t => t.Phase))); }
     }
 
+    // Records where VirtualPlaneHelper says the floor was touched.
+    public class PlaneTouchProbe : MonoBehaviour
+    {
+        public List<Vector3> Seen = new List<Vector3>();
+        [GEvents.EventHandler] void OnPlaneTouched(VirtualPlaneHelper.PlaneTouched e) { Seen.Add(e.PlaneWorldPoint); }
+    }
+
     // The input jobs as the player runs them: scenes and input scripts in Input/ (screen = world + (512, 384)).
     [Collection("Engine")]
     public class InputTests
@@ -50,6 +57,33 @@ namespace Game.Tests
             Play("autoplay.json", null, 2);
             Assert.True(Logged("'collected'"));
             Assert.Equal(new Vector3(200, 0, 0), GameObject.Find("Apple").transform.position);
+        }
+
+        [Fact]
+        public void AutoplayStoppedAndPlayedAgainInOneFrameStillPlays()
+        {
+            EngineHost.Reset();
+            Program.OpenLevels(EngineCoreTests.RepoPath("tests", "Game.Tests", "Input", "autoplay.json"));
+            EngineHost.Step(1f / 30f);
+            var helper = Object.FindObjectOfType<InputAutoPlayHelper>();
+            helper.StopScript();
+            helper.PlayScript();
+            EngineHost.Run(60, 1f / 30f);
+            Assert.True(Logged("'collected'"));
+        }
+
+        [Fact]
+        public void TouchOnTheFloorFollowsTheTiltedCamera()
+        {
+            var probe = EngineCoreTests.Load(@"{ 'objects': [ { 'name': 'Floor helper', 'components': [ { 'type': 'VirtualPlaneHelper' }, { 'type': 'PlaneTouchProbe' } ] },
+                { 'name': 'Camera', 'tag': 'MainCamera', 'position': [0, 500, -500], 'rotation': [45, 0, 0], 'components': [ { 'type': 'Camera', 'orthographic': true, 'orthographicSize': 384 } ] },
+                { 'name': 'Input', 'components': [ { 'type': 'TouchController' }, { 'type': 'MTInputState' } ] },
+                { 'name': 'Floor', 'components': [ { 'type': 'VirtualPlane', 'PlaneWidth': 1024, 'PlaneLength': 1024 } ] } ] }")[0].GetComponent<PlaneTouchProbe>();
+            EngineHost.SetMousePosition(512, 384);
+            EngineHost.SetMouseButton(0, true);
+            EngineHost.Run(2, 0.02f);
+            Assert.Single(probe.Seen);
+            Assert.Equal(0f, probe.Seen[0].magnitude, 2);
         }
 
         [Fact]

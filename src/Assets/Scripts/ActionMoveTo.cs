@@ -58,7 +58,7 @@ public class ActionMoveTo : ActionBase {
             "oncomplete", "OnMoveComplete",
             "movetopath", false,
             "oncompletetarget", gameObject,
-            "oncompleteparams", new TweenDoneParam() {ActionObject = this, SenderObject = gameObject}
+            "oncompleteparams", new TweenDoneParam() {ActionObject = this, SenderObject = sender}
         ));
     }
 

@@ -42,6 +42,7 @@ public class ActionObjectExplosion : ActionBase {
             go.transform.RotateAround(Vector3.forward, this.ParticleRotation * Time.deltaTime);
             m_screenOut = CheckPosition(go.transform.position);
 		} while (!m_screenOut);
+		Destroy(go.GetComponent<MeshFilter>().mesh);
 		Destroy(go);
 	}
 

@@ -46,22 +46,36 @@ public class CapsuleCastHelper : MonoBehaviour
 		}
 	}
 
-	IEnumerator WaitTrigger_Routine (Action<Collider[]> callback)
+	bool m_isCasting;
+
+	void OnDisable ()
 	{
+		m_isCasting = false;
+	}
+
+	IEnumerator WaitTrigger_Routine (Vector3 worldPoint, float radius, Action<Collider[]> callback)
+	{
+		// One cast at a time: the helper has one place and one list of hits
+		while (m_isCasting) {
+			yield return null;
+		}
+		m_isCasting = true;
+		(collider as CapsuleCollider).radius = radius;	
+		transform.position = worldPoint;
+		m_currentList.Clear();
 		yield return new WaitForFixedUpdate();
 		m_doCollectHits = true;
 		yield return new WaitForFixedUpdate();
-		callback(m_currentList.ToArray());
+		var hits = m_currentList.ToArray();
 		m_doCollectHits = false;
+		m_isCasting = false;
 		PutOutsideOfScene();
+		callback(hits);
 	}
 
 	void PrepareCast (Vector3 worldPoint, float radius, Action<Collider[]> callback)
 	{
-		(collider as CapsuleCollider).radius = radius;	
-		transform.position = worldPoint;
-		m_currentList.Clear();
-		StartCoroutine(WaitTrigger_Routine(callback));	
+		StartCoroutine(WaitTrigger_Routine(worldPoint, radius, callback));	
 	}
 
 	public static void CastAt (Vector3 worldPoint, float radius, Action<Collider[]> callback)

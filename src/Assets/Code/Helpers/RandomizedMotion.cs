@@ -72,6 +72,9 @@ public class RandomizedMotion : MonoBehaviour
             spaceCells.RemoveAll(cellRect => DismissCell(cellRect, closedRegions));
         }
 
+        if (spaceCells.Count == 0) // nowhere to go: stay
+            return m_lastPoint;
+
         var cellIndex = UnityEngine.Random.Range(0, spaceCells.Count);
         var chosenCell = spaceCells[cellIndex];
 

@@ -43,7 +43,7 @@ public class VirtualPlane : MonoBehaviour
         cameraPosition.z = camera.nearClipPlane;
 
         var worldCameraPoint = camera.ScreenToWorldPoint(cameraPosition);
-        var direction = Vector3.forward;
+        var direction = camera.transform.forward;
 
         var ray = new Ray(worldCameraPoint, direction);
 

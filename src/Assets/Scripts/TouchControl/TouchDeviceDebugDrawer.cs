@@ -83,8 +83,8 @@ public class TouchDeviceDebugDrawer : MonoBehaviour
         if (m_mtl != null)
             m_mtl.SetPass(0);
 
-        GL.LoadPixelMatrix();
         GL.PushMatrix();
+        GL.LoadPixelMatrix();
 
         if (m_multiTouchInput != null)
         {

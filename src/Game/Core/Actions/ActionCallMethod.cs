@@ -125,7 +125,7 @@ public class ActionCallMethod : ActionBase
         if ( !string.IsNullOrEmpty( UsedType.TypeName ) && !string.IsNullOrEmpty( MethodName ) )
         {
             var type = UsedType.GetRealType();
-            var method = type.GetMethod( MethodName );
+            var method = type.GetMethod( MethodName, CallParameters.Select( p => p.GetParam() != null ? p.GetParam().GetType() : typeof(UnityEngine.Object) ).ToArray() );
             if ( method == null )
                 throw new InvalidOperationException( string.Format( "Can't call method [{0}] on [{1}]", MethodName, type ) );
 
@@ -199,7 +199,7 @@ public class ActionCallMethod : ActionBase
         if ( !string.IsNullOrEmpty( methodName ) )
         {
             var type = UsedType.GetRealType();
-            var method = type.GetMethod( methodName );
+            var method = GetSuitableMethods( type ).Find( m => m.Name == methodName );
             if ( method == null )
                 throw new ArgumentException( string.Format( "Can't set method [{0}] form type [{1}]", methodName, UsedType.TypeName ) );
 

@@ -58,6 +58,8 @@ public class ActionStartTimer : ActionBase
             float waitPeriod = UseRandomPeriod ? UnityEngine.Random.Range( RandomPeriodMin, RandomPeriodMax ) : Period;
             for ( float timer = 0.0f; timer < waitPeriod && !m_forceToStop && !m_needResetPeriod; timer += Time.deltaTime )
                 yield return null;
+            if ( waitPeriod <= 0.0f ) // a zero period waits a frame between repeats
+                yield return null;
 
             if ( !m_forceToStop )
             {

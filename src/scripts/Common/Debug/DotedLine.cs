@@ -127,7 +127,7 @@ public class DotedLineDrawer : MonoBehaviour
             dotObj.transform.position = currentPoint;
 
             currentLen = (currentPoint - pos1).magnitude;
-            DotParam dotParam = dotData(currentLen/fullLength);
+            DotParam dotParam = dotData(fullLength > 0 ? currentLen/fullLength : 0f);
             float size = dotParam.DotSize;
             if (size < 10f) {
                 size = 10f;

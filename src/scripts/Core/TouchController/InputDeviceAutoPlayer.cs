@@ -39,23 +39,27 @@ public class InputDeviceAutoPlayer : TouchController.InputDevice
 				if (cmdParts.Length < 2) {
 					Debug.LogWarning(Logs.Fmt("bad script line '{0}'", line));
 				} else {
-					var command = cmdParts[1];
-					if (command == "move_to") {
-						var pos = vector2Parse(cmdParts[2]);
-						playerCommands.Add(Command_MoveTo(new Vector2(pos[0], pos[1]), pos[2]));
-					}
-					else if (command == "began") {
-						var pos = vector2Parse(cmdParts[2]);
-						playerCommands.Add(Command_Began(new Vector2(pos[0], pos[1])));
-					}
-					else if (command == "ended")	
-					{
-						playerCommands.Add(Command_Ended());
-					}
-					else if (command == "wait")	
-					{
-						var time = vector2Parse(cmdParts[2]);
-						playerCommands.Add(Command_Wait(time[0]));
+					try {
+						var command = cmdParts[1];
+						if (command == "move_to") {
+							var pos = vector2Parse(cmdParts[2]);
+							playerCommands.Add(Command_MoveTo(new Vector2(pos[0], pos[1]), pos[2]));
+						}
+						else if (command == "began") {
+							var pos = vector2Parse(cmdParts[2]);
+							playerCommands.Add(Command_Began(new Vector2(pos[0], pos[1])));
+						}
+						else if (command == "ended")	
+						{
+							playerCommands.Add(Command_Ended());
+						}
+						else if (command == "wait")	
+						{
+							var time = vector2Parse(cmdParts[2]);
+							playerCommands.Add(Command_Wait(time[0]));
+						}
+					} catch (IndexOutOfRangeException) {
+						Debug.LogWarning(Logs.Fmt("bad script line '{0}'", line));
 					}
 				}
 			}
@@ -201,6 +205,7 @@ public class InputDeviceAutoPlayer : TouchController.InputDevice
 	public void PlayScript (string scriptText, Action stopedCallback)
 	{
 		m_isPaused = false;
+		m_forceToDisable = false;
 		m_script = new ScriptPlayer();
 		m_script.Parse(scriptText);
 		m_callback = stopedCallback;

@@ -8,11 +8,17 @@ public class ActionPulsationSprite : ActionBase
 	public float UpTime = 0.1f;
 	public float DownTime = 0.25f;
 
+	Vector3 m_baseScale;
+	bool m_isPulsing;
+
 	protected override void DoActionImpl (GameObject sender)
 	{
 		GameObject target = (TargetObject == null) ? sender : TargetObject;
+		if (!m_isPulsing)
+			m_baseScale = target.transform.localScale;
+		m_isPulsing = true;
 
-		iTween.ScaleTo(target, Utils.Hash("scale", target.transform.localScale * ScaleValue, "time", UpTime, "easetype",
+		iTween.ScaleTo(target, Utils.Hash("scale", m_baseScale * ScaleValue, "time", UpTime, "easetype",
 		                                  iTween.EaseType.linear,
 		                                  "oncomplete", "OnUpComplete",
 		                                  "oncompletetarget", gameObject,
@@ -21,7 +27,14 @@ public class ActionPulsationSprite : ActionBase
 
 	void OnUpComplete(GameObject icon)
 	{
-		iTween.ScaleTo(icon, Utils.Hash("scale", icon.transform.localScale / ScaleValue, "time", DownTime, "easetype",
-		                                iTween.EaseType.linear));
+		iTween.ScaleTo(icon, Utils.Hash("scale", m_baseScale, "time", DownTime, "easetype",
+		                                iTween.EaseType.linear,
+		                                "oncomplete", "OnDownComplete",
+		                                "oncompletetarget", gameObject));
+	}
+
+	void OnDownComplete()
+	{
+		m_isPulsing = false;
 	}
 }

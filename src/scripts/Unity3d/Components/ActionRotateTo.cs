@@ -52,14 +52,15 @@ public class ActionRotateTo : ActionBase
 			"easetype", EasyType,
 			"oncomplete", "OnRotateComplete",
 			"movetopath", false,		
-			"oncompletetarget", gameObject
+			"oncompletetarget", gameObject,
+			"oncompleteparams", sender
 			));
 		
 	}
 	
-	void OnRotateComplete()
+	void OnRotateComplete(GameObject sender)
 	{
-		OnComplete.Raise(gameObject);
+		OnComplete.Raise(sender);
 	}
 	
 	IEnumerator NotifyComplete_Routine(GameObject sender)

@@ -23,7 +23,7 @@ public class ActionScaleTo : ActionBase
 		GameObject target = (Target == null) ? sender : Target;
 		iTween.ScaleTo(target, Utils.Hash("scale", new Vector3(TargetScale.x, TargetScale.y, 1.0f), "easetype", EasyType, 
 		                                  "time", ScaleTime,
-		                                  "oncomplete", "OnScaleComplete", "oncompletetarget", gameObject, "oncompleteparams", gameObject));
+		                                  "oncomplete", "OnScaleComplete", "oncompletetarget", gameObject, "oncompleteparams", sender));
 	}
 
 	void OnScaleComplete(GameObject sender)

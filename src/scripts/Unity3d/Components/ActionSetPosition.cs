@@ -8,7 +8,7 @@ public class ActionSetPosition : ActionBase
 
 	protected override void DoActionImpl (GameObject sender)
 	{
-		if (Position == Vector3.zero)
+		if (Position == Vector3.zero && Target != null)
 		{
 			sender.transform.position = Target.position;
 		}

@@ -140,7 +140,7 @@ public class CustomScreenPlacement : MonoBehaviour
         
         // Выбираем вариант подходящий к пропорции
         float eps = 0.1f;
-        PlacementEntry foundEntry = Entries.Find(e => Mathf.Abs(currentAspect - e.ScreenAspectRatio) <= eps);
+        PlacementEntry foundEntry = Entries.Find(e => e.PlatformSpecific == SceneLoader.SimplePlatform.Absolute && Mathf.Abs(currentAspect - e.ScreenAspectRatio) <= eps);
         if (foundEntry != null)
 			PlacementEntry.Apply(this.transform, foundEntry);
         else // не нашли - восстанавливаем начальное расположение

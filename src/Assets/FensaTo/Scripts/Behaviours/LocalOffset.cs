@@ -44,7 +44,7 @@ public class LocalOffset : MonoBehaviour
                 if (c != null)
                 {
                     Gizmos.matrix = Matrix4x4.TRS(c.bounds.center, parent.rotation, Vector3.one);
-                    Gizmos.DrawWireCube(Vector3.one, c.size);
+                    Gizmos.DrawWireCube(Vector3.zero, c.size);
                     Gizmos.matrix = Matrix4x4.identity;
                 }
             }

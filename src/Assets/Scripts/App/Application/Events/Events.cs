@@ -241,7 +241,7 @@ public partial class GEvents : IGEventsInternal
                     result = res;
                     filled = true;
                 }
-                catch (IgnoreCallException)
+                catch (Exception exc) when (exc.GetBaseException() is IgnoreCallException) // handlers come wrapped in invocation exceptions
                 {
                 }
                 catch (Exception exc)
@@ -369,7 +369,7 @@ public partial class GEvents : IGEventsInternal
         List<HandlerEntry> handlersToDispatch = GetHandlers(eventType, false);
         List<FilterEntry> appliedFilters = GetEventFilters(eventType);
 
-        if (appliedFilters != null && appliedFilters.Count > 0)
+        if (handlersToDispatch != null && appliedFilters != null && appliedFilters.Count > 0)
         {
             List<object> handlers = new List<object>();
             handlersToDispatch.ForEach(handlerEntry =>
