@@ -38,29 +38,27 @@ public class InputDeviceAutoPlayer : TouchController.InputDevice
 				var cmdParts = line.Split(new [] { ' ' });
 				if (cmdParts.Length < 2) {
 					Debug.LogWarning(Logs.Fmt("bad script line '{0}'", line));
-				} else {
-					try {
-						var command = cmdParts[1];
-						if (command == "move_to") {
-							var pos = vector2Parse(cmdParts[2]);
-							playerCommands.Add(Command_MoveTo(new Vector2(pos[0], pos[1]), pos[2]));
-						}
-						else if (command == "began") {
-							var pos = vector2Parse(cmdParts[2]);
-							playerCommands.Add(Command_Began(new Vector2(pos[0], pos[1])));
-						}
-						else if (command == "ended")	
-						{
-							playerCommands.Add(Command_Ended());
-						}
-						else if (command == "wait")	
-						{
-							var time = vector2Parse(cmdParts[2]);
-							playerCommands.Add(Command_Wait(time[0]));
-						}
-					} catch (IndexOutOfRangeException) {
-						Debug.LogWarning(Logs.Fmt("bad script line '{0}'", line));
+				} else try {
+					var command = cmdParts[1];
+					if (command == "move_to") {
+						var pos = vector2Parse(cmdParts[2]);
+						playerCommands.Add(Command_MoveTo(new Vector2(pos[0], pos[1]), pos[2]));
 					}
+					else if (command == "began") {
+						var pos = vector2Parse(cmdParts[2]);
+						playerCommands.Add(Command_Began(new Vector2(pos[0], pos[1])));
+					}
+					else if (command == "ended")	
+					{
+						playerCommands.Add(Command_Ended());
+					}
+					else if (command == "wait")	
+					{
+						var time = vector2Parse(cmdParts[2]);
+						playerCommands.Add(Command_Wait(time[0]));
+					}
+				} catch (IndexOutOfRangeException) {
+					Debug.LogWarning(Logs.Fmt("bad script line '{0}'", line));
 				}
 			}
 
