@@ -38,7 +38,7 @@ public class InputDeviceAutoPlayer : TouchController.InputDevice
 				var cmdParts = line.Split(new [] { ' ' });
 				if (cmdParts.Length < 2) {
 					Debug.LogWarning(Logs.Fmt("bad script line '{0}'", line));
-				} else {
+				} else try {
 					var command = cmdParts[1];
 					if (command == "move_to") {
 						var pos = vector2Parse(cmdParts[2]);
@@ -57,6 +57,8 @@ public class InputDeviceAutoPlayer : TouchController.InputDevice
 						var time = vector2Parse(cmdParts[2]);
 						playerCommands.Add(Command_Wait(time[0]));
 					}
+				} catch (IndexOutOfRangeException) {
+					Debug.LogWarning(Logs.Fmt("bad script line '{0}'", line));
 				}
 			}
 
@@ -201,6 +203,7 @@ public class InputDeviceAutoPlayer : TouchController.InputDevice
 	public void PlayScript (string scriptText, Action stopedCallback)
 	{
 		m_isPaused = false;
+		m_forceToDisable = false;
 		m_script = new ScriptPlayer();
 		m_script.Parse(scriptText);
 		m_callback = stopedCallback;
