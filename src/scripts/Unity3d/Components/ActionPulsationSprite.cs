@@ -9,14 +9,12 @@ public class ActionPulsationSprite : ActionBase
 	public float DownTime = 0.25f;
 
 	Vector3 m_baseScale;
-	bool m_isPulsing;
 
 	protected override void DoActionImpl (GameObject sender)
 	{
 		GameObject target = (TargetObject == null) ? sender : TargetObject;
-		if (!m_isPulsing)
+		if (iTween.Count(target, "scale") == 0) // a pulse still running keeps the scale it started from
 			m_baseScale = target.transform.localScale;
-		m_isPulsing = true;
 
 		iTween.ScaleTo(target, Utils.Hash("scale", m_baseScale * ScaleValue, "time", UpTime, "easetype",
 		                                  iTween.EaseType.linear,
@@ -28,13 +26,6 @@ public class ActionPulsationSprite : ActionBase
 	void OnUpComplete(GameObject icon)
 	{
 		iTween.ScaleTo(icon, Utils.Hash("scale", m_baseScale, "time", DownTime, "easetype",
-		                                iTween.EaseType.linear,
-		                                "oncomplete", "OnDownComplete",
-		                                "oncompletetarget", gameObject));
-	}
-
-	void OnDownComplete()
-	{
-		m_isPulsing = false;
+		                                iTween.EaseType.linear));
 	}
 }
