@@ -87,7 +87,7 @@ public class iTween : MonoBehaviour
 
     public static int Count(GameObject target)
     {
-        return Array.FindAll(target.GetComponents<iTween>(), t => !t.m_disposed).Length;
+        return Count(target, "");
     }
 
     public static int Count(GameObject target, string type)
