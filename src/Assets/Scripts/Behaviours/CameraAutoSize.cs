@@ -26,16 +26,16 @@ public class CameraAutoSize : MonoBehaviour
 
     public void SetupCamera(Camera camera)
     {
-        float ar = (float)camera.pixelWidth / (float)camera.pixelHeight;
+        float ar = camera.pixelWidth / camera.pixelHeight;
         float ar_target = TargetScreenSize.x / TargetScreenSize.y;
 
         if (ar > ar_target)
         {
             float off = ar_target / ar;
-            camera.orthographicSize = (float)TargetScreenSize.y * off / 2;
+            camera.orthographicSize = TargetScreenSize.y * off / 2;
         }
         else
-            camera.orthographicSize = (float)TargetScreenSize.y / 2;
+            camera.orthographicSize = TargetScreenSize.y / 2;
     }
 
     void SetupSize()
@@ -43,16 +43,16 @@ public class CameraAutoSize : MonoBehaviour
         if (GameCamera == null)
             return;
 
-        float ar = (float)GameCamera.pixelWidth / (float)GameCamera.pixelHeight;
+        float ar = GameCamera.pixelWidth / GameCamera.pixelHeight;
         float ar_target = TargetScreenSize.x / TargetScreenSize.y;
 
         if (ar > ar_target)
         {
             float off = ar_target / ar;
-            GameCamera.orthographicSize = (float)TargetScreenSize.y * off / 2;
+            GameCamera.orthographicSize = TargetScreenSize.y * off / 2;
         }
         else
-            GameCamera.orthographicSize = (float)TargetScreenSize.y / 2;
+            GameCamera.orthographicSize = TargetScreenSize.y / 2;
     }
 
     void Update()

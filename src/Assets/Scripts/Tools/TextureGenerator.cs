@@ -7,9 +7,9 @@ namespace Tools {
 			var f1 = (float) sz;
 			var a1 = 1.0f;
 			for ( int v = 0; v < sz; ++v ) {
-				var ff = (float) ( 2 * v + 1 ) / f1 - 1.0f;
+				var ff = ( 2 * v + 1 ) / f1 - 1.0f;
 				for ( int u = 0; u < sz; ++u ) {
-					var f = (float) ( 2 * u + 1 ) / f1 - 1.0f;
+					var f = ( 2 * u + 1 ) / f1 - 1.0f;
 					var i = ( f * f + ff * ff ) * a1;
 					if ( i > 1.0f )
 						i = 1.0f;

@@ -8,9 +8,9 @@ public class CTouchHelper : ComponentBase
     public GameObject TouchInterfaceObject;
 
     [EventHandler]
-    void OnTouchBegan(InputEvents.TouchBegan ev) { ((ITouchHelper)(object)TouchInterfaceObject.GetComponent(typeof(ITouchHelper))).OnTouchBegan(ev); }
+    void OnTouchBegan(InputEvents.TouchBegan ev) { ((ITouchHelper)TouchInterfaceObject.GetComponent(typeof(ITouchHelper))).OnTouchBegan(ev); }
     [EventHandler]
-    void OnTouchUpdate(InputEvents.TouchUpdated ev) { ((ITouchHelper)(object)TouchInterfaceObject.GetComponent(typeof(ITouchHelper))).OnTouchUpdate(ev); }
+    void OnTouchUpdate(InputEvents.TouchUpdated ev) { ((ITouchHelper)TouchInterfaceObject.GetComponent(typeof(ITouchHelper))).OnTouchUpdate(ev); }
     [EventHandler]
-    void OnTouchEnd(InputEvents.TouchEnded ev) { ((ITouchHelper)(object)TouchInterfaceObject.GetComponent(typeof(ITouchHelper))).OnTouchEnd(ev); }
+    void OnTouchEnd(InputEvents.TouchEnded ev) { ((ITouchHelper)TouchInterfaceObject.GetComponent(typeof(ITouchHelper))).OnTouchEnd(ev); }
 }

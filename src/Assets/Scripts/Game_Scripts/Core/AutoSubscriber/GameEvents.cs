@@ -20,7 +20,7 @@ namespace GameEvents
 
         public override int GetHashCode()
         {
-            return (int)Uid.GetHashCode();
+            return Uid.GetHashCode();
         }
 
         public override bool Equals(object obj)
