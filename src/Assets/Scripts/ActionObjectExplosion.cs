@@ -35,13 +35,13 @@ public class ActionObjectExplosion : ActionBase {
 	}
 
 	IEnumerator MoveParticle(GameObject go, Vector3 direction) {
-		var m_screenOut = false;
+		var screenOut = false;
 		do {
 			yield return null;
             go.transform.Translate(direction*this.ParticleSpeed*Time.deltaTime, Space.World);
             go.transform.RotateAround(Vector3.forward, this.ParticleRotation * Time.deltaTime);
-            m_screenOut = CheckPosition(go.transform.position);
-		} while (!m_screenOut);
+            screenOut = CheckPosition(go.transform.position);
+		} while (!screenOut);
 		Destroy(go.GetComponent<MeshFilter>().mesh);
 		Destroy(go);
 	}

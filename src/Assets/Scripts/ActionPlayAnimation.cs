@@ -123,14 +123,14 @@ public class ActionPlayAnimation : ActionBase {
         if (m_animCounter == 0 || m_startedAnimations.Count == 0) {
             return;
         }
-        var all = false;
+        var anyStarted = false;
         foreach (var component in stopedAnimations) {
             if (m_startedAnimations.Contains(component)) {
-                all = true;
+                anyStarted = true;
                 break;
             }
         }
-        if (!all) {
+        if (!anyStarted) {
             return;
         }
         if (m_animCounter > 0) {

@@ -25,8 +25,7 @@ public static class RectsLayout {
 			return list;
 		};
 
-		var posY = area.Top - vSpace;
-		var normY = posY;
+		var normY = area.Top - vSpace;
 
 		List<WorldRect> row = null;
 		int outIndex = 0;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The part of TransformByPosition missing from the first commit: the targets and the scaling.
+// TransformByPosition's targets (the children of TargetsRoot) and its scaling.
 public partial class TransformByPosition
 {
     /// <summary>
