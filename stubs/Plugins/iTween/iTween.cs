@@ -111,7 +111,7 @@ public class iTween : MonoBehaviour
         tween.m_args = new Hashtable();
         foreach (DictionaryEntry item in args)
         {
-            object value = item.Value is int || item.Value is double ? (object)Convert.ToSingle(item.Value) : item.Value;
+            object value = item.Value is int || item.Value is double ? Convert.ToSingle(item.Value) : item.Value;
             tween.m_args[item.Key.ToString().ToLowerInvariant()] = value;
         }
     }
