@@ -42,8 +42,8 @@ namespace UnityEngine
         {
             get
             {
-                foreach (Object o in FindObjectsOfType(typeof(Camera)))
-                    if (((Camera)o).enabled && ((Camera)o).tag == "MainCamera") return (Camera)o;
+                foreach (Camera cam in FindObjectsOfType(typeof(Camera)))
+                    if (cam.enabled && cam.tag == "MainCamera") return cam;
                 return null;
             }
         }

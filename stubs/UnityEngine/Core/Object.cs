@@ -33,8 +33,7 @@ namespace UnityEngine
         public static Object Instantiate(Object original) { return Cloner.Instantiate(original); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            Object copy = Cloner.Instantiate(original, position, rotation);
-            return copy;
+            return Cloner.Instantiate(original, position, rotation);
         }
 
         public static Object FindObjectOfType(Type type)
