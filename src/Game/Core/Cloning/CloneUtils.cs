@@ -39,18 +39,18 @@ namespace InteractiveFramework
                     continue;
 
                 // find fields with custom types.
-                var srcFavValue = f.GetValue( srcComponent );
+                var srcFieldValue = f.GetValue( srcComponent );
 
                 var cloneMethod = GetCloneMethod( f.FieldType );
                 if ( cloneMethod != null )
                 {
                     var cloneInterface = (ISpecialCloning)cloneMethod;
-                    var cloned = cloneInterface.ClonePostprocess( srcFavValue, Activator.CreateInstance( f.FieldType ), dstHost );
+                    var cloned = cloneInterface.ClonePostprocess( srcFieldValue, Activator.CreateInstance( f.FieldType ), dstHost );
                     f.SetValue( dstComponent, cloned );
                 }
                 else
                 {
-                    f.SetValue( dstComponent, srcFavValue );
+                    f.SetValue( dstComponent, srcFieldValue );
                 }
             }
 
