@@ -33,8 +33,8 @@ public class DefaultMouseInteraction : MonoBehaviour, IScreenMouseInteraction
 			{
 				m_initialScale = transform.localScale;
 			}
-			Vector3 orig = new Vector3(m_initialScale.x * ScaleModulator, m_initialScale.y * ScaleModulator, m_initialScale.z);
-			iTween.ScaleTo(gameObject, orig, ScaleTime);
+			Vector3 enlargedScale = new Vector3(m_initialScale.x * ScaleModulator, m_initialScale.y * ScaleModulator, m_initialScale.z);
+			iTween.ScaleTo(gameObject, enlargedScale, ScaleTime);
 		}
 	}
 	
