@@ -29,10 +29,7 @@ public class DotedLineDrawer : MonoBehaviour
     {
         if (DotTexture == null)
         {
-            float borderWidth = DotBorderWidth;
-            Color color = DotBorderColor;
-            Color color2 = DotColor;
-            this.DotTexture = TextureGenerator.CreateRadialTextureWithBorder(0x40, color2, borderWidth, color, true, false);
+            this.DotTexture = TextureGenerator.CreateRadialTextureWithBorder(64, DotColor, DotBorderWidth, DotBorderColor, true, false);
         }
         this.m_mtl = new Material(this.DotMaterial);
         this.m_mtl.mainTexture = this.DotTexture;
