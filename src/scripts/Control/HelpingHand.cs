@@ -38,7 +38,7 @@ public class HelpingHand : MonoBehaviour
             {
                 m_autoVisibility = value;
                 if (!m_autoVisibility)
-                    HandObject.GetComponent<exSprite>().color = new Color(1f, 1f, 1f, 1f);
+                    HandObject.GetComponent<exSprite>().color = Color.white;
             }
         }
     }
