@@ -60,11 +60,11 @@ public class DragAndDropController : MonoBehaviour
 
             if (dragSource is Component)
             {
-                var cdoCmp = dragSource as Component;
-                m_currentDragedObject = cdoCmp.gameObject;
+                var sourceComponent = dragSource as Component;
+                m_currentDragedObject = sourceComponent.gameObject;
 
                 // Broadcasts drag event
-                cdoCmp.gameObject.BroadcastMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+                sourceComponent.gameObject.BroadcastMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
 
                 //// Find offset
                 var resVec = Camera.main.ScreenToWorldPoint(new Vector3(ev.Position.x, ev.Position.y, m_currentDragedObject.transform.position.z));

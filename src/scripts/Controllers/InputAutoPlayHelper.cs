@@ -66,7 +66,7 @@ public class InputAutoPlayHelper : MonoBehaviour
                 return;
             }
 
-            var dataJson = InputScript.text;
+            var scriptText = InputScript.text;
             var deviceData = new TouchController.GetDeivceInstance { DeviceType = typeof(InputDeviceAutoPlayer) };
             InputDeviceAutoPlayer inputDeviceAutoPlayer = (InputDeviceAutoPlayer)GEvents.FuncEvent<TouchController.GetDeivceInstance, TouchController.InputDevice>.Call(deviceData);
             if (inputDeviceAutoPlayer != null)
@@ -76,7 +76,7 @@ public class InputAutoPlayHelper : MonoBehaviour
                     HelpingHand.GetComponent<HelpingHandInput>().IsEnabled = true;
                 }
                 m_isPlayed = true;
-                inputDeviceAutoPlayer.PlayScript(dataJson, delegate()
+                inputDeviceAutoPlayer.PlayScript(scriptText, delegate()
                 {
                     m_isPlayed = false;
                     if (HelpingHand != null)
@@ -93,14 +93,14 @@ public class InputAutoPlayHelper : MonoBehaviour
     [GEvents.EventHandler]
     private void HandleTouchBegan(InputEvents.TouchBegan ev)
     {
-        if(ev.TouchUid != 1500 && m_isPlayed)
+        if(ev.TouchUid != InputDeviceAutoPlayer.DefaultTouchUid && m_isPlayed)
         {
             StopScript();
         }
     }
 
     [GEvents.EventHandler]
-    private void HandleTouchUpdated(InputEvents.TouchEnded ev)
+    private void HandleTouchEnded(InputEvents.TouchEnded ev)
     {
     }
 }

@@ -73,15 +73,15 @@ public class MTBehaviour : MonoBehaviour
 
     private Vector2 EvaluateVector(IEnumerable<MTInputState.Touch> touches)
     {
-        var parser = touches.GetEnumerator();
+        var enumerator = touches.GetEnumerator();
 
-        if (!parser.MoveNext()) throw new BrokenLogicException("There is less than two touches");
-        var meh = parser.Current;
-        if (!parser.MoveNext()) throw new BrokenLogicException("There is less than two touches");
+        if (!enumerator.MoveNext()) throw new BrokenLogicException("There is less than two touches");
+        var first = enumerator.Current;
+        if (!enumerator.MoveNext()) throw new BrokenLogicException("There is less than two touches");
 
-        var meh2 = parser.Current;
+        var second = enumerator.Current;
 
-        return meh.Position - meh2.Position;
+        return first.Position - second.Position;
     }
 
     private Vector2 CenterOf(Vector2 p1, Vector2 p2)
