@@ -60,7 +60,7 @@ public class ActionPlayAnimationSpecial : ActionBase
 		}
 	}
 
-	IEnumerator WaitAnimation_Routine (GameObject tagretObject, Func<bool> animationDone)
+	IEnumerator WaitAnimation_Routine (GameObject targetObject, Func<bool> animationDone)
 	{
 		++animCounter;
 		yield return new WaitForEndOfFrame();
@@ -72,6 +72,6 @@ public class ActionPlayAnimationSpecial : ActionBase
 		--animCounter;
 
 		if (animCounter == 0)
-			OnAnimationDone.Raise(tagretObject);
+			OnAnimationDone.Raise(targetObject);
 	}
 }

@@ -44,10 +44,10 @@ public class ActionRotateTo : ActionBase
 			throw new Exception("Move Speed or Move Time must be specified !");
 		}
 		
-		object pathArray = (Destination != null) ? (object)dst.transform.eulerAngles : (object)Rotation;
+		object targetRotation = (Destination != null) ? dst.transform.eulerAngles : Rotation;
 		
 		iTween.RotateTo(	src, Utils.Hash(
-			"rotation", pathArray,
+			"rotation", targetRotation,
 			movmethod, movtime,
 			"easetype", EasyType,
 			"oncomplete", "OnRotateComplete",
