@@ -64,7 +64,7 @@ public class RateApplicationControl : Singleton<RateApplicationControl>
         default: throw new Exception(Logs.Fmt("Invalid rate choice: {0}", state));
       }
       Singleton<StatManager>.Instance.RateEvent(state);
-      Singleton<ServerInteraction>.Instance.DoRequest("RateApp", "rateChoice", new jy<string>(stateString));
+      Singleton<ServerInteraction>.Instance.DoRequest("RateApp", "rateChoice", new SingleValueData<string>(stateString));
     };
 
     if (ev.RateState == AppRateState.Rated)

@@ -3,10 +3,10 @@ using System;
 namespace QUADARIO.ClientServer {
 	// The data of a request that is a single value; it goes to the server as {"Value": value}.
 	[Serializable]
-	public class jy<T> {
+	public class SingleValueData<T> {
 		public T Value;
 
-		public jy(T value) {
+		public SingleValueData(T value) {
 			Value = value;
 		}
 	}
