@@ -60,12 +60,12 @@ namespace Tornevio.Network {
 			m_credentials = !string.IsNullOrEmpty( user ) || !string.IsNullOrEmpty( password ) ? new NetworkCredential( user, password ) : null;
 		}
 
-		public event Action<WebRequest> OnPreareWebRequest {
+		public event Action<WebRequest> OnPrepareWebRequest {
 			add { m_prepareWebRequest += value; }
 			remove { m_prepareWebRequest -= value; }
 		}
 
-		private static void CheckSertificateCallback()
+		private static void CheckCertificateCallback()
 		{
 			if( m_callback == null )
 			{
@@ -97,7 +97,7 @@ namespace Tornevio.Network {
 
 		private Response CreateResponse( WebResponse webResponse, RequestAsyncState state )
 		{
-			var responce = ( Response )null;
+			var response = ( Response )null;
 			
 			state.TotalBytes = webResponse.ContentLength;
 
@@ -117,15 +117,15 @@ namespace Tornevio.Network {
 					Array.Copy( memoryStream.GetBuffer(), resultBuffer, memoryStream.Length );
 
 					if( CreateResponseFunc == null ) {
-						responce = new Response( resultBuffer );
+						response = new Response( resultBuffer );
 					}
 					else {
-						responce = CreateResponseFunc( resultBuffer, webResponse );
+						response = CreateResponseFunc( resultBuffer, webResponse );
 					}
 				}
 			}
 
-			return responce;
+			return response;
 		}
 
 		private System.Collections.IEnumerator MakeResponseAsync( IAsyncResult asyncRes )
@@ -153,7 +153,7 @@ namespace Tornevio.Network {
 		private WebRequest CreateRequest()
 		{
 			var url = RequestUrl.TrimStart();
-			if( url.StartsWith( "https:" ) ) CheckSertificateCallback();
+			if( url.StartsWith( "https:" ) ) CheckCertificateCallback();
 
 			var request = WebRequest.Create( this.RequestUrl );
 			PreparePostData( request );

@@ -22,7 +22,7 @@ namespace Tornevio.Network {
 			return connectivityManager;
 		}
 
-		private static AndroidJavaObject GetActiveNetwrokInfo()
+		private static AndroidJavaObject GetActiveNetworkInfo()
 		{
 			AndroidJavaObject activeInfo = null;
 
@@ -37,7 +37,7 @@ namespace Tornevio.Network {
 		public static bool IsConnected { 
 			get { 
 				
-				var activeInfo = GetActiveNetwrokInfo();
+				var activeInfo = GetActiveNetworkInfo();
 				return activeInfo != null? activeInfo.Call<bool>( "isConnected" ): false;
 				
 			} 
@@ -46,7 +46,7 @@ namespace Tornevio.Network {
 		public static NetworkType NetworkType { 
 			get { 
 
-				var activeInfo = GetActiveNetwrokInfo();
+				var activeInfo = GetActiveNetworkInfo();
 				if ( activeInfo != null && activeInfo.Call<bool>( "isConnected" ) )
 				{
 					int type = activeInfo.Call<int>( "getType" );

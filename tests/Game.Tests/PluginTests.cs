@@ -83,7 +83,7 @@ namespace Game.Tests
             chains.AddChain(new List<ChainDescriptor> { new ChainDescriptor { Index = 3, Position = new Vector3(1, 2, 3) } });
             string json = JsonSerializer.Serialize(chains);
             Assert.Equal("{\"Holder\":[{\"Chain\":[{\"Index\":3,\"Position\":{\"x\":1.0,\"y\":2.0,\"z\":3.0}}]}]}", json);
-            var back = DefaultSerializer.Instance.Deserilaize<ChainsHolder>(json);
+            var back = DefaultSerializer.Instance.Deserialize<ChainsHolder>(json);
             Assert.Equal(3, back.Holder[0].Chain[0].Index);
             Assert.Equal(new Vector3(1, 2, 3), back.Holder[0].Chain[0].Position);
         }

@@ -53,7 +53,7 @@ public class YoutubePlayer : Singleton<YoutubePlayer> {
         AppEvents.RaiseSetPause(true);
     }
 
-    private void YoutubFinish() {
+    private void YoutubeFinish() {
         Debug.Log("Youtube playback finished. Release Pause All.");
         Singleton<StatManager>.Instance.SimpleEvent("YoutubeCompleted", "url", m_lastId);
         m_lastId = string.Empty;
@@ -68,7 +68,7 @@ public class YoutubePlayer : Singleton<YoutubePlayer> {
                 YoutubePlaying();
                 break;
             case IYoutubeDelegate.MPMoviePlaybackState.MPMoviePlaybackStateFinish:
-                YoutubFinish();
+                YoutubeFinish();
                 break;
         }
     }

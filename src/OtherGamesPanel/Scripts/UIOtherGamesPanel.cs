@@ -106,7 +106,7 @@ public class UIOtherGamesPanel : iTweenHelper
             "movetopath", false));
     }
 
-    void ScrollToIconIndex(int iconIndex, iTween.EaseType easyType = iTween.EaseType.easeInOutCubic)
+    void ScrollToIconIndex(int iconIndex, iTween.EaseType easeType = iTween.EaseType.easeInOutCubic)
     {
         StopMotionIfExists();
 
@@ -127,7 +127,7 @@ public class UIOtherGamesPanel : iTweenHelper
             "position", newPosition,
             "speed", mt,
             "isLocal", true,
-            "easetype", easyType,
+            "easetype", easeType,
             "movetopath", false,
             "oncomplete", "OnTweenComplete",
             "oncompletetarget", gameObject));

@@ -40,12 +40,12 @@ public class ParentalControlUi : Singleton<ParentalControlUi>
     string m_answer = string.Empty;
     QuestionEntry m_currentQuestion;
     Func<QuestionEntry> m_questionGenerator;
-    string m_carret = "|";
+    string m_caret = "|";
     TouchScreenKeyboard m_keyboard;
 
     protected override void OnAwake()
     {
-        TextAnswer.text = m_carret;
+        TextAnswer.text = m_caret;
         FailText.SetActive(false);
 
         string[] questionTexts = QuestionsText.text.Split('\n');
@@ -78,7 +78,7 @@ public class ParentalControlUi : Singleton<ParentalControlUi>
 
     void OnEnable()
     {
-        StartCoroutine(CarretBlink_Routine());
+        StartCoroutine(CaretBlink_Routine());
     }
 
     void OnDisable()
@@ -88,16 +88,16 @@ public class ParentalControlUi : Singleton<ParentalControlUi>
 
     void RefreshAnswerText()
     {
-        TextAnswer.text = Logs.Fmt("{0}{1}", m_answer, m_carret);
+        TextAnswer.text = Logs.Fmt("{0}{1}", m_answer, m_caret);
     }
 
-    IEnumerator CarretBlink_Routine()
+    IEnumerator CaretBlink_Routine()
     {
         while (true)
         {
             yield return new WaitForSeconds(0.5f);
 
-            m_carret = string.IsNullOrEmpty(m_carret) ? "|" : string.Empty;
+            m_caret = string.IsNullOrEmpty(m_caret) ? "|" : string.Empty;
             RefreshAnswerText();
         }
     }

@@ -256,7 +256,7 @@ public class PanelShop : Singleton<PanelShop> {
     }
 
     [GEvents.EventHandler]
-    void HandleGameUlocked( GameInfo.GameUnlocked ev ) {
+    void HandleGameUnlocked( GameInfo.GameUnlocked ev ) {
         Close();
     }
 }

@@ -7,29 +7,29 @@ namespace Tornevio.Threading
 {
     public static class AsyncExtensions
     {
-        static IEnumerator AnonymusSequence<R>(Func<R> f)
+        static IEnumerator AnonymousSequence<R>(Func<R> f)
         {
             yield return f();
         }
 
-        static Func<IEnumerator> AnonymusSequenceFactory<R>(Func<R> f)
+        static Func<IEnumerator> AnonymousSequenceFactory<R>(Func<R> f)
         {
-            return () => AnonymusSequence(f);
+            return () => AnonymousSequence(f);
         }
 
-        static Func<P, IEnumerator> AnonymusSequenceFactory<P, R>(Func<P, R> f)
+        static Func<P, IEnumerator> AnonymousSequenceFactory<P, R>(Func<P, R> f)
         {
-            return param => AnonymusSequence(() => f(param));
+            return param => AnonymousSequence(() => f(param));
         }
 
         public static IAsyncOp<R> CreateFunc<R>(this Async async, Func<R> f)
         {
-            return async.Create<R>(AnonymusSequenceFactory(f));
+            return async.Create<R>(AnonymousSequenceFactory(f));
         }
 
         public static IAsyncOp<P, R> CreateFunc<P, R>(this Async async, Func<P, R> f)
         {
-            return async.Create<P, R>(AnonymusSequenceFactory(f));
+            return async.Create<P, R>(AnonymousSequenceFactory(f));
         }
 
         public static Coroutine Wait<R>(this IAsyncOpBase<R> asyncOp, MonoBehaviour host)

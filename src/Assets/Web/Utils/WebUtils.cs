@@ -6,11 +6,11 @@ namespace Tornevio.Web
 {
     public static class WebUtils
     {
-        public static Dictionary<string, string> ParseGetParameters(string paramtersString)
+        public static Dictionary<string, string> ParseGetParameters(string parametersString)
         {
             var res = new Dictionary<string, string>();
 
-            var paramsArr = paramtersString.Split('&');
+            var paramsArr = parametersString.Split('&');
 
             foreach(var p in paramsArr)
             {

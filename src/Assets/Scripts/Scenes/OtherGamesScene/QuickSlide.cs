@@ -43,9 +43,9 @@ public class QuickSlide : GEvents.ActionEvent<QuickSlide> {
 		if (up > 0.1f) {
 			result.Add(new MotionInfo { Direction = DirectionType.Up, Value = up });
 		}
-		var donw = Vector2.Dot(-Vector2.up, dirVec);
-		if (donw > 0.1f) {
-			result.Add(new MotionInfo { Direction = DirectionType.Down, Value = donw });
+		var down = Vector2.Dot(-Vector2.up, dirVec);
+		if (down > 0.1f) {
+			result.Add(new MotionInfo { Direction = DirectionType.Down, Value = down });
 		}
 
 		return result;

@@ -34,10 +34,10 @@ public class ScreenScrollHelper : MonoBehaviour {
 
 	float NextPageOffset { get { return 1024; } }
 
-	bool m_isInitilized;
+	bool m_isInitialized;
 	public void InitializeElements() {
-		if (!m_isInitilized) {
-			m_isInitilized = true;
+		if (!m_isInitialized) {
+			m_isInitialized = true;
 
 			for (int i = 0; i < PagesCount; i++) {
 				var frame = new GameObject(Logs.Fmt("FRAME {0}", i),

@@ -32,14 +32,14 @@ namespace Tornevio.Serialization
             return JsonSerializer.Serialize(o);
         }
 
-        public object Deserilaize(string serializedState, Type type)
+        public object Deserialize(string serializedState, Type type)
         {
             return JsonSerializer.DeserializeFromString(serializedState, type);
         }
 
-        public T Deserilaize<T>(string serializedState)
+        public T Deserialize<T>(string serializedState)
         {
-            var result = Deserilaize(serializedState, typeof (T));
+            var result = Deserialize(serializedState, typeof (T));
             if (!(result is T)) throw new InvalidOperationException(Logs.Fmt("Fail to deserialize to type: {0}", typeof(T)));
             return (T)result;
         }
