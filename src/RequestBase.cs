@@ -90,8 +90,7 @@ namespace Tornevio.Network {
 		public string RequestUrl { 
 			get { 
 				var pars = PrepareParameters( RequestParameterMethod.Get );
-				var res = pars.Count <= 0? BaseUrl : Logs.Fmt( "{0}?{1}", BaseUrl, string.Join( "&", pars.ToArray() ) );
-				return res;
+				return pars.Count <= 0? BaseUrl : Logs.Fmt( "{0}?{1}", BaseUrl, string.Join( "&", pars.ToArray() ) );
 			} 
 		}
 

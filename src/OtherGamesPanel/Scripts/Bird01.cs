@@ -66,9 +66,7 @@ public class Bird01 : MonoBehaviour
             Screen.height / 2f + 100f,
             transform.position.z);
 
-        var time = 2f;
-
-        Singleton<iTweenGlobal>.Instance.MoveTo(gameObject, position, new TweenData { Time = time },
+        Singleton<iTweenGlobal>.Instance.MoveTo(gameObject, position, new TweenData { Time = 2f },
             () => Destroy(gameObject));
     }
 }

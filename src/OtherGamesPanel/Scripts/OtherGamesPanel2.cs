@@ -176,7 +176,7 @@ public class OtherGamesPanel2 : Singleton<OtherGamesPanel2>
     {
         get
         {
-            return Mathf.CeilToInt((float) TotalIcons / (float) TotalIconLines);
+            return Mathf.CeilToInt((float) TotalIcons / TotalIconLines);
         }
     }
 
@@ -268,10 +268,10 @@ public class OtherGamesPanel2 : Singleton<OtherGamesPanel2>
         }
         Camera workCamera = uicamera.camera;
         Ray uiRay = workCamera.ScreenPointToRay(ev.Position);
-        var hit2 = Physics.RaycastAll(uiRay);
+        var hits = Physics.RaycastAll(uiRay);
 
         bool close = true;
-        foreach (var raycastHit in hit2)
+        foreach (var raycastHit in hits)
         {
             if (raycastHit.collider.gameObject == Background)
             {

@@ -184,9 +184,9 @@ public class UIOtherGamesPanel : iTweenHelper
         {
             return 0;
         }
-        float dy = position - m_initialPosition;
-        int index = (int)(dy / m_hostPanel.IconOffset);
-        float rest = Mathf.Abs(dy - index * m_hostPanel.IconOffset);
+        float dx = position - m_initialPosition;
+        int index = (int)(dx / m_hostPanel.IconOffset);
+        float rest = Mathf.Abs(dx - index * m_hostPanel.IconOffset);
         index = Mathf.Abs(index);
 
         if (velocity < 0 && rest > 20f)
@@ -249,12 +249,11 @@ public class UIOtherGamesPanel : iTweenHelper
             {
                 m_distances.RemoveAll(d => Time.realtimeSinceStartup - d.Timer >= m_calculationPeriod);
 
-                DistanceEntry dmm = new DistanceEntry()
+                m_distances.Add(new DistanceEntry()
                 {
                     Timer = Time.realtimeSinceStartup,
                     Velocity = (value - m_previous) / m_timer
-                };
-                m_distances.Add(dmm);
+                });
 
                 m_previous = value;
                 m_timer = 0f;

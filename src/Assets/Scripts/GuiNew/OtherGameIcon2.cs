@@ -66,8 +66,7 @@ public class OtherGameIcon2 : MonoBehaviour
         Title = entryData.Title;
         m_status = entryData.Status;
         
-        var mainTexture = entryData.Texture == null ? defaultTexture : entryData.Texture;
-        TextureIcon.mainTexture = mainTexture;
+        TextureIcon.mainTexture = entryData.Texture == null ? defaultTexture : entryData.Texture;
 
         LabelText.text = Title;
 

@@ -22,8 +22,7 @@ public class TapBehaviourHelper : MonoBehaviour {
 			RegionRadius = 5,
 			Filter = (picked) => true,
 			Callback = (allPicked) => {
-				var GamePicked = allPicked != null && allPicked.Length > 0 ? allPicked[0] : null;
-				fn(GamePicked);
+				fn(allPicked != null && allPicked.Length > 0 ? allPicked[0] : null);
 			}
 		});
 	}
