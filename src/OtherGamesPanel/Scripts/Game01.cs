@@ -11,7 +11,7 @@ public class Game01 : Singleton<Game01>
     public SoundSource2 GoodBirdsSound;
     public SoundSource2 WrongBirdsSound;
 
-    Bird01 m_bird1;
+    Bird01 m_firstBird;
 
     void InitializeBirds()
     {
@@ -54,16 +54,16 @@ public class Game01 : Singleton<Game01>
 
         bird.ShowBubble();
 
-        if (m_bird1 == null)
+        if (m_firstBird == null)
         {
-            m_bird1 = bird;
+            m_firstBird = bird;
         }
         else
         {
-            var currentBird = m_bird1;
+            var currentBird = m_firstBird;
             var newBird = bird;
 
-            m_bird1 = null;
+            m_firstBird = null;
 
             if (currentBird.BubbleName == newBird.BubbleName)
             {

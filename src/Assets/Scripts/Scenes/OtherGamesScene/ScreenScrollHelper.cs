@@ -32,7 +32,7 @@ public class ScreenScrollHelper : MonoBehaviour {
 		}
 	}
 
-	float NextPageOffset { get { return 1024; } }
+	float NextPageOffset { get { return GameInfo.DefaultScreenWidth; } }
 
 	bool m_isInitialized;
 	public void InitializeElements() {
