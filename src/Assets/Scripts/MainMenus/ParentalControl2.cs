@@ -193,9 +193,9 @@ public class ParentalControl2 : Singleton<ParentalControl2>
 
         if (!ReferenceEquals(m_callback, null))
         {
-            var temp = m_callback;
+            var callback = m_callback;
             m_callback = null;
-            temp(result);
+            callback(result);
         }
     }
 

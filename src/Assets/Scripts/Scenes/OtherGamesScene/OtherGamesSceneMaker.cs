@@ -125,8 +125,7 @@ public class OtherGamesSceneMaker : Singleton<OtherGamesSceneMaker> {
 		if (allIcons.Length == 0) {
 			return 0;
 		}
-		var fstIcon = allIcons[0];
-		var iconSize = fstIcon.Size;
+		var iconSize = allIcons[0].Size;
 		int index = 0;
 
 		var halfAreaWidth = Area.width / 2;
@@ -171,21 +170,21 @@ public class OtherGamesSceneMaker : Singleton<OtherGamesSceneMaker> {
 			return row;
 		};
 
-		List<IconElement> vs = null;
+		List<IconElement> rowIcons = null;
 		var startHeight = Area.yMax - (iconSize.y / 2 + VSpace);
 		var height = startHeight;
 		int rowIndex = 0;
 		int pageIndex = 1;
 		bool newPage = false;
 
-		while ((vs = makeRow()).Count > 0) {
+		while ((rowIcons = makeRow()).Count > 0) {
 			if (newPage) {
 				newPage = false;
 				pageIndex++;
 			}
 
 			rowIndex++;
-			vs.ForEach((i => i.Position = i.Position + new Vector3(0, height, 0)));
+			rowIcons.ForEach((i => i.Position = i.Position + new Vector3(0, height, 0)));
 			height -= iconSize.y + vSpace;
 			if (height <= Area.yMin) {
 				height = startHeight;
