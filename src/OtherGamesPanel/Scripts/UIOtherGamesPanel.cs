@@ -121,11 +121,11 @@ public class UIOtherGamesPanel : iTweenHelper
         {
             distance = maxDistance;
         }
-        float mt = Mathf.Lerp(motionSpeedSlow, motionSpeedFast, distance / maxDistance);
+        float speed = Mathf.Lerp(motionSpeedSlow, motionSpeedFast, distance / maxDistance);
 
         iTween.MoveTo(gameObject, Utils.Hash(
             "position", newPosition,
-            "speed", mt,
+            "speed", speed,
             "isLocal", true,
             "easetype", easeType,
             "movetopath", false,

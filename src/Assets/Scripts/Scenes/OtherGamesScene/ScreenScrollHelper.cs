@@ -77,11 +77,11 @@ public class ScreenScrollHelper : MonoBehaviour {
 			return;
 		}
 
-		var p0 = GetPagePosition(0);
-		var p1 = GetPagePosition(PagesCount - 1);
+		var firstPage = GetPagePosition(0);
+		var lastPage = GetPagePosition(PagesCount - 1);
 
-		var xPos = Mathf.Clamp(ScrolledObject.position.x, p1.x, p0.x);
-		var ratio = PagesCount > 1 ? (xPos - p1.x) / (p0.x - p1.x) : 1;
+		var xPos = Mathf.Clamp(ScrolledObject.position.x, lastPage.x, firstPage.x);
+		var ratio = PagesCount > 1 ? (xPos - lastPage.x) / (firstPage.x - lastPage.x) : 1;
 		var indicatorWidth = ScreenArea.width / PagesCount;
 		var xMin = ScreenArea.xMin;
 		var xMax = ScreenArea.xMax - indicatorWidth;
@@ -138,9 +138,9 @@ public class ScreenScrollHelper : MonoBehaviour {
 
 		var motions = ev.GetMotions();
 
-		var m0 = motions.Find(m => m.Direction == QuickSlide.DirectionType.Left);
-		var m1 = m0 != null ? null : motions.Find(m => m.Direction == QuickSlide.DirectionType.Right);
-		m_quickSlideMotion = m0 != null ? m0 : m1;
+		var left = motions.Find(m => m.Direction == QuickSlide.DirectionType.Left);
+		var right = left != null ? null : motions.Find(m => m.Direction == QuickSlide.DirectionType.Right);
+		m_quickSlideMotion = left != null ? left : right;
 
 		if (m_quickSlideMotion != null) {
 			HandleDragFinishedOrSlide();
