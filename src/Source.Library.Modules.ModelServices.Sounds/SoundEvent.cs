@@ -38,11 +38,11 @@ namespace Sounds
     [GEvents.EventDescription(HandlerRequirement = GEvents.HandlerRequirementType.Required)]
     public class StopSound: GEvents.ActionEvent<StopSound> 
     {
-        public GuidWrapper GuidWrapper;
+        public GuidWrapper Uid;
 
-        public static void Call(GuidWrapper GuidWrapper)
+        public static void Call(GuidWrapper uid)
         {
-            var e = new StopSound {GuidWrapper = GuidWrapper};
+            var e = new StopSound {Uid = uid};
             GEvents.ActionEvent<StopSound>.Call(e);
         }
     }
@@ -50,14 +50,14 @@ namespace Sounds
     [GEvents.EventDescription(HandlerRequirement = GEvents.HandlerRequirementType.Required)]
     public class SetSoundEventHandler: GEvents.ActionEvent<SetSoundEventHandler> 
     {
-        public Guid GuidWrapper;
+        public Guid Uid;
         public SoundEvent Event;
         public object Param = null;
         public Action Handler = null;
 
-        public static void Call(Guid GuidWrapper, SoundEvent eventType, Action handler)
+        public static void Call(Guid uid, SoundEvent eventType, Action handler)
         {
-            var e = new SetSoundEventHandler {GuidWrapper = GuidWrapper, Event = eventType, Handler = handler};
+            var e = new SetSoundEventHandler {Uid = uid, Event = eventType, Handler = handler};
             GEvents.ActionEvent<SetSoundEventHandler>.Call(e);
         }
     }
@@ -76,11 +76,11 @@ namespace Sounds
     [GEvents.EventDescription(HandlerRequirement = GEvents.HandlerRequirementType.Required)]
     public class GetSoundInfo: GEvents.FuncEvent<GetSoundInfo, SoundInfo> 
     {
-        public Guid GuidWrapper = Guid.Empty;
+        public Guid Uid = Guid.Empty;
 
-        public static SoundInfo Call(Guid GuidWrapper)
+        public static SoundInfo Call(Guid uid)
         {
-            var e = new GetSoundInfo {GuidWrapper = GuidWrapper};
+            var e = new GetSoundInfo {Uid = uid};
             return GEvents.FuncEvent<GetSoundInfo, SoundInfo>.Call(e);
         }
     }
@@ -88,11 +88,11 @@ namespace Sounds
     [GEvents.EventDescription(HandlerRequirement = GEvents.HandlerRequirementType.Required)]
     public class GetSoundParametersControl: GEvents.FuncEvent<GetSoundParametersControl, ISoundParametersControl> 
     {
-        public Guid GuidWrapper = Guid.Empty;
+        public Guid Uid = Guid.Empty;
 
-        public static ISoundParametersControl Call(Guid GuidWrapper)
+        public static ISoundParametersControl Call(Guid uid)
         {
-            var e = new GetSoundParametersControl {GuidWrapper = GuidWrapper};
+            var e = new GetSoundParametersControl {Uid = uid};
             return GEvents.FuncEvent<GetSoundParametersControl, ISoundParametersControl>.Call(e);
         }
     }
@@ -147,13 +147,13 @@ namespace Sounds
     public class SoundStarted: GEvents.ActionEvent<SoundStarted> 
     {
         public string Channel = null;
-        public Guid GuidWrapper = Guid.Empty;
+        public Guid Uid = Guid.Empty;
     }
     
     [GEvents.EventDescription(HandlerRequirement = GEvents.HandlerRequirementType.NotRequired)]
     public class SoundStoped: GEvents.ActionEvent<SoundStoped> 
     {
         public string Channel = null;
-        public Guid GuidWrapper = Guid.Empty;
+        public Guid Uid = Guid.Empty;
     }
 }

@@ -91,7 +91,7 @@ public class SoundChannel2 : MonoBehaviour
     {
         m_processed.Add(processor);
     
-        var startedEvent = new SoundStarted {Channel = ChannelName, GuidWrapper = processor.PlaybackUid};
+        var startedEvent = new SoundStarted {Channel = ChannelName, Uid = processor.PlaybackUid};
         GEvents.ActionEvent<SoundStarted>.Call(startedEvent);
 
         if (!m_processingIsStarted)
@@ -325,7 +325,7 @@ public class SoundChannel2 : MonoBehaviour
                     }
                 });
 
-            var stopedEvent = new SoundStoped {Channel = m_channel.ChannelName, GuidWrapper = PlaybackUid};
+            var stopedEvent = new SoundStoped {Channel = m_channel.ChannelName, Uid = PlaybackUid};
             GEvents.ActionEvent<SoundStoped>.Call(stopedEvent);
             ClearProcessing();
         }
@@ -365,7 +365,7 @@ public class SoundChannel2 : MonoBehaviour
             set { Processor.Pitch = value; }
         }
 
-        Guid ISoundParametersControl.GuidWrapper
+        Guid ISoundParametersControl.Uid
         {
             get { return m_playbackUid; }
         }

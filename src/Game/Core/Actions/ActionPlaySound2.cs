@@ -78,7 +78,7 @@ public class ActionPlaySound2 : ActionBase, Sounds.ISoundPlaybackControl
     {
         m_currentSounds.ForEach( ( guid ) =>
             {
-                var request = new Sounds.StopSound{ GuidWrapper = guid };
+                var request = new Sounds.StopSound{ Uid = guid };
                 Utils.SafeActionEvent( request );
             } );
     }

@@ -17,7 +17,7 @@ public class SoundManager2 : MonoBehaviour
 {
     private class SoundEntry
     {
-        public GuidWrapper GuidWrapper;
+        public GuidWrapper Uid;
         public SoundChannel2 Channel;
     }
 
@@ -140,7 +140,7 @@ public class SoundManager2 : MonoBehaviour
     [EventHandler]
     private GuidWrapper HandleStartSound(Sounds.StartSound ev)
     {
-        GuidWrapper GuidWrapper = GuidWrapper.Empty;
+        GuidWrapper uid = GuidWrapper.Empty;
 
         if (ev.Repeats != 0)
         {
@@ -157,37 +157,37 @@ public class SoundManager2 : MonoBehaviour
                 }
                 else
                 {
-                    GuidWrapper = GuidWrapper.Wrap(ch.StartSound(ev.Sound, ev.Volume, ev.Pitch, ev.Repeats));
-                    if (GuidWrapper.IsEmpty)
+                    uid = GuidWrapper.Wrap(ch.StartSound(ev.Sound, ev.Volume, ev.Pitch, ev.Repeats));
+                    if (uid.IsEmpty)
                     {
                         Debug.LogWarning(Logs.Fmt("Sound session not started on '{0}' for '{1}'", ch.ChannelName, ev.Sound));
                         return GuidWrapper.Empty;
                     }
 
-                    if (!m_sounds.Exists(entry => entry.GuidWrapper == GuidWrapper))
-                        m_sounds.Add( new SoundEntry() { GuidWrapper = GuidWrapper, Channel = ch } );
+                    if (!m_sounds.Exists(entry => entry.Uid == uid))
+                        m_sounds.Add( new SoundEntry() { Uid = uid, Channel = ch } );
                 }
             }
         }
         else
             Debug.LogWarning(Logs.Fmt("Call Sound.StartSound '{0}', but repeats is 0 - sound isn't started", ev.Sound));
 
-        return GuidWrapper;
+        return uid;
     }
 
     [EventHandler]
     private void HandleSoundStoped(Sounds.SoundStoped ev)
     {
-        m_sounds.RemoveAll(entry => ((Guid)entry.GuidWrapper == ev.GuidWrapper));
+        m_sounds.RemoveAll(entry => ((Guid)entry.Uid == ev.Uid));
     }
 
-    private SoundChannel2 GetChannelOfSound(Guid GuidWrapper)
+    private SoundChannel2 GetChannelOfSound(Guid uid)
     {
-        SoundEntry  entry = m_sounds.Find(e => (Guid)e.GuidWrapper == GuidWrapper);
+        SoundEntry  entry = m_sounds.Find(e => (Guid)e.Uid == uid);
         SoundChannel2 ch  = (entry != null) ? entry.Channel : null;
 
         if (ch == null)
-            throw new ArgumentException(string.Format("Attempt to stop sound '{0}', but manager don't know their channel", GuidWrapper));
+            throw new ArgumentException(string.Format("Attempt to stop sound '{0}', but manager don't know their channel", uid));
 
         return ch;
     }
@@ -195,38 +195,38 @@ public class SoundManager2 : MonoBehaviour
     [EventHandler]
     private void HandleStopSound(Sounds.StopSound ev)
     {
-        if ((Guid)ev.GuidWrapper == Guid.Empty)
+        if ((Guid)ev.Uid == Guid.Empty)
             return;
 
-        SoundChannel2 ch = GetChannelOfSound((Guid)ev.GuidWrapper);
-        ch.StopSound((Guid)ev.GuidWrapper);
+        SoundChannel2 ch = GetChannelOfSound((Guid)ev.Uid);
+        ch.StopSound((Guid)ev.Uid);
     }
 
     [EventHandler]
     private void SetSoundEventHandler(Sounds.SetSoundEventHandler ev)
     {
-        if (ev.GuidWrapper == Guid.Empty)
+        if (ev.Uid == Guid.Empty)
         {
             Debug.LogWarning(Logs.Fmt("Attempt to set event handler '{0}' on not started sound session", ev.Event));
             return;
         }
 
-        SoundChannel2 ch = GetChannelOfSound(ev.GuidWrapper);
-        ch.SetSoundEventHandler(ev.GuidWrapper, ev.Event, ev.Handler);
+        SoundChannel2 ch = GetChannelOfSound(ev.Uid);
+        ch.SetSoundEventHandler(ev.Uid, ev.Event, ev.Handler);
     }
 
     [EventHandler]
     private Sounds.SoundInfo HandleGetSoundInfo(Sounds.GetSoundInfo ev)
     {
         Sounds.SoundInfo si = null;
-        if (ev.GuidWrapper == Guid.Empty)
+        if (ev.Uid == Guid.Empty)
         {
             Debug.LogWarning("Attempt to get sound info on not started sound session");
         }
         else
         {
-            SoundChannel2 ch = GetChannelOfSound(ev.GuidWrapper);
-            si = ch.GetInfo(ev.GuidWrapper);
+            SoundChannel2 ch = GetChannelOfSound(ev.Uid);
+            si = ch.GetInfo(ev.Uid);
         }
         return si;
     }
@@ -235,17 +235,17 @@ public class SoundManager2 : MonoBehaviour
     private Sounds.ISoundParametersControl HandleGetSoundParametersControl(Sounds.GetSoundParametersControl ev)
     {
         Sounds.ISoundParametersControl spc = null;
-        if (ev.GuidWrapper == Guid.Empty)
+        if (ev.Uid == Guid.Empty)
         {
             Debug.LogWarning("Attempt to get sound parameters control on not started sound session");
         }
         else
         {
-            SoundChannel2 ch = GetChannelOfSound(ev.GuidWrapper);
-            spc = ch.GetParametersControl(ev.GuidWrapper);
+            SoundChannel2 ch = GetChannelOfSound(ev.Uid);
+            spc = ch.GetParametersControl(ev.Uid);
             if (spc == null)
             {
-                Debug.LogWarning( Logs.Fmt("Channel return NULL for GetParametersControl. Possible sound '{0}' is already stoped", ev.GuidWrapper));
+                Debug.LogWarning( Logs.Fmt("Channel return NULL for GetParametersControl. Possible sound '{0}' is already stoped", ev.Uid));
             }
         }
         return spc;

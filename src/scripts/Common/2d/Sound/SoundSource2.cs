@@ -37,7 +37,7 @@ public class SoundSource2: MonoBehaviour
 
     public void Play(Action stopedCallback)
     {
-        if (m_GuidWrappers.Count == 0 || AllowMultiple)
+        if (m_uids.Count == 0 || AllowMultiple)
         {
             Sounds.StartSound s = new Sounds.StartSound();
             s.Channel = Channel;
@@ -45,10 +45,10 @@ public class SoundSource2: MonoBehaviour
             s.Repeats = Repeats;
             s.Volume = Volume;
             s.Pitch = Pitch;
-            GuidWrapper GuidWrapper = Sounds.StartSound.Call(s);
+            GuidWrapper uid = Sounds.StartSound.Call(s);
 
-            m_GuidWrappers.Add(GuidWrapper);
-            Sounds.SetSoundEventHandler.Call((Guid)GuidWrapper, Sounds.SoundEvent.Stoped, () =>
+            m_uids.Add(uid);
+            Sounds.SetSoundEventHandler.Call((Guid)uid, Sounds.SoundEvent.Stoped, () =>
             {
                 if (this == null)
                     return;
@@ -56,7 +56,7 @@ public class SoundSource2: MonoBehaviour
                 if (stopedCallback != null)
                     stopedCallback();
 
-                m_GuidWrappers.Remove(GuidWrapper);
+                m_uids.Remove(uid);
             });
         }
         else if (stopedCallback != null)
@@ -65,29 +65,29 @@ public class SoundSource2: MonoBehaviour
 
     public bool IsPlaying 
     { 
-        get { return m_GuidWrappers.Count > 0; } 
+        get { return m_uids.Count > 0; } 
     }
 
     public void Stop()
     {
-        if (m_GuidWrappers.Count == 0)
+        if (m_uids.Count == 0)
             return;
 
-        List<GuidWrapper> uids = new List<GuidWrapper>(m_GuidWrappers);
+        List<GuidWrapper> uids = new List<GuidWrapper>(m_uids);
         uids.ForEach(uid => Sounds.StopSound.Call(uid));
     }
 
-    public Guid GuidWrapper
+    public Guid Uid
     {
-        get { return (m_GuidWrappers.Count > 0) ? (Guid)m_GuidWrappers[0] : Guid.Empty; }
+        get { return (m_uids.Count > 0) ? (Guid)m_uids[0] : Guid.Empty; }
     }
 
     public Sounds.ISoundParametersControl GetParametersControl()
     {
-        if (GuidWrapper == Guid.Empty)
+        if (Uid == Guid.Empty)
             throw new Exception(Logs.Fmt("Can't obtain parameters control for sound that not is playing '{0}'", gameObject));
 
-        return Sounds.GetSoundParametersControl.Call(GuidWrapper);
+        return Sounds.GetSoundParametersControl.Call(Uid);
     }
 
     private void OnDisable()
@@ -98,12 +98,12 @@ public class SoundSource2: MonoBehaviour
         }
         catch(Exception)
         {
-            m_GuidWrappers.Clear();
+            m_uids.Clear();
         }
     }
     #endregion
 
     #region Fields
-    private List<GuidWrapper> m_GuidWrappers = new List<GuidWrapper>();
+    private List<GuidWrapper> m_uids = new List<GuidWrapper>();
     #endregion
 }

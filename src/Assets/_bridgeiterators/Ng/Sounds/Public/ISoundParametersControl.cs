@@ -4,7 +4,7 @@ namespace Sounds {
 	public interface ISoundParametersControl {
 		float Volume { get; set; }
 		float Pitch { get; set; }
-		System.Guid GuidWrapper { get; }
+		System.Guid Uid { get; }
 		bool IsPlaying { get; }
 	}
 }
