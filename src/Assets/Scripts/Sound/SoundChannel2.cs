@@ -425,7 +425,7 @@ public class SoundChannel2 : MonoBehaviour
 
     void UpdateVolume()
     {
-        m_processed.ForEach(p => { (p as SoundProcessor).UpdateVolume(); });
+        m_processed.ForEach(p => { p.UpdateVolume(); });
     }
 
     float Volume

@@ -16,8 +16,8 @@ public class SlideChanger : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-        ( Texture1 as UIWidget ).gameObject.SetActive( true );  //enable Textures
-        ( Texture2 as UIWidget ).gameObject.SetActive( true );
+        Texture1.gameObject.SetActive( true );  //enable Textures
+        Texture2.gameObject.SetActive( true );
 
         Texture1.alpha = 1.0f;  //set current texture is visible
         Texture2.alpha = 0.0f;  //set next texture is hide

@@ -141,9 +141,9 @@ public class PageInterfaceData : MonoBehaviour
 			ev.Sound = EndTaleSound;
 			GuidWrapper sound = Sounds.StartSound.Call(ev);
 			
-			if((Guid)sound != Guid.Empty)
+			if(sound != Guid.Empty)
 			{
-				Sounds.SetSoundEventHandler.Call((Guid)sound, Sounds.SoundEvent.Stoped, () => { waitForSpeech = false; });
+				Sounds.SetSoundEventHandler.Call(sound, Sounds.SoundEvent.Stoped, () => { waitForSpeech = false; });
 			} 
 			else 
 			{

@@ -178,12 +178,12 @@ public class SoundManager2 : MonoBehaviour
     [EventHandler]
     private void HandleSoundStoped(Sounds.SoundStoped ev)
     {
-        m_sounds.RemoveAll(entry => ((Guid)entry.Uid == ev.Uid));
+        m_sounds.RemoveAll(entry => (entry.Uid == ev.Uid));
     }
 
     private SoundChannel2 GetChannelOfSound(Guid uid)
     {
-        SoundEntry  entry = m_sounds.Find(e => (Guid)e.Uid == uid);
+        SoundEntry  entry = m_sounds.Find(e => e.Uid == uid);
         SoundChannel2 ch  = (entry != null) ? entry.Channel : null;
 
         if (ch == null)
@@ -195,11 +195,11 @@ public class SoundManager2 : MonoBehaviour
     [EventHandler]
     private void HandleStopSound(Sounds.StopSound ev)
     {
-        if ((Guid)ev.Uid == Guid.Empty)
+        if (ev.Uid == Guid.Empty)
             return;
 
-        SoundChannel2 ch = GetChannelOfSound((Guid)ev.Uid);
-        ch.StopSound((Guid)ev.Uid);
+        SoundChannel2 ch = GetChannelOfSound(ev.Uid);
+        ch.StopSound(ev.Uid);
     }
 
     [EventHandler]

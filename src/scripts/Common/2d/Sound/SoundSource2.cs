@@ -48,7 +48,7 @@ public class SoundSource2: MonoBehaviour
             GuidWrapper uid = Sounds.StartSound.Call(s);
 
             m_uids.Add(uid);
-            Sounds.SetSoundEventHandler.Call((Guid)uid, Sounds.SoundEvent.Stoped, () =>
+            Sounds.SetSoundEventHandler.Call(uid, Sounds.SoundEvent.Stoped, () =>
             {
                 if (this == null)
                     return;
@@ -79,7 +79,7 @@ public class SoundSource2: MonoBehaviour
 
     public Guid Uid
     {
-        get { return (m_uids.Count > 0) ? (Guid)m_uids[0] : Guid.Empty; }
+        get { return (m_uids.Count > 0) ? m_uids[0] : Guid.Empty; }
     }
 
     public Sounds.ISoundParametersControl GetParametersControl()
