@@ -80,7 +80,7 @@ public class ServiceText : MonoBehaviour
   }
 
   [GEvents.EventHandler]
-  void HandleFadeOutDone(Page.PageAppear ev)
+  void HandlePageAppear(Page.PageAppear ev)
   {
     if (TaskText != null)
     {

@@ -137,7 +137,7 @@ public class PageInterfaceData : MonoBehaviour
 		if(waitForSpeech)
 		{
 			var ev = new Sounds.StartSound();
-			ev.Channel = "TellerSpeech";
+			ev.Channel = TellerControl.TellerSpeechChannel;
 			ev.Sound = EndTaleSound;
 			GuidWrapper sound = Sounds.StartSound.Call(ev);
 			
