@@ -31,9 +31,7 @@ public class SceneLoader : MonoBehaviour
 	{
 		get
 		{
-			SimplePlatform platform = SimplePlatform.Any;
-			platform = Singleton<GameInfo>.Instance.SimulatedPlatform.ForScreenPlacement;
-			return platform;			
+			return Singleton<GameInfo>.Instance.SimulatedPlatform.ForScreenPlacement;
 		}
 	}
 	

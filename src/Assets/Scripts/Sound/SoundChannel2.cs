@@ -52,11 +52,11 @@ public class SoundChannel2 : MonoBehaviour
 
         if (IsSingleSound)
         {
-            SoundProcessor existingSoundInfo = m_processed.Find(proc => { return proc.Sound == sound; });
+            SoundProcessor existingProcessor = m_processed.Find(proc => { return proc.Sound == sound; });
 
-            if (existingSoundInfo != null)
+            if (existingProcessor != null)
             {
-                playbackUid = existingSoundInfo.PlaybackUid;
+                playbackUid = existingProcessor.PlaybackUid;
             }
             else
             {
@@ -67,21 +67,21 @@ public class SoundChannel2 : MonoBehaviour
         {
             if (!AllowSoundsDuplication)
             {
-                SoundProcessor existingSoundInfo = m_processed.Find(proc => { return proc.Sound == sound; });
+                SoundProcessor existingProcessor = m_processed.Find(proc => { return proc.Sound == sound; });
 
-                if (existingSoundInfo != null)
+                if (existingProcessor != null)
                 {
-                    playbackUid = existingSoundInfo.PlaybackUid;
+                    playbackUid = existingProcessor.PlaybackUid;
                 }
             }
         }
 
         if (playbackUid == Guid.Empty)
         {
-            SoundProcessor processsor = GetFreeProcessor();
-            processsor.InitializeProcessor(sound, volume, pitch, repeats);
-            StartProcess(processsor);
-            playbackUid = processsor.PlaybackUid;
+            SoundProcessor processor = GetFreeProcessor();
+            processor.InitializeProcessor(sound, volume, pitch, repeats);
+            StartProcess(processor);
+            playbackUid = processor.PlaybackUid;
         }
     
         return playbackUid;

@@ -48,13 +48,13 @@ public class PagesControl : Singleton<PagesControl>
     {
         var buttonObjects = new List<GameObject>();
 
-        Func<GameObject, int, GameObject> createButton = (prefab, sceneIdex) =>
+        Func<GameObject, int, GameObject> createButton = (prefab, sceneIndex) =>
         {
             var btnObj = (GameObject) Instantiate(prefab);
             btnObj.transform.parent = transform;
             var pageSwitcher = btnObj.GetOrAddComponent<PageSwitcher>();
             btnObj.GetOrAddComponent<DefaultMouseInteraction>();
-            pageSwitcher.SetSceneIndex(sceneIdex);
+            pageSwitcher.SetSceneIndex(sceneIndex);
             buttonObjects.Add(btnObj);
             return btnObj;
         };

@@ -165,11 +165,11 @@ public class PageSwitcher : MonoBehaviour
 		}
 	}
 	
-	public void ReplaceSprite(exAtlas atals, int atlasIndex)
+	public void ReplaceSprite(exAtlas atlas, int atlasIndex)
 	{
 		gameObject.SafeAccessComponent<exSprite>(sprite =>
 		{
-			sprite.SetSprite(atals, atlasIndex);
+			sprite.SetSprite(atlas, atlasIndex);
 			sprite.customSize = false;
 		});
 	}
