@@ -37,7 +37,7 @@ public class ScreenFader : MonoBehaviour
   public float FadeTime = 0.5f;
   public float InitialFadeDelay = 0.5f;
 
-  void Intialize()
+  void Initialize()
   {
     Camera cam = Camera.main;
     float planeHeight = cam.orthographicSize * 2.2f;
@@ -58,7 +58,7 @@ public class ScreenFader : MonoBehaviour
 
   IEnumerator Start()
   {
-    Intialize();
+    Initialize();
 
     if (InitialFadeDelay > 0.0f)
     {

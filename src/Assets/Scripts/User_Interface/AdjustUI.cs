@@ -3,11 +3,11 @@ using UnityEngine;
 [RequireComponent(typeof(UIRoot))]
 public class AdjustUI : MonoBehaviour {
 	
-	private float m_intialHeight;
+	private float m_initialHeight;
 	// Use this for initialization
 	void Start () {
 		UIRoot root = GetComponent<UIRoot>();
-		m_intialHeight = root.manualHeight;
+		m_initialHeight = root.manualHeight;
 		AdjustScreen();
 	}
 	

@@ -91,7 +91,7 @@ public class HelpControl : MonoBehaviour
 	}
 
 	[GEvents.EventHandler]
-	private void HandleHelpevent(HelpEvent ev)
+	private void HandleHelpEvent(HelpEvent ev)
 	{
 		switch(ev.Event)
 		{
