@@ -52,11 +52,11 @@ public class SoundChannel2 : MonoBehaviour
 
         if (IsSingleSound)
         {
-            SoundProcessor existingSoundInfo = m_processed.Find(proc => { return proc.Sound == sound; });
+            SoundProcessor existingProcessor = m_processed.Find(proc => { return proc.Sound == sound; });
 
-            if (existingSoundInfo != null)
+            if (existingProcessor != null)
             {
-                playbackUid = existingSoundInfo.PlaybackUid;
+                playbackUid = existingProcessor.PlaybackUid;
             }
             else
             {
@@ -67,21 +67,21 @@ public class SoundChannel2 : MonoBehaviour
         {
             if (!AllowSoundsDuplication)
             {
-                SoundProcessor existingSoundInfo = m_processed.Find(proc => { return proc.Sound == sound; });
+                SoundProcessor existingProcessor = m_processed.Find(proc => { return proc.Sound == sound; });
 
-                if (existingSoundInfo != null)
+                if (existingProcessor != null)
                 {
-                    playbackUid = existingSoundInfo.PlaybackUid;
+                    playbackUid = existingProcessor.PlaybackUid;
                 }
             }
         }
 
         if (playbackUid == Guid.Empty)
         {
-            SoundProcessor processsor = GetFreeProcessor();
-            processsor.InitializeProcessor(sound, volume, pitch, repeats);
-            StartProcess(processsor);
-            playbackUid = processsor.PlaybackUid;
+            SoundProcessor processor = GetFreeProcessor();
+            processor.InitializeProcessor(sound, volume, pitch, repeats);
+            StartProcess(processor);
+            playbackUid = processor.PlaybackUid;
         }
     
         return playbackUid;
@@ -91,7 +91,7 @@ public class SoundChannel2 : MonoBehaviour
     {
         m_processed.Add(processor);
     
-        var startedEvent = new SoundStarted {Channel = ChannelName, GuidWrapper = processor.PlaybackUid};
+        var startedEvent = new SoundStarted {Channel = ChannelName, Uid = processor.PlaybackUid};
         GEvents.ActionEvent<SoundStarted>.Call(startedEvent);
 
         if (!m_processingIsStarted)
@@ -325,7 +325,7 @@ public class SoundChannel2 : MonoBehaviour
                     }
                 });
 
-            var stopedEvent = new SoundStoped {Channel = m_channel.ChannelName, GuidWrapper = PlaybackUid};
+            var stopedEvent = new SoundStoped {Channel = m_channel.ChannelName, Uid = PlaybackUid};
             GEvents.ActionEvent<SoundStoped>.Call(stopedEvent);
             ClearProcessing();
         }
@@ -365,7 +365,7 @@ public class SoundChannel2 : MonoBehaviour
             set { Processor.Pitch = value; }
         }
 
-        Guid ISoundParametersControl.GuidWrapper
+        Guid ISoundParametersControl.Uid
         {
             get { return m_playbackUid; }
         }
@@ -425,7 +425,7 @@ public class SoundChannel2 : MonoBehaviour
 
     void UpdateVolume()
     {
-        m_processed.ForEach(p => { (p as SoundProcessor).UpdateVolume(); });
+        m_processed.ForEach(p => { p.UpdateVolume(); });
     }
 
     float Volume

@@ -137,13 +137,13 @@ public class PageInterfaceData : MonoBehaviour
 		if(waitForSpeech)
 		{
 			var ev = new Sounds.StartSound();
-			ev.Channel = "TellerSpeech";
+			ev.Channel = TellerControl.TellerSpeechChannel;
 			ev.Sound = EndTaleSound;
 			GuidWrapper sound = Sounds.StartSound.Call(ev);
 			
-			if((Guid)sound != Guid.Empty)
+			if(sound != Guid.Empty)
 			{
-				Sounds.SetSoundEventHandler.Call((Guid)sound, Sounds.SoundEvent.Stoped, () => { waitForSpeech = false; });
+				Sounds.SetSoundEventHandler.Call(sound, Sounds.SoundEvent.Stoped, () => { waitForSpeech = false; });
 			} 
 			else 
 			{
