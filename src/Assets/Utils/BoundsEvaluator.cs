@@ -23,7 +23,7 @@ public static class BoundsEvaluator
     /// <summary>
     /// The world box that the orthographic camera sees
     /// </summary>
-    public static Bounds GetOrthoCameraBonds(Camera camera)
+    public static Bounds GetOrthoCameraBounds(Camera camera)
     {
         var t = camera.transform;
         float height = camera.orthographicSize * 2f;

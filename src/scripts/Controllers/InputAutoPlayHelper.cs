@@ -39,8 +39,8 @@ public class InputAutoPlayHelper : MonoBehaviour
 
     public void StopScript()
     {
-        var deviceData = new TouchController.GetDeivceInstance { DeviceType = typeof(InputDeviceAutoPlayer) };
-        InputDeviceAutoPlayer inputDeviceAutoPlayer = (InputDeviceAutoPlayer)GEvents.FuncEvent<TouchController.GetDeivceInstance, TouchController.InputDevice>.Call(deviceData);
+        var deviceData = new TouchController.GetDeviceInstance { DeviceType = typeof(InputDeviceAutoPlayer) };
+        InputDeviceAutoPlayer inputDeviceAutoPlayer = (InputDeviceAutoPlayer)GEvents.FuncEvent<TouchController.GetDeviceInstance, TouchController.InputDevice>.Call(deviceData);
         inputDeviceAutoPlayer.StopScript();
     }
 
@@ -67,8 +67,8 @@ public class InputAutoPlayHelper : MonoBehaviour
             }
 
             var scriptText = InputScript.text;
-            var deviceData = new TouchController.GetDeivceInstance { DeviceType = typeof(InputDeviceAutoPlayer) };
-            InputDeviceAutoPlayer inputDeviceAutoPlayer = (InputDeviceAutoPlayer)GEvents.FuncEvent<TouchController.GetDeivceInstance, TouchController.InputDevice>.Call(deviceData);
+            var deviceData = new TouchController.GetDeviceInstance { DeviceType = typeof(InputDeviceAutoPlayer) };
+            InputDeviceAutoPlayer inputDeviceAutoPlayer = (InputDeviceAutoPlayer)GEvents.FuncEvent<TouchController.GetDeviceInstance, TouchController.InputDevice>.Call(deviceData);
             if (inputDeviceAutoPlayer != null)
             {
                 if (HelpingHand != null)

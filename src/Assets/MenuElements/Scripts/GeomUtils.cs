@@ -46,14 +46,14 @@ public static class GeomUtils {
 	}
 
 	public static MeshData CreatePlaneMeshData( float width, float height ) {
-		float halfWith = width / 2.0f, halfHeight = height / 2.0f;
+		float halfWidth = width / 2.0f, halfHeight = height / 2.0f;
 
 		MeshData data = new MeshData();
 		data.positions = new Vector3[] {
-			new Vector3( -halfWith, -halfHeight, 0 ),
-			new Vector3( -halfWith, halfHeight, 0 ),
-			new Vector3( halfWith, halfHeight, 0 ),
-			new Vector3( halfWith, -halfHeight, 0 )
+			new Vector3( -halfWidth, -halfHeight, 0 ),
+			new Vector3( -halfWidth, halfHeight, 0 ),
+			new Vector3( halfWidth, halfHeight, 0 ),
+			new Vector3( halfWidth, -halfHeight, 0 )
 		};
 
 		data.normals = new Vector3[] {

@@ -87,10 +87,10 @@ public class VirtualPlaneHelper : MonoBehaviour
     {
         if(m_lastResult == null) return;
 
-        const float discancle = 50f;        
+        const float distance = 50f;        
         var normalizedDepth = m_lastResult.VirtualDepth;
         var value = Mathf.Clamp01(1f - normalizedDepth + 0.2f);
         Gizmos.color = !m_lastResult.InRegion ? Color.red : Color.green;
-        Gizmos.DrawWireSphere(m_lastResult.WorldPosition, value * discancle);
+        Gizmos.DrawWireSphere(m_lastResult.WorldPosition, value * distance);
     }
 }

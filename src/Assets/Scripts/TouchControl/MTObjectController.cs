@@ -33,7 +33,7 @@ public class MTObjectController : MonoBehaviour
     }
 
     [EventHandler]
-    private void HandlePreviewMTTrasform(MTBehaviour.PreviewUpdatedTransform ev)
+    private void HandlePreviewMTTransform(MTBehaviour.PreviewUpdatedTransform ev)
     {
         var m = m_preTransform * ev.CurrentMatrix * m_preTransform.inverse;
         var ss = new TransformState(m);

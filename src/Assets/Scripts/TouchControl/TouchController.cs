@@ -13,21 +13,21 @@ public class TouchController : MonoBehaviour
 
     public static T GetDevice<T>() where T : InputDevice
     {
-        var dev = GetDeivceInstance.Call<T>();
+        var dev = GetDeviceInstance.Call<T>();
         if (dev == null)
         {
             GEvents.ActionEvent<RegisterDevice>.Call(new RegisterDevice()
             {
                 DeviceType = typeof(T)
             });
-            dev = GetDeivceInstance.Call<T>();
+            dev = GetDeviceInstance.Call<T>();
         }
         return dev;
     }
 
     private void Start()
     {
-        var _dev = new InputDevceMouse();
+        var _dev = new InputDeviceMouse();
         m_devices.Add(_dev);
 
         m_devices.ForEach(dev =>
@@ -173,17 +173,17 @@ public class TouchController : MonoBehaviour
     #region events
 
     [EventDescription(HandlerRequirement = HandlerRequirementType.Required)]
-    public class GetDeivceInstance : FuncEvent<GetDeivceInstance, InputDevice>
+    public class GetDeviceInstance : FuncEvent<GetDeviceInstance, InputDevice>
     {
         public Type DeviceType;
 
         public static T Call<T>() where T : InputDevice
         {
-            var evt = new GetDeivceInstance()
+            var evt = new GetDeviceInstance()
             {
                 DeviceType = typeof (T)
             };
-            return (T) FuncEvent<GetDeivceInstance, InputDevice>.Call(evt);
+            return (T) FuncEvent<GetDeviceInstance, InputDevice>.Call(evt);
         }
     }
 
@@ -207,7 +207,7 @@ public class TouchController : MonoBehaviour
     }
 
     [EventHandler]
-    private InputDevice HandleGetDeivceInstance(GetDeivceInstance ev)
+    private InputDevice HandleGetDeviceInstance(GetDeviceInstance ev)
     {
         return m_devices.Find(d => d.GetType() == ev.DeviceType);
     }

@@ -30,7 +30,7 @@ public class BindToScreenSide : MonoBehaviour
 	void Awake()
 	{
 		var camera = Camera.main;
-		var screenBounds = BoundsEvaluator.GetOrthoCameraBonds(camera);
+		var screenBounds = BoundsEvaluator.GetOrthoCameraBounds(camera);
 		var objBounds = BoundsEvaluator.GetBounds(gameObject);
 
 		if (objBounds.center.x > screenBounds.center.x)
@@ -75,7 +75,7 @@ public class BindToScreenSide : MonoBehaviour
 	void PrepareForPosition(Vector3 pos)
 	{
 		var camera = Camera.main;
-		var screenBounds = BoundsEvaluator.GetOrthoCameraBonds(camera);
+		var screenBounds = BoundsEvaluator.GetOrthoCameraBounds(camera);
 		
 		var screenSize = new Vector2(GameInfo.DefaultScreenWidth, GameInfo.DefaultScreenHeight);
 		var wx2 = (screenSize.x / 2);
@@ -101,7 +101,7 @@ public class BindToScreenSide : MonoBehaviour
 			return;
 
 		var camera = Camera.main;
-		var screenBounds = BoundsEvaluator.GetOrthoCameraBonds(camera);
+		var screenBounds = BoundsEvaluator.GetOrthoCameraBounds(camera);
 		
 		var pos = transform.position;
 		

@@ -208,7 +208,7 @@ public partial class GEvents : IGEventsInternal
         Result result = default(Result);
         if (safeList == null || safeList.Count == 0)
         {
-            switch (GetHandlerRequirment(typeof(XEvent)))
+            switch (GetHandlerRequirement(typeof(XEvent)))
             {
                 case HandlerRequirementType.Default:
                     Debug.LogWarning(Logs.Fmt("No Subscribers for '{0}' - event !", typeof(XEvent)));
@@ -579,7 +579,7 @@ public partial class GEvents : IGEventsInternal
     /// <summary>
     /// Get handler requirment type from event type by custom attribute
     /// </summary>
-    private static HandlerRequirementType GetHandlerRequirment(Type eventType)
+    private static HandlerRequirementType GetHandlerRequirement(Type eventType)
     {
         object[] attrib = eventType.GetCustomAttributes(typeof(EventDescriptionAttribute), true);
         if (attrib == null || attrib.Length == 0)

@@ -13,19 +13,19 @@ public partial class iTweenGlobal : Singleton<iTweenGlobal>
 	/// <param name="data">Data.</param>
 	private Hashtable PrepareParameters(TweenData data, System.Action done)
 	{
-		Hashtable arguents = new Hashtable();
-		arguents.Add("easetype", data.Easy);
+		Hashtable arguments = new Hashtable();
+		arguments.Add("easetype", data.Easy);
 		if (done != null) 
 		{
-			arguents.Add("oncompletetarget", gameObject);
-			arguents.Add("oncompleteparams", done);
-			arguents.Add("oncomplete", "iTweenDone");
+			arguments.Add("oncompletetarget", gameObject);
+			arguments.Add("oncompleteparams", done);
+			arguments.Add("oncomplete", "iTweenDone");
 		}
 		if (data.OnUpdate != null) 
 		{
-			arguents.Add("onupdate", "iTweenUpdate");
-			arguents.Add("onupdatetarget", gameObject);
-			arguents.Add("onupdateparams", data.OnUpdate);
+			arguments.Add("onupdate", "iTweenUpdate");
+			arguments.Add("onupdatetarget", gameObject);
+			arguments.Add("onupdateparams", data.OnUpdate);
 		}
 		if (data.Speed <= 0.0f)
 		{
@@ -35,14 +35,14 @@ public partial class iTweenGlobal : Singleton<iTweenGlobal>
 			} 
 			else 
 			{
-				arguents.Add("time", data.Time);
+				arguments.Add("time", data.Time);
 			}
 		} 
 		else 
 		{
-			arguents.Add("speed", data.Speed);
+			arguments.Add("speed", data.Speed);
 		}
-		return arguents;
+		return arguments;
 	}
 	
 	/// <summary>
@@ -54,9 +54,9 @@ public partial class iTweenGlobal : Singleton<iTweenGlobal>
 	/// <param name="done">Done callback.</param>
 	public void MoveTo(GameObject o, UnityEngine.Vector3 position, TweenData data, System.Action done)
 	{
-		Hashtable arguents = PrepareParameters(data, done);
-		arguents.AddToHashtable("position", position);
-		iTween.MoveTo(o, arguents);
+		Hashtable arguments = PrepareParameters(data, done);
+		arguments.AddToHashtable("position", position);
+		iTween.MoveTo(o, arguments);
 	}
 
 	/// <summary>
@@ -68,9 +68,9 @@ public partial class iTweenGlobal : Singleton<iTweenGlobal>
 	/// <param name="done">Done callback.</param>
 	public void RotateTo(GameObject o, UnityEngine.Vector3 rotation, TweenData data, System.Action done)
 	{
-		Hashtable arguents = PrepareParameters(data, done);
-		arguents.AddToHashtable("rotation", rotation);
-		iTween.RotateTo(o, arguents);
+		Hashtable arguments = PrepareParameters(data, done);
+		arguments.AddToHashtable("rotation", rotation);
+		iTween.RotateTo(o, arguments);
 	}
 
 	/// <summary>
@@ -82,9 +82,9 @@ public partial class iTweenGlobal : Singleton<iTweenGlobal>
 	/// <param name="done">Done callback.</param>
 	public void PunchScale(GameObject o, float amount, TweenData data, System.Action done)
 	{
-		Hashtable arguents = PrepareParameters(data, done);
-		arguents.AddToHashtable("amount", new UnityEngine.Vector3(amount, amount, 0.0f));
-		iTween.PunchScale(o, arguents);
+		Hashtable arguments = PrepareParameters(data, done);
+		arguments.AddToHashtable("amount", new UnityEngine.Vector3(amount, amount, 0.0f));
+		iTween.PunchScale(o, arguments);
 	}
 }
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // standalone mouse input device
-public class InputDevceMouse : TouchController.InputDevice
+public class InputDeviceMouse : TouchController.InputDevice
 {
     private bool m_isDown;
     private Vector2 m_mousePosition = Vector2.zero;
