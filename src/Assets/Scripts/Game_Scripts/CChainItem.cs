@@ -233,8 +233,7 @@ public class CChainItem : ComponentBase,
         Vector2 thisAttachPos = MathUtils.V2FromV3(ConnectorChild.transform.position);
         Vector2 childConnectorPos = MathUtils.V2FromV3(child.ConnectorParent.transform.localPosition);
 
-        Vector2 diff = thisAttachPos - childConnectorPos;
-        return diff;
+        return thisAttachPos - childConnectorPos;
     }
 
     void AttachChild(CChainItem child)
@@ -304,8 +303,7 @@ public class CChainItem : ComponentBase,
     {
         get
         {
-            int current = 1;
-            return current + (m_child == null ? 0 : m_child.ChainLength);
+            return 1 + (m_child == null ? 0 : m_child.ChainLength);
         }
     }
 

@@ -233,10 +233,10 @@ public class CItemsCollector : ComponentBase,
             findResult.OnCollected.Raise(gameObject);
 
             // Check if all items collected.
-            int nCollected = 0;
-            Items.ForEach(e => { if (!e.IsDone) nCollected++; });
+            int nNotCollected = 0;
+            Items.ForEach(e => { if (!e.IsDone) nNotCollected++; });
 
-            if (nCollected == 0)
+            if (nNotCollected == 0)
             {
                 OnAllCollected.Raise(gameObject);
             }
