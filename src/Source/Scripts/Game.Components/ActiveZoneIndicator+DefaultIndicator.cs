@@ -29,8 +29,8 @@ public partial class ActiveZoneIndicator : MonoBehaviour
 			var height = 0f;
 			if (lookSettings.UseCustomSize || lookSettings.Texture1 == null)
 			{
-				width = (float)lookSettings.CustomSize.x;
-				height = (float)lookSettings.CustomSize.y;
+				width = lookSettings.CustomSize.x;
+				height = lookSettings.CustomSize.y;
 			}
 			else
 			{

@@ -29,10 +29,9 @@ public partial class ActiveZoneIndicator : MonoBehaviour
 	                                                  IndicatorSettings indicatorSettings,
 	                                                  ActiveZoneIndicatorLook.LookSettings lookSettings)
 	{
-		IActiveZoneIndicator instance = new DefaultIndicator(host,
-		                                                     indicatorSettings,
-		                                                     lookSettings);
-		return instance;
+		return new DefaultIndicator(host,
+		                            indicatorSettings,
+		                            lookSettings);
 	}
 
 	public static Bounds GetZoneBounds(GameObject host, IndicatorSettings settings, float width, float height)
@@ -49,8 +48,8 @@ public partial class ActiveZoneIndicator : MonoBehaviour
 	public static void DrawGizmos(GameObject host, IndicatorSettings settings, ActiveZoneIndicatorLook.LookSettings lookSettings)
 	{
 		Gizmos.color = lookSettings.Color1;
-		var width = (float)lookSettings.CustomSize.x;
-		var height = (float)lookSettings.CustomSize.y;
+		var width = lookSettings.CustomSize.x;
+		var height = lookSettings.CustomSize.y;
 		if (!lookSettings.UseCustomSize && lookSettings.Texture1 != null)
 		{
 			width = lookSettings.Texture1.width;

@@ -60,14 +60,10 @@ public class MultiZoneIndicatorController : MultiZoneIndicator.IndicatorControll
 	#region IndicatorController implementation
 	protected override Vector3 GetControlledPosition(float value)
 	{
-		var realValue = value;
-
 		var myBounds = renderer.bounds;
 		var xOrigin = myBounds.center.x - myBounds.extents.x;
-		var controlXPos = xOrigin + realValue*myBounds.size.x;
-		var target = new Vector3(controlXPos, myBounds.center.y, transform.position.z - .05f);
-
-		return target;
+		var controlXPos = xOrigin + value*myBounds.size.x;
+		return new Vector3(controlXPos, myBounds.center.y, transform.position.z - .05f);
 	}
 	#endregion
 
