@@ -144,7 +144,7 @@ public class MemoryGame : MonoBehaviour
 		backSideMaterial.mainTexture = BacksideTexture;
 
 		int cellIndex = 0;
-		Func<WorldRect, Texture, GameObject> creator = (WorldRect rect, Texture image)=>
+		return (WorldRect rect, Texture image)=>
 		{
 			// Создаю корневой инстанс
 			GameObject go = new GameObject(Logs.Fmt("Cell-{0} ({1})", cellIndex++, image.name), typeof(BoxCollider));
@@ -171,7 +171,6 @@ public class MemoryGame : MonoBehaviour
 
 			return go;
 		};
-		return creator;
 	}
 
 

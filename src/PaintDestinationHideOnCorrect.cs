@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class PaintDestinationHideOnCorrect : PaintDestinationGeneric
 {
-	protected override Coroutine BlendToCorrect(float time, Color a)
+	protected override Coroutine BlendToCorrect(float time, Color color)
 	{
 		Color currentColor = CurrentColor;
 		return StartBlenderCoroutine(time, (b) =>

@@ -161,7 +161,6 @@ public class PuzzlePiecesGame : ComponentBase
 
     Material CreatePieceMaterialFromRT(Texture tex)
     {
-        var holeTex = HoleMaterial.mainTexture;
         var m = new Material(PieceMaterial);
         m.mainTexture = tex;
         return m;

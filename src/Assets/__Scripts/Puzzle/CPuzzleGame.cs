@@ -239,16 +239,16 @@ public class CPuzzleGame : ComponentBase
     {
         OnCellSwapped.Raise(gameObject);
 
-        var done = false;
+        var misplaced = false;
         for (int i = 0; i < m_correctArray.Length; i++)
         {
             if (m_correctArray[i].CellIndex != i)
             {
-                done = true;
+                misplaced = true;
                 break;
             }
         }
-        if (!done)
+        if (!misplaced)
             StartCoroutine(Finalize_Routine());
     }
 
