@@ -20,14 +20,14 @@ public class BucketLogic : ComponentBase
 
     private void Start()
     {
-		CTouchable ssss = gameObject.AddComponent<CTouchable>();
+		CTouchable touchable = gameObject.AddComponent<CTouchable>();
 		
 		ActionUnityMessage messageOnTouch = gameObject.AddComponent<ActionUnityMessage>();
 		messageOnTouch.MethodName = "Touch";
 		messageOnTouch.TargetObject = gameObject;
 		messageOnTouch.Options = SendMessageOptions.RequireReceiver;
 		
-		ssss.OnTouch.AttachedActions.Add(messageOnTouch);
+		touchable.OnTouch.AttachedActions.Add(messageOnTouch);
     }
     
 	private void Touch()
@@ -54,11 +54,11 @@ public class BucketLogic : ComponentBase
 			return;
         Vector3 newPos = Camera.main.ScreenToWorldPoint(ev.Position);
         newPos.x = Mathf.Clamp((newPos.x + m_Delta), this.LeftBoard.position.x, this.RightBoard.position.x);
-        Vector3 scale = this.transform.position; 
-        scale.x = newPos.x;
-        scale.y = this.transform.position.y;
-        scale.z = this.transform.position.z;
-        this.transform.position = scale;
+        Vector3 position = this.transform.position; 
+        position.x = newPos.x;
+        position.y = this.transform.position.y;
+        position.z = this.transform.position.z;
+        this.transform.position = position;
     }
     
     [GEvents.EventHandler]

@@ -28,9 +28,9 @@ public class CarrotGenerator : ComponentBase
 
     private void Start()
     {
-		SmoothMoves.BoneAnimation sbkl = this.GetComponent<SmoothMoves.BoneAnimation>();
-        m_animState = sbkl[this.GenerateClip.name];
-		sbkl.RegisterUserTriggerDelegate(new UserTriggerDelegate(Generate));
+		SmoothMoves.BoneAnimation boneAnimation = this.GetComponent<SmoothMoves.BoneAnimation>();
+        m_animState = boneAnimation[this.GenerateClip.name];
+		boneAnimation.RegisterUserTriggerDelegate(new UserTriggerDelegate(Generate));
     }
 
     [GEvents.EventHandler]

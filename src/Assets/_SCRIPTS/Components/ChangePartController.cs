@@ -15,9 +15,9 @@ public class ChangePartController : ComponentBase
     [GEvents.EventHandler]
     private void OnMashaHided(Page.StartTellerIsDone ev)
     {
-        ServiceText.SetTaskText tht = new ServiceText.SetTaskText();
-        tht.Text = TaskHeaders[m_currentPosition].ToUpper();
-        GEvents.ActionEvent<ServiceText.SetTaskText>.Call(tht);
+        ServiceText.SetTaskText taskText = new ServiceText.SetTaskText();
+        taskText.Text = TaskHeaders[m_currentPosition].ToUpper();
+        GEvents.ActionEvent<ServiceText.SetTaskText>.Call(taskText);
 
     }
 
@@ -36,9 +36,9 @@ public class ChangePartController : ComponentBase
             OnCicleChange.Raise(this.HorizontalArrow);
         }
 
-        ServiceText.SetTaskText tht = new ServiceText.SetTaskText();
-        tht.Text = TaskHeaders[m_currentPosition].ToUpper();
-        GEvents.ActionEvent<ServiceText.SetTaskText>.Call(tht);
+        ServiceText.SetTaskText taskText = new ServiceText.SetTaskText();
+        taskText.Text = TaskHeaders[m_currentPosition].ToUpper();
+        GEvents.ActionEvent<ServiceText.SetTaskText>.Call(taskText);
     }
     private void PartDown()
     {
@@ -55,9 +55,9 @@ public class ChangePartController : ComponentBase
             OnCicleChange.Raise(this.HorizontalArrow);
         }
 
-        ServiceText.SetTaskText tht = new ServiceText.SetTaskText();
-        tht.Text = TaskHeaders[m_currentPosition].ToUpper();
-        GEvents.ActionEvent<ServiceText.SetTaskText>.Call(tht);
+        ServiceText.SetTaskText taskText = new ServiceText.SetTaskText();
+        taskText.Text = TaskHeaders[m_currentPosition].ToUpper();
+        GEvents.ActionEvent<ServiceText.SetTaskText>.Call(taskText);
     }
 
     private void SetCiclePos()

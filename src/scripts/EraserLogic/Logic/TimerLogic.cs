@@ -82,8 +82,8 @@ public class TimerLogic : ComponentBase {
     if (this.m_progress != progress) {
       this.m_progress = progress;
 
-      int pathCount = this.m_indices.Count / 3;
-      this.m_mesh.triangles = this.m_indices.GetRange(0, Mathf.CeilToInt(pathCount * this.m_progress) * 3).ToArray();
+      int triangleCount = this.m_indices.Count / 3;
+      this.m_mesh.triangles = this.m_indices.GetRange(0, Mathf.CeilToInt(triangleCount * this.m_progress) * 3).ToArray();
     }
   }
 
