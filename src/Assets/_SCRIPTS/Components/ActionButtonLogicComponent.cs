@@ -185,8 +185,8 @@ public class CActionButton:ComponentBase
             {
                 if (button == null) continue;
       
-                exSprite col = button.GetComponent<exSprite>();
-                col.color = col.color.SetAlpha(state ? 1f : 0.5f);
+                exSprite sprite = button.GetComponent<exSprite>();
+                sprite.color = sprite.color.SetAlpha(state ? 1f : 0.5f);
                 button.collider.enabled = state;
             }
         }

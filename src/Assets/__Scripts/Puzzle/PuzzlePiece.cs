@@ -126,9 +126,9 @@ public class PuzzlePiece : MonoBehaviour, IDragSource
 
     void OccupyPlaceholder()
     {
-        var parentPosition = PuzzlePiecesGame.Instance.OccupyFreePlaceholder(this);
+        var placeholder = PuzzlePiecesGame.Instance.OccupyFreePlaceholder(this);
 
-        Singleton<iTweenGlobal>.Instance.MoveTo(gameObject, parentPosition.position - new Vector3(0, 0, 5), new TweenData() 
+        Singleton<iTweenGlobal>.Instance.MoveTo(gameObject, placeholder.position - new Vector3(0, 0, 5), new TweenData() 
         { 
             Easy = iTween.EaseType.easeOutCubic,
             Time = 0.5f
