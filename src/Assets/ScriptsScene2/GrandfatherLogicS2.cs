@@ -34,7 +34,7 @@ public class GrandfatherLogicS2 : ComponentBase
 	
 	private Vector3 m_storePosition = Vector3.zero;
 
-	private bool m_gameStoppped = false;
+	private bool m_gameStopped = false;
 	
 	private void Start()
 	{
@@ -65,17 +65,17 @@ public class GrandfatherLogicS2 : ComponentBase
 		iTween.Stop( Poleno );
 		OnComplete.Raise(gameObject);
 		OnHidePoleno.Raise(Poleno);
-		Utils.DoWithDelay( this, 1f, () =>{ if( !m_gameStoppped ) OnThrow.Raise(gameObject); });
+		Utils.DoWithDelay( this, 1f, () =>{ if( !m_gameStopped ) OnThrow.Raise(gameObject); });
 	}
 
 	[EventHandler]
 	private void OnProgressDone( ProgressTextHelper.ProgressDone ev )
 	{
-		m_gameStoppped = true;
+		m_gameStopped = true;
 		StopAllCoroutines();
 	}
 	
-	public void DoThrow( SmoothMoves.UserTriggerEvent trigerEvent )
+	public void DoThrow( SmoothMoves.UserTriggerEvent triggerEvent )
 	{
 		OnShowPoleno.Raise(Poleno);
 		PolenoLogic.Fly m_ev = new PolenoLogic.Fly();

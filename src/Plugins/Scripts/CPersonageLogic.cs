@@ -12,7 +12,7 @@ public class CPersonageLogic : ComponentBase
     public float CollisionTime;
 
     bool m_jumping;
-    bool m_collising;
+    bool m_colliding;
     public int RotateDirection = -1;
 
     Vector3 m_storePosition = Vector3.zero;
@@ -37,7 +37,7 @@ public class CPersonageLogic : ComponentBase
 	[GEvents.EventHandler]
     void OnTouchBegan(InputEvents.TouchBegan ev)
     {
-        if (m_jumping || m_collising || m_autoJump)
+        if (m_jumping || m_colliding || m_autoJump)
         {
             return;
         }
@@ -61,7 +61,7 @@ public class CPersonageLogic : ComponentBase
 
     void TriggerEnter()
     {
-        if (m_jumping || m_collising)
+        if (m_jumping || m_colliding)
         {
             return;
         }
@@ -70,7 +70,7 @@ public class CPersonageLogic : ComponentBase
         {
             OnCollision.Raise(gameObject);
             iTween.RotateBy(Personage, Utils.Hash("amount", RotateDirection * Vector3.forward, "time", CollisionTime, "easetype", iTween.EaseType.linear));
-            m_collising = true;
+            m_colliding = true;
         }
         else
         {
@@ -89,7 +89,7 @@ public class CPersonageLogic : ComponentBase
         Personage.transform.position = m_storePosition;
         
         m_jumping = false;
-        m_collising = false;
+        m_colliding = false;
         m_autoJump = false;
         OnRestart.Raise(gameObject);
     }

@@ -25,7 +25,7 @@ public class GrandfatherLogic : ComponentBase
         OnPrepare.Raise(gameObject);
     }
 
-    public void Blow(SmoothMoves.UserTriggerEvent trigerEvent)
+    public void Blow(SmoothMoves.UserTriggerEvent triggerEvent)
     {
         OnBlow.Raise(gameObject);
     }

@@ -118,7 +118,7 @@ public class CarrotLogic : ComponentBase {
     }
 
     [GEvents.EventHandler]
-    void OnProgreessDone(ProgressTextHelper.ProgressDone ev)
+    void OnProgressDone(ProgressTextHelper.ProgressDone ev)
     {
     }
 

@@ -194,7 +194,7 @@ public class CCollectedItem : ComponentBase,
 
     void MoveToStartPosition()
     {
-        StartCoroutine(RetrunToStartPosition_Routine());
+        StartCoroutine(ReturnToStartPosition_Routine());
     }
 
     void TweenDone(System.Action callback)
@@ -221,7 +221,7 @@ public class CCollectedItem : ComponentBase,
 
     #region Coroutines
 
-    IEnumerator RetrunToStartPosition_Routine()
+    IEnumerator ReturnToStartPosition_Routine()
     {
         StartReturn();
 

@@ -73,7 +73,7 @@ public class BucketLogic : ComponentBase
     }
 
     [GEvents.EventHandler]
-    private void OnProgreessDone(ProgressTextHelper.ProgressDone ev)
+    private void OnProgressDone(ProgressTextHelper.ProgressDone ev)
     {
         collider.enabled = false;
     }

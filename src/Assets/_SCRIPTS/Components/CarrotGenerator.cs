@@ -87,7 +87,7 @@ public class CarrotGenerator : ComponentBase
     }
 
     [GEvents.EventHandler]
-    private void OnProgreessDone(ProgressTextHelper.ProgressDone ev)
+    private void OnProgressDone(ProgressTextHelper.ProgressDone ev)
     {
         OnIdle.Raise(this.gameObject);
     }
