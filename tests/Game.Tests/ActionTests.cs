@@ -15,7 +15,7 @@ namespace Game.Tests
         void Hit(float power) { Seen.Add("hit " + power); }
     }
 
-    // Issue F: event-point actions and the event sources that raise them.
+    // Event-point actions and the event sources that raise them.
     [Collection("Engine")]
     public class ActionTests
     {

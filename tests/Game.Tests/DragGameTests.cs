@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue N: the drag games of scenes/draggames, played through their own classes: each drop goes as
+    // The drag games of scenes/draggames, played through their own classes: each drop goes as
     // DragAndDropController makes it (StartDrag, AcceptDrag, PerformDrag, then DragPerformed or DragRejected/DragStoped).
     [Collection("Engine")]
     public class DragGameTests

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue B: physics, assets, audio, animation and saved prefs of the engine stand-in, through the game's scripts
+    // Physics, assets, audio, animation and saved prefs of the engine stand-in, through the game's scripts
     // (a sound's end: SoundTests; PlayerPrefs across a reload: GameInfoTests).
     [Collection("Engine")]
     public class EngineSecondHalfTests

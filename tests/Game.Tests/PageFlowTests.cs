@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue J: the page flow, played from the scenes in Pages/ (screen = world + (512, 384)): page1 is a hidden
+    // The page flow, played from the scenes in Pages/ (screen = world + (512, 384)): page1 is a hidden
     // objects page, page2 a page of two stars with a hint hand, built from event points.
     [Collection("Engine")]
     public class PageFlowTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue E: the plugin stand-ins, through the game's own users of them.
+    // The plugin stand-ins, through the game's own users of them.
     [Collection("Engine")]
     public class PluginTests
     {

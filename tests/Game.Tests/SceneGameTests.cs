@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue P: the numbered-scene mini-games, each played from its scene and input script in scenes/scenegames
+    // The numbered-scene mini-games, each played from its scene and input script in scenes/scenegames
     // (screen = world + (512, 384)): first the failing move, then the winning moves up to the progress being done.
     [Collection("Engine")]
     public class SceneGameTests

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue H: the sound system (SoundManager2, SoundChannel2, SoundsRegistry, SoundSource2, the sound actions).
+    // The sound system (SoundManager2, SoundChannel2, SoundsRegistry, SoundSource2, the sound actions).
     [Collection("Engine")]
     public class SoundTests
     {

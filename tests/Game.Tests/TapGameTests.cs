@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue O: the tap games, played by clicks in the scenes of scenes/tapgames (screen = world + (512, 384)),
+    // The tap games, played by clicks in the scenes of scenes/tapgames (screen = world + (512, 384)),
     // and the rules of the indicator widgets.
     [Collection("Engine")]
     public class TapGameTests

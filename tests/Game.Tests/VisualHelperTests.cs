@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue Q: layout, motion and looks helpers.
+    // Layout, motion and looks helpers.
     [Collection("Engine")]
     public class VisualHelperTests
     {
