@@ -108,10 +108,10 @@ public class RateApplicationControl : Singleton<RateApplicationControl>
         t = 0.0f;
       }
 
-      float procent = 1 - t / appearTime;
+      float progress = 1 - t / appearTime;
 
-      sprites.ForEach((exSprite s) => { s.color = setAlpha(s.color, procent * alphaSprite); });
-      renderers.ForEach((MeshRenderer r) => { r.material.SetColor("_Color", setAlpha(r.material.color, procent * alphaRender)); });
+      sprites.ForEach((exSprite s) => { s.color = setAlpha(s.color, progress * alphaSprite); });
+      renderers.ForEach((MeshRenderer r) => { r.material.SetColor("_Color", setAlpha(r.material.color, progress * alphaRender)); });
 
       yield return null;
 

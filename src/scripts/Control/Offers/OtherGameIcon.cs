@@ -28,13 +28,13 @@ public class OtherGameIcon : MonoBehaviour
         SetIconTexture(texture);
         Icon.transform.localScale = new Vector3(texture.width, texture.height, 1f);
 
-        var statusTexture = Singleton<OtherGamesSceneMaker>.Instance.StatusMarkers.Find((nt) => nt.Status == entryData.Status);
-        if (statusTexture == null || statusTexture.Texture == null)
+        var markerEntry = Singleton<OtherGamesSceneMaker>.Instance.StatusMarkers.Find((nt) => nt.Status == entryData.Status);
+        if (markerEntry == null || markerEntry.Texture == null)
             StatusMarker.SetActive(false);
         else
         {
             StatusMarker.SetActive(true);
-            StatusMarker.renderer.material.mainTexture = statusTexture.Texture;
+            StatusMarker.renderer.material.mainTexture = markerEntry.Texture;
         }
             
         exSpriteFont spriteText = Text.GetComponent<exSpriteFont>();

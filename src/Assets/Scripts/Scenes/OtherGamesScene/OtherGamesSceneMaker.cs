@@ -132,11 +132,11 @@ public class OtherGamesSceneMaker : Singleton<OtherGamesSceneMaker> {
 		var pageOffset = 0f;
 
 		Func<List<IconElement>, Bounds> getRowBounds = (row) => {
-			var fstRow = row[0];
-			var lstRow = row[row.Count - 1];
+			var firstIcon = row[0];
+			var lastIcon = row[row.Count - 1];
 
-			float xMin = fstRow.Position.x - fstRow.Size.x / 2;
-			float xMax = lstRow.Position.x + lstRow.Size.x / 2;
+			float xMin = firstIcon.Position.x - firstIcon.Size.x / 2;
+			float xMax = lastIcon.Position.x + lastIcon.Size.x / 2;
 			return new Bounds(new Vector3(Mathf.Lerp(xMin, xMax, 0.5f), 10, 0), new Vector3(Mathf.Abs(xMax - xMin), 10, 10));
 		};
 
