@@ -81,11 +81,11 @@ namespace Sounds
 
                 if (m_current == null)
                 {
-                    var ss = (SoundManager2)UnityEngine.Object.FindObjectOfType(typeof(SoundManager2));
+                    var soundManager = (SoundManager2)UnityEngine.Object.FindObjectOfType(typeof(SoundManager2));
 
-                    if (ss != null)
+                    if (soundManager != null)
                     {
-                        m_current = ss.DefaultSound;
+                        m_current = soundManager.DefaultSound;
                     }
                 }
 

@@ -120,11 +120,11 @@ public class SoundChannel2 : MonoBehaviour
     public SoundInfo GetInfo(Guid playbackUid)
     {
         SoundInfo info = new SoundInfo();
-        SoundProcessor sound = GetProcessed(playbackUid);
+        SoundProcessor processor = GetProcessed(playbackUid);
 
-        if (sound != null)
+        if (processor != null)
         {
-            info.EntryName = sound.Sound.Name;
+            info.EntryName = processor.Sound.Name;
             info.IsPlayed = true;
         }
         else
@@ -147,11 +147,11 @@ public class SoundChannel2 : MonoBehaviour
     #region Handlers
     public void SetSoundEventHandler(Guid playbackUid, SoundEvent eventType, Action handler)
     {
-        SoundProcessor sound = GetProcessed(playbackUid);
+        SoundProcessor processor = GetProcessed(playbackUid);
 
-        if (sound != null)
+        if (processor != null)
         {
-            sound.EventHandlers.Add(new KeyValuePair<SoundEvent, Action>(eventType, handler));
+            processor.EventHandlers.Add(new KeyValuePair<SoundEvent, Action>(eventType, handler));
         }
     }
     #endregion
@@ -167,7 +167,7 @@ public class SoundChannel2 : MonoBehaviour
 
         SoundChannel2 m_channel;
         System.Collections.IEnumerator m_currentProcess;
-        bool m_isStoped;
+        bool m_isStopped;
         float m_baseVolume;
         float m_basePitch;
         float m_fadeTime;
@@ -220,7 +220,7 @@ public class SoundChannel2 : MonoBehaviour
             Source.volume = TargetVolume;
             Source.pitch = sound.Pitch * pitch;
             Source.time = 0;
-            m_isStoped = false;
+            m_isStopped = false;
         
             m_currentProcess = Processing(repeats);
         }
@@ -228,7 +228,7 @@ public class SoundChannel2 : MonoBehaviour
         public void Stop(float fadeTime)
         {
             m_fadeTime = fadeTime;
-            m_isStoped = true;
+            m_isStopped = true;
         }
 
         public void UpdateVolume()
@@ -255,7 +255,7 @@ public class SoundChannel2 : MonoBehaviour
                     Source.loop = true;
                     Source.Play();
 
-                    while (!m_isStoped)
+                    while (!m_isStopped)
                     {
                         yield return null;
                     }
@@ -274,14 +274,14 @@ public class SoundChannel2 : MonoBehaviour
                         return (repeatsCount == 1) ? s.isPlaying : (s.time < s.clip.length);
                     };
                     
-                    while (continueLoop() && !m_isStoped)
+                    while (continueLoop() && !m_isStopped)
                     {
                         Source.Stop();
                         Source.clip = Sound.NextClip;
                         Source.time = 0;
                         Source.Play();
                         
-                        while (isPlaying(Source) && !m_isStoped)
+                        while (isPlaying(Source) && !m_isStopped)
                         {
                             yield return null;
                         }
@@ -295,7 +295,7 @@ public class SoundChannel2 : MonoBehaviour
             } // do
             while (false);
             
-            if (m_isStoped && Source.isPlaying && (Source.time < Source.clip.length) && (m_fadeTime > 0))
+            if (m_isStopped && Source.isPlaying && (Source.time < Source.clip.length) && (m_fadeTime > 0))
             {
                 float fadeTime = Mathf.Min(m_fadeTime, Source.clip.length - Source.time);
                 float t = fadeTime;
@@ -314,7 +314,7 @@ public class SoundChannel2 : MonoBehaviour
                 while (t > 0 && Source.isPlaying);
             }
 
-            m_isStoped = false;
+            m_isStopped = false;
             Source.Stop();
 
             EventHandlers.ForEach(handlerEntry =>
@@ -335,7 +335,7 @@ public class SoundChannel2 : MonoBehaviour
             m_currentProcess = null;
             PlaybackUid = Guid.Empty;
             EventHandlers.Clear();
-            m_isStoped = false;
+            m_isStopped = false;
             m_fadeTime = 0;
         }
     }

@@ -35,7 +35,7 @@ public class SoundSource2: MonoBehaviour
         Play(null);
     }
 
-    public void Play(Action stopedCallback)
+    public void Play(Action stoppedCallback)
     {
         if (m_uids.Count == 0 || AllowMultiple)
         {
@@ -53,13 +53,13 @@ public class SoundSource2: MonoBehaviour
                 if (this == null)
                     return;
 
-                if (stopedCallback != null)
-                    stopedCallback();
+                if (stoppedCallback != null)
+                    stoppedCallback();
 
                 m_uids.Remove(uid);
             });
         }
-        else if (stopedCallback != null)
+        else if (stoppedCallback != null)
             throw new BrokenLogicException("Sound '{0}' already playing and stoped callback != null. Do not know what to do in this case", gameObject);
     }
 
