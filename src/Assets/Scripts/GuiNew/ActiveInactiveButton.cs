@@ -55,9 +55,9 @@ public class ActiveInactiveButton : MonoBehaviour
         m_color = color;
         var rend = renderer.GetComponentInChildren<Renderer>();
         rend.material.color = color;
-        var sprites = renderer.GetComponentInChildren<exSprite>();
-        if (sprites != null) 
-            sprites.color = color;
+        var sprite = renderer.GetComponentInChildren<exSprite>();
+        if (sprite != null) 
+            sprite.color = color;
     }
 
     protected void ForceEnabled(bool isEnabled)

@@ -14,10 +14,10 @@ public class AdjustUI : MonoBehaviour {
 	private void AdjustScreen()
 	{
 		//разница в соотношении сторон. Целевое соотношение - 4:3(Galaxy Tab)
-		float initialRatio = 1024.0f/768.0f;
+		float initialRatio = (float) GameInfo.DefaultScreenWidth/GameInfo.DefaultScreenHeight;
 		float currentRatio = (float) Screen.width/(float) Screen.height;
 		//корректируем размер экрана, чтобы сохранить положения объектов, привязанных к экрану
 		//(если высота экрана меньше 1024, то часть объектов становятся недоступными для масштабирования)
-		GetComponent<UIRoot>().manualHeight = Mathf.RoundToInt( 768*initialRatio/currentRatio );
+		GetComponent<UIRoot>().manualHeight = Mathf.RoundToInt( GameInfo.DefaultScreenHeight*initialRatio/currentRatio );
 	}
 }
