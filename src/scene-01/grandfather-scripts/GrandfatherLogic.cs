@@ -30,17 +30,17 @@ public class GrandfatherLogic : ComponentBase
         OnBlow.Raise(gameObject);
     }
 
-    bool m_gameStoped = false;
+    bool m_gameStopped = false;
 
-    public bool IsStoped()
+    public bool IsStopped()
     {
-        return m_gameStoped;
+        return m_gameStopped;
     }
 
     [GEvents.EventHandler]
     void OnGameDone(Page.GameIsDone ev)
     {
-        m_gameStoped = true;
+        m_gameStopped = true;
         collider.enabled = false;
     }
 
@@ -51,7 +51,7 @@ public class GrandfatherLogic : ComponentBase
 
     void Touch()
     {
-        if (m_gameStoped)
+        if (m_gameStopped)
         {
             return;
         }

@@ -152,9 +152,9 @@ public class CActionButton:ComponentBase
             Personage.SendMessage("ResetState");
         }
 
-        private void CollapseActionButton(GameObject hiddedObject)
+        private void CollapseActionButton(GameObject hiddenObject)
         {
-            int index = m_currentActionButtonPosition.IndexOf(hiddedObject);
+            int index = m_currentActionButtonPosition.IndexOf(hiddenObject);
             Dictionary<int, Vector3> objectToShift = new Dictionary<int, Vector3>();
             if (index != 0)
             {
@@ -176,7 +176,7 @@ public class CActionButton:ComponentBase
                 iTween.MoveTo(m_currentActionButtonPosition[i], Utils.Hash("position", objectToShift[i], "time", 1f, "easetype",iTween.EaseType.easeOutQuad,"force_ignore_physics", true));
             }
 
-            m_currentActionButtonPosition.Remove(hiddedObject);
+            m_currentActionButtonPosition.Remove(hiddenObject);
         }
 
         private void SetActionButtonState(bool state)

@@ -72,11 +72,11 @@ public class CarrotGenerator : ComponentBase
     }
 
 
-    public void RecycleCarrot(GameObject gameObject)
+    public void RecycleCarrot(GameObject carrot)
     {
-        gameObject.SetActive(false);
-        gameObject.transform.position = StartPoint.position;
-        m_carrotsStack.Push(gameObject);
+        carrot.SetActive(false);
+        carrot.transform.position = StartPoint.position;
+        m_carrotsStack.Push(carrot);
     }
 
     void OnDrawGizmos()
