@@ -78,10 +78,10 @@ public class GrandfatherLogicS2 : ComponentBase
 	public void DoThrow( SmoothMoves.UserTriggerEvent triggerEvent )
 	{
 		OnShowPoleno.Raise(Poleno);
-		PolenoLogic.Fly m_ev = new PolenoLogic.Fly();
-		m_ev.FlyPath = Path;
-		m_ev.FeedbackTarget = gameObject;
-		PolenoLogic. Fly.Call(m_ev);
+		PolenoLogic.Fly ev = new PolenoLogic.Fly();
+		ev.FlyPath = Path;
+		ev.FeedbackTarget = gameObject;
+		PolenoLogic. Fly.Call(ev);
 		ThrowPoleno.Call();
 	}
 

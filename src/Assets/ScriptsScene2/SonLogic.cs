@@ -37,10 +37,10 @@ public class SonLogic : ComponentBase
 		if( m_currentState == 1 )
 		{
 			OnReflect.Raise(gameObject);
-			PolenoLogic.Fly m_ev = new PolenoLogic.Fly();
-			m_ev.FlyPath = Path;
-			m_ev.FeedbackTarget = gameObject;
-			PolenoLogic. Fly.Call(m_ev);
+			PolenoLogic.Fly ev = new PolenoLogic.Fly();
+			ev.FlyPath = Path;
+			ev.FeedbackTarget = gameObject;
+			PolenoLogic. Fly.Call(ev);
 			if( IsLast )
 			{
 				m_trueFly = true;

@@ -16,8 +16,8 @@ public class ActionDoArrow : ActionBase
 	
 	protected override void DoActionImpl( GameObject sender )
 	{
-		DoArrow m_ev = new DoArrow();
-		m_ev.State = ArrowState;
-		DoArrow.Call(m_ev);
+		DoArrow ev = new DoArrow();
+		ev.State = ArrowState;
+		DoArrow.Call(ev);
 	}
 }

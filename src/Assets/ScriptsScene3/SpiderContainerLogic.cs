@@ -34,9 +34,9 @@ public class SpiderContainerLogic : ComponentBase
 
 	private void Activate()
 	{
-		Vector3 m_position = transform.position;
-		m_position.y = WebTargetPosition.position.y;
-		iTween.MoveTo(gameObject, Utils.Hash("position", m_position, "time", m_fullWebTime, "easetype", iTween.EaseType.easeOutSine, "oncomplete", "OnWebActivateComplete", "oncompletetarget", gameObject));
+		Vector3 position = transform.position;
+		position.y = WebTargetPosition.position.y;
+		iTween.MoveTo(gameObject, Utils.Hash("position", position, "time", m_fullWebTime, "easetype", iTween.EaseType.easeOutSine, "oncomplete", "OnWebActivateComplete", "oncompletetarget", gameObject));
 	}
 
 	private void OnWebActivateComplete()
@@ -70,12 +70,12 @@ public class SpiderContainerLogic : ComponentBase
 		{
 			if( !m_arrowFlying )
 			{
-				Vector3 m_touchPosition = Camera.main.ScreenToWorldPoint(ev.Position);
-				if( m_touchPosition.y <= SpiderMaxUp.position.y && m_touchPosition.y >= SpiderMaxDown.position.y )
+				Vector3 touchPosition = Camera.main.ScreenToWorldPoint(ev.Position);
+				if( touchPosition.y <= SpiderMaxUp.position.y && touchPosition.y >= SpiderMaxDown.position.y )
 				{
-					Vector3 m_position = transform.position;
-					m_position.y = m_touchPosition.y;
-					transform.position = m_position;
+					Vector3 position = transform.position;
+					position.y = touchPosition.y;
+					transform.position = position;
 				}
 			}
 		}
@@ -93,32 +93,32 @@ public class SpiderContainerLogic : ComponentBase
 		
 		if( transform.position.y >= WebTargetPosition.position.y )
 		{
-			Vector3 m_position = transform.position;
-			m_position.y = WebTargetPosition.position.y;
-			iTween.MoveTo( gameObject, Utils.Hash("position",  m_position, "time", m_fullWebTime, "easetype", iTween.EaseType.easeOutSine) );
+			Vector3 position = transform.position;
+			position.y = WebTargetPosition.position.y;
+			iTween.MoveTo( gameObject, Utils.Hash("position",  position, "time", m_fullWebTime, "easetype", iTween.EaseType.easeOutSine) );
 		}
 		else
 		{
 			m_targetDown = m_targetUp = gameObject.transform.position;
 			m_targetUp.y -= 2 * (gameObject.transform.position.y - WebTargetPosition.position.y);
-			float m_percent = (gameObject.transform.position.y - WebTargetPosition.position.y)/(SpiderMaxDown.position.y - WebTargetPosition.position.y);
-			iTween.MoveTo( gameObject, Utils.Hash("position",  m_targetUp, "time", m_fullWebTime*(1 + Mathf.Abs(m_percent)), "easetype", iTween.EaseType.easeInOutQuad, "onupdate", "OnWebSpringUpdate", "onupdatetarget", gameObject, "oncomplete", "OnSpiderUpComplete", "oncompletetarget", gameObject) );
-			iTween.ValueTo( gameObject, Utils.Hash("from", m_targetUp.y, "to", WebTargetPosition.position.y, "time", AttenuationTime*m_percent, "easetype", iTween.EaseType.linear, "onupdate", "OnTargetUpUpdate", "onupdatetarget", gameObject, "oncomplete", "AttenuationComplete", "oncompletetarget", gameObject));
-			iTween.ValueTo( gameObject, Utils.Hash("from", gameObject.transform.position.y, "to", WebTargetPosition.position.y, "time", AttenuationTime*m_percent, "easetype", iTween.EaseType.linear, "onupdate", "OnTargetDownUpdate", "onupdatetarget", gameObject, "oncomplete", "AttenuationComplete", "oncompletetarget", gameObject));
+			float percent = (gameObject.transform.position.y - WebTargetPosition.position.y)/(SpiderMaxDown.position.y - WebTargetPosition.position.y);
+			iTween.MoveTo( gameObject, Utils.Hash("position",  m_targetUp, "time", m_fullWebTime*(1 + Mathf.Abs(percent)), "easetype", iTween.EaseType.easeInOutQuad, "onupdate", "OnWebSpringUpdate", "onupdatetarget", gameObject, "oncomplete", "OnSpiderUpComplete", "oncompletetarget", gameObject) );
+			iTween.ValueTo( gameObject, Utils.Hash("from", m_targetUp.y, "to", WebTargetPosition.position.y, "time", AttenuationTime*percent, "easetype", iTween.EaseType.linear, "onupdate", "OnTargetUpUpdate", "onupdatetarget", gameObject, "oncomplete", "AttenuationComplete", "oncompletetarget", gameObject));
+			iTween.ValueTo( gameObject, Utils.Hash("from", gameObject.transform.position.y, "to", WebTargetPosition.position.y, "time", AttenuationTime*percent, "easetype", iTween.EaseType.linear, "onupdate", "OnTargetDownUpdate", "onupdatetarget", gameObject, "oncomplete", "AttenuationComplete", "oncompletetarget", gameObject));
 			OnStartMoveSpider.Raise(gameObject);
 		}
 	}
 
 	private void OnSpiderUpComplete()
 	{
-		float m_percent = (gameObject.transform.position.y - WebTargetPosition.position.y)/(SpiderMaxDown.position.y - WebTargetPosition.position.y);
-		iTween.MoveTo( gameObject, Utils.Hash("position",  m_targetDown, "time", m_fullWebTime*(1 + Mathf.Abs(m_percent)), "easetype", iTween.EaseType.easeInOutQuad, "onupdate", "OnWebSpringUpdate", "onupdatetarget", gameObject, "oncomplete", "OnSpiderDownComplete", "oncompletetarget", gameObject) );
+		float percent = (gameObject.transform.position.y - WebTargetPosition.position.y)/(SpiderMaxDown.position.y - WebTargetPosition.position.y);
+		iTween.MoveTo( gameObject, Utils.Hash("position",  m_targetDown, "time", m_fullWebTime*(1 + Mathf.Abs(percent)), "easetype", iTween.EaseType.easeInOutQuad, "onupdate", "OnWebSpringUpdate", "onupdatetarget", gameObject, "oncomplete", "OnSpiderDownComplete", "oncompletetarget", gameObject) );
 	}
 	
 	private void OnSpiderDownComplete()
 	{
-		float m_percent = (gameObject.transform.position.y - WebTargetPosition.position.y)/(SpiderMaxDown.position.y - WebTargetPosition.position.y);
-		iTween.MoveTo( gameObject, Utils.Hash("position",  m_targetUp, "time", m_fullWebTime*(1 + Mathf.Abs(m_percent)), "easetype", iTween.EaseType.easeInOutQuad, "onupdate", "OnWebSpringUpdate", "onupdatetarget", gameObject, "oncomplete", "OnSpiderUpComplete", "oncompletetarget", gameObject) );
+		float percent = (gameObject.transform.position.y - WebTargetPosition.position.y)/(SpiderMaxDown.position.y - WebTargetPosition.position.y);
+		iTween.MoveTo( gameObject, Utils.Hash("position",  m_targetUp, "time", m_fullWebTime*(1 + Mathf.Abs(percent)), "easetype", iTween.EaseType.easeInOutQuad, "onupdate", "OnWebSpringUpdate", "onupdatetarget", gameObject, "oncomplete", "OnSpiderUpComplete", "oncompletetarget", gameObject) );
 	}
 
 	private void OnTargetUpUpdate( float value )
@@ -134,9 +134,9 @@ public class SpiderContainerLogic : ComponentBase
 	private void AttenuationComplete()
 	{
 		iTween.Stop( gameObject );
-		Vector3 m_position = transform.position;
-		m_position.y = WebTargetPosition.position.y;
-		iTween.MoveTo( gameObject, Utils.Hash("position",  m_position, "time", 0.25f, "easetype", iTween.EaseType.linear, "onupdate", "OnWebSpringUpdate", "onupdatetarget", gameObject, "oncomplete", "OnPrepareSpider", "oncompletetarget", gameObject) );
+		Vector3 position = transform.position;
+		position.y = WebTargetPosition.position.y;
+		iTween.MoveTo( gameObject, Utils.Hash("position",  position, "time", 0.25f, "easetype", iTween.EaseType.linear, "onupdate", "OnWebSpringUpdate", "onupdatetarget", gameObject, "oncomplete", "OnPrepareSpider", "oncompletetarget", gameObject) );
 	}
 
 	private void OnPrepareSpider()
@@ -146,8 +146,8 @@ public class SpiderContainerLogic : ComponentBase
 
 	private void OnWebSpringUpdate()
 	{
-		float m_currentPosition = gameObject.transform.position.y;
-		if( m_currentPosition > m_prevValue )
+		float currentPosition = gameObject.transform.position.y;
+		if( currentPosition > m_prevValue )
 		{
 			OnSpiderUp.Raise(gameObject);
 		}
@@ -156,7 +156,7 @@ public class SpiderContainerLogic : ComponentBase
 			OnSpiderDown.Raise(gameObject);
 		}
 
-		m_prevValue = m_currentPosition;
+		m_prevValue = currentPosition;
 	}
 
 	[EventHandler]

@@ -10,9 +10,9 @@ public class ActionTouchActionButton : ActionBase
 
 	protected override void DoActionImpl( GameObject sender )
 	{
-		CActionButton.ActionTouch m_ev = new CActionButton.ActionTouch();
-		m_ev.TypeAction = Action;
-		m_ev.Sender = this.gameObject;
-		CActionButton.ActionTouch.Call(m_ev);
+		CActionButton.ActionTouch ev = new CActionButton.ActionTouch();
+		ev.TypeAction = Action;
+		ev.Sender = this.gameObject;
+		CActionButton.ActionTouch.Call(ev);
 	}
 }
