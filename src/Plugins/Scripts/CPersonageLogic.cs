@@ -85,7 +85,7 @@ public class CPersonageLogic : ComponentBase
     void OnRestartGame(ActionRestartGame.RestartGame ev)
     {
         iTween.Stop(Personage);
-        Personage.transform.eulerAngles = new Vector3(0, 0, 0);
+        Personage.transform.eulerAngles = Vector3.zero;
         Personage.transform.position = m_storePosition;
         
         m_jumping = false;

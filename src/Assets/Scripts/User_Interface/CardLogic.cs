@@ -41,7 +41,7 @@ public class CardLogic : ComponentBase {
 	    OnRemove.AttachedActions.Add(scaleAction);
 
 	    var colorAction = gameObject.AddComponent<ActionChangeColor>();
-	    colorAction.TargetColor = new Color(1f,1f,1f,0f);
+	    colorAction.TargetColor = Utils.Transparent;
 	    colorAction.TargetTime = 0.5f;
 	    OnRemove.AttachedActions.Add(colorAction);
 

@@ -70,7 +70,7 @@ public class ChangeElementController : ComponentBase
            exSprite[] ess = m_dictElements[i][m_elementByPart[i]].Element.GetComponentsInChildren<exSprite>();
            foreach (exSprite es in ess)
            {
-               es.color = new Color(1f, 1f, 1f, 1f);
+               es.color = Color.white;
            }
        }
     }

@@ -135,7 +135,7 @@ public class ComplexIndicator : ComponentBase
 		var renderers = this.gameObject.GetComponentsInChildren<Renderer>();
 		var sprites = this.gameObject.GetComponentsInChildren<SmoothMoves.Sprite>();
 
-		var cOut = new Color(1, 1, 1, 0);
+		var cOut = Utils.Transparent;
 		foreach (Renderer r in renderers)
 		{
 			r.material.color = cOut;
@@ -148,12 +148,12 @@ public class ComplexIndicator : ComponentBase
 
 	public void HideIndicator(Action f)
 	{
-		StartCoroutine(ChangeColor_Routine(Color.white, new Color(1, 1, 1, 0), f));
+		StartCoroutine(ChangeColor_Routine(Color.white, Utils.Transparent, f));
 	}
 
 	public void ShowIndicator(Action f)
 	{
-		StartCoroutine(ChangeColor_Routine(new Color(1, 1, 1, 0), Color.white, f));
+		StartCoroutine(ChangeColor_Routine(Utils.Transparent, Color.white, f));
 	}
 
 	private IEnumerator ChangeColor_Routine(Color from, Color to, Action f)
