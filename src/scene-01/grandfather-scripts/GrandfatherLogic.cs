@@ -32,7 +32,7 @@ public class GrandfatherLogic : ComponentBase
 
     bool m_gameStopped = false;
 
-    public bool IsStopped()
+    public bool IsStoped()
     {
         return m_gameStopped;
     }
