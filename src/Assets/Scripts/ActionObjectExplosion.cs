@@ -72,13 +72,13 @@ public class ActionObjectExplosion : ActionBase {
 	}
 
 	private Vector2[] GetUVByIndex(Vector2 cell, Rect atlasCoords) {
-		var downPartDivision = (atlasCoords.xMax - atlasCoords.xMin)/SquareSize;
-		var topPartDivision = (atlasCoords.yMax - atlasCoords.yMin)/SquareSize;
+		var cellUvWidth = (atlasCoords.xMax - atlasCoords.xMin)/SquareSize;
+		var cellUvHeight = (atlasCoords.yMax - atlasCoords.yMin)/SquareSize;
 		return new Vector2[] {
-            new Vector2(atlasCoords.xMin + cell.x*downPartDivision , atlasCoords.yMin + cell.y*topPartDivision),
-            new Vector2(atlasCoords.xMin + cell.x*downPartDivision , atlasCoords.yMin + (cell.y + 1)*topPartDivision),
-            new Vector2(atlasCoords.xMin + (cell.x + 1)*downPartDivision , atlasCoords.yMin + cell.y*topPartDivision),
-            new Vector2(atlasCoords.xMin + (cell.x + 1)*downPartDivision , atlasCoords.yMin + (cell.y + 1)*topPartDivision),
+            new Vector2(atlasCoords.xMin + cell.x*cellUvWidth , atlasCoords.yMin + cell.y*cellUvHeight),
+            new Vector2(atlasCoords.xMin + cell.x*cellUvWidth , atlasCoords.yMin + (cell.y + 1)*cellUvHeight),
+            new Vector2(atlasCoords.xMin + (cell.x + 1)*cellUvWidth , atlasCoords.yMin + cell.y*cellUvHeight),
+            new Vector2(atlasCoords.xMin + (cell.x + 1)*cellUvWidth , atlasCoords.yMin + (cell.y + 1)*cellUvHeight),
         };
 	}
 

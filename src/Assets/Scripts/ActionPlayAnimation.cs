@@ -119,12 +119,12 @@ public class ActionPlayAnimation : ActionBase {
         }
     }
 
-    private void BreakAnimations(List<Component> stopedAnimations) {
+    private void BreakAnimations(List<Component> stoppedAnimations) {
         if (m_animCounter == 0 || m_startedAnimations.Count == 0) {
             return;
         }
         var anyStarted = false;
-        foreach (var component in stopedAnimations) {
+        foreach (var component in stoppedAnimations) {
             if (m_startedAnimations.Contains(component)) {
                 anyStarted = true;
                 break;
@@ -138,7 +138,7 @@ public class ActionPlayAnimation : ActionBase {
         }
     }
 
-    private IEnumerator WaitAnimation_Routine(GameObject tagretObject, Func<bool> animationDone) {
+    private IEnumerator WaitAnimation_Routine(GameObject targetObject, Func<bool> animationDone) {
         m_animCounter += 1;
         yield return new WaitForEndOfFrame();
 
@@ -147,7 +147,7 @@ public class ActionPlayAnimation : ActionBase {
         }
         m_animCounter -= 1;
         if (!m_isBreaked && m_animCounter == 0) {
-            OnAnimationDone.Raise(tagretObject);
+            OnAnimationDone.Raise(targetObject);
         }
         m_isBreaked = false;
     }

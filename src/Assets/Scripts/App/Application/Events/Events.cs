@@ -477,7 +477,7 @@ public partial class GEvents : IGEventsInternal
         }
         filters.Add(entry);
         filters.Sort((e1, e2) => e1.Priority.CompareTo(e2.Priority));
-        return (Guid)entry.Uid;
+        return entry.Uid;
     }
 
     /// <summary>
