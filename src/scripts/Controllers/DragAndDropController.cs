@@ -27,7 +27,7 @@ public class DragAndDropController : MonoBehaviour
 
     // Vars
 
-    private GameObject m_currentDragedObject = null;
+    private GameObject m_currentDraggedObject = null;
     private IDragSource m_currentDragSource = null;
     private Vector2 m_dragOffset = Vector2.zero;
     private float m_oldZ;
@@ -61,21 +61,21 @@ public class DragAndDropController : MonoBehaviour
             if (dragSource is Component)
             {
                 var sourceComponent = dragSource as Component;
-                m_currentDragedObject = sourceComponent.gameObject;
+                m_currentDraggedObject = sourceComponent.gameObject;
 
                 // Broadcasts drag event
                 sourceComponent.gameObject.BroadcastMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
 
                 //// Find offset
-                var resVec = Camera.main.ScreenToWorldPoint(new Vector3(ev.Position.x, ev.Position.y, m_currentDragedObject.transform.position.z));
-                m_dragOffset = new Vector2(resVec.x - m_currentDragedObject.transform.position.x, resVec.y - m_currentDragedObject.transform.position.y);
+                var resVec = Camera.main.ScreenToWorldPoint(new Vector3(ev.Position.x, ev.Position.y, m_currentDraggedObject.transform.position.z));
+                m_dragOffset = new Vector2(resVec.x - m_currentDraggedObject.transform.position.x, resVec.y - m_currentDraggedObject.transform.position.y);
 
                 // Save z
-                m_oldZ = m_currentDragedObject.transform.position.z;
+                m_oldZ = m_currentDraggedObject.transform.position.z;
             }
             else if (!wasReplace)
             {
-                m_currentDragedObject = pickedObject;
+                m_currentDraggedObject = pickedObject;
             }
             else
             {
@@ -90,10 +90,10 @@ public class DragAndDropController : MonoBehaviour
         var cam = Camera.main;
         var screenZ = cam.transform.position.z + cam.nearClipPlane + 1;
 
-        if (m_currentDragedObject != null)
+        if (m_currentDraggedObject != null)
         {
             var resVec = cam.ScreenToWorldPoint(ev.Position);
-            m_currentDragedObject.transform.position = new Vector3(resVec.x - m_dragOffset.x, resVec.y - m_dragOffset.y, screenZ);
+            m_currentDraggedObject.transform.position = new Vector3(resVec.x - m_dragOffset.x, resVec.y - m_dragOffset.y, screenZ);
 
             // compensate offset (fixation point by source position) 
             if (FixationPoint == FixationPointType.SourcePosition && m_dragOffset != Vector2.zero)
@@ -160,7 +160,7 @@ public class DragAndDropController : MonoBehaviour
     [GEvents.EventHandler]
     private void HandleDragFinished(InputEvents.DragFinished ev)
     {
-        if (m_currentDragedObject != null && m_currentDragSource != null)
+        if (m_currentDraggedObject != null && m_currentDragSource != null)
         {
             switch (DropRegionDefinition)
             {
@@ -173,7 +173,7 @@ public class DragAndDropController : MonoBehaviour
                 case DropRegionDefinitionType.BySourcePosition:
                     {
                         var cam = Camera.main;
-                        var screenPos = cam.WorldToScreenPoint(m_currentDragedObject.transform.position);
+                        var screenPos = cam.WorldToScreenPoint(m_currentDraggedObject.transform.position);
                         ProcessDropByPoint(screenPos);                       
                     }  
                     break;
@@ -190,9 +190,9 @@ public class DragAndDropController : MonoBehaviour
             result = dragDestination.PerformDrag(m_currentDragSource);
         }
 
-        var pos = m_currentDragedObject.transform.position;
+        var pos = m_currentDraggedObject.transform.position;
         pos.z = m_oldZ;
-        m_currentDragedObject.transform.position = pos;
+        m_currentDraggedObject.transform.position = pos;
 
         if (result) 
         { 
@@ -227,7 +227,7 @@ public class DragAndDropController : MonoBehaviour
             }
         }
 
-        m_currentDragedObject = null;
+        m_currentDraggedObject = null;
         m_currentDragSource = null;
 
     }

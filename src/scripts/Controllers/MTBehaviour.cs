@@ -188,7 +188,7 @@ public class MTBehaviour : MonoBehaviour
 
         var matrix = m_transform.Matrix;
 
-        var newMatrix = matrix * prevMatrix.inverse;
+        var deltaMatrix = matrix * prevMatrix.inverse;
 
         bool newTransformAccepted = true;
 
@@ -196,7 +196,7 @@ public class MTBehaviour : MonoBehaviour
             var ev = new PreviewUpdatedTransform();
 
             ev.CurrentMatrix = matrix;
-            ev.DeltaMatrix = newMatrix;
+            ev.DeltaMatrix = deltaMatrix;
             ev.Reject = () => newTransformAccepted = false;
 
             GEvents.ActionEvent<PreviewUpdatedTransform>.Call(ev);
@@ -206,7 +206,7 @@ public class MTBehaviour : MonoBehaviour
             var ev = new TransformUpdated();
 
             ev.CurrentMatrix = matrix;
-            ev.DeltaMatrix = newMatrix;
+            ev.DeltaMatrix = deltaMatrix;
 
             GEvents.ActionEvent<TransformUpdated>.Call(ev);
         }

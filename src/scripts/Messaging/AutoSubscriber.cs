@@ -9,12 +9,12 @@ public class AutoSubscriber : MonoBehaviour
 	void OnEnable ()
 	{
 		m_subscribers = new List<GEvents.ISubscriber>();
-		var unityEngineAssemly = typeof(Application).Assembly;
+		var unityEngineAssembly = typeof(Application).Assembly;
 		foreach (var component in GetComponents<Component>()) {
 			if (component == null) {
 				continue; // Hmm, this could happen rarely ((
 			}
-			if (component.GetType() == GetType() || component.GetType().Assembly == unityEngineAssemly) {
+			if (component.GetType() == GetType() || component.GetType().Assembly == unityEngineAssembly) {
 				continue;
 			}
 			var s = GEvents.I.AutoSubscribe(component);

@@ -25,20 +25,20 @@ public class MTObjectController : MonoBehaviour
     {
         var m = m_preTransform * ev.CurrentMatrix * m_preTransform.inverse;
 
-        var ss = new TransformState(m);
+        var state = new TransformState(m);
 
-        transform.localPosition = ss.position;
-        transform.localRotation = ss.rotation;
-        transform.localScale = ss.scale;
+        transform.localPosition = state.position;
+        transform.localRotation = state.rotation;
+        transform.localScale = state.scale;
     }
 
     [EventHandler]
     private void HandlePreviewMTTransform(MTBehaviour.PreviewUpdatedTransform ev)
     {
         var m = m_preTransform * ev.CurrentMatrix * m_preTransform.inverse;
-        var ss = new TransformState(m);
+        var state = new TransformState(m);
 
-        var s = ss.scale.x;
+        var s = state.scale.x;
 
         if (s > MaxScaling || s < MinScaling)
         {
@@ -47,7 +47,7 @@ public class MTObjectController : MonoBehaviour
         }
 
         var ir = MathUtils.RectFromBounds(m_initialBounds);
-        var cr = MathUtils.TransformRect(ir, ss.matrix);
+        var cr = MathUtils.TransformRect(ir, state.matrix);
 
         if (cr.xMin > ir.xMin || cr.xMax < ir.xMax || cr.yMin > ir.yMin || cr.yMax < ir.yMax)
         {

@@ -200,13 +200,13 @@ public class InputDeviceAutoPlayer : TouchController.InputDevice
 		}
 	}
 
-	public void PlayScript (string scriptText, Action stopedCallback)
+	public void PlayScript (string scriptText, Action stoppedCallback)
 	{
 		m_isPaused = false;
 		m_forceToDisable = false;
 		m_script = new ScriptPlayer();
 		m_script.Parse(scriptText);
-		m_callback = stopedCallback;
+		m_callback = stoppedCallback;
 		base.IsEnabled = true;
 	}
 
