@@ -4,7 +4,7 @@ using UnityEngine;
 public class VirtualPlane : MonoBehaviour
 {
     [Serializable]
-    public class EditorSettigs
+    public class EditorSettings
     {
         public bool Draw = true;
         public Color Color = Color.white;
@@ -22,7 +22,7 @@ public class VirtualPlane : MonoBehaviour
         public float VirtualDepth;
     }
 
-    public EditorSettigs EditorSetup = new EditorSettigs();
+    public EditorSettings EditorSetup = new EditorSettings();
 
 	public float PlaneWidth = 1000f;
     public float PlaneLength = 1000f;
@@ -130,30 +130,30 @@ public class VirtualPlane : MonoBehaviour
         
         float enter = 0;
 
-        Vector3 pos;
+        Vector3 hitDirection;
 
         if (!backwardHit)
         {                                
             enter = forwardEnter;
-            pos = dir;
+            hitDirection = dir;
         }
         else if (!forwardHit)
         {                                
             enter = backwardEnter;
-            pos = backDir;
+            hitDirection = backDir;
         }
         else if (forwardEnter < backwardEnter)
         {
             enter = forwardEnter;
-            pos = dir;
+            hitDirection = dir;
         }
         else
         {
             enter = backwardEnter;
-            pos = backDir;
+            hitDirection = backDir;
         }
 
-        pointOnPlane = origin + pos*enter;
+        pointOnPlane = origin + hitDirection*enter;
 
         return true;
     }

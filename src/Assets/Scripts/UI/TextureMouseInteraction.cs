@@ -42,11 +42,11 @@ public class TextureMouseInteraction : MonoBehaviour, IScreenMouseInteraction
 
         if (ElementMaterial != null)
         {
-            Material color = null;
+            Material previousMaterial = null;
             if (Application.isPlaying)
             {
                 // playing mode
-                color  = renderer.material;
+                previousMaterial  = renderer.material;
 
                 renderer.material = new Material(ElementMaterial);
                 renderer.material.mainTexture = DefaultTexture;
@@ -58,8 +58,8 @@ public class TextureMouseInteraction : MonoBehaviour, IScreenMouseInteraction
                 renderer.sharedMaterial.mainTexture = DefaultTexture;
             }
 
-            if (Application.isPlaying && color != null)
-                renderer.material.color = color.color;
+            if (Application.isPlaying && previousMaterial != null)
+                renderer.material.color = previousMaterial.color;
         }
     }
 }

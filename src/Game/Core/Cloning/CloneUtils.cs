@@ -21,8 +21,8 @@ namespace InteractiveFramework
                 }
             }
 
-            object @object;
-            return m_cloneMethods.TryGetValue( fieldType, out @object ) ? @object : null;
+            object cloneMethod;
+            return m_cloneMethods.TryGetValue( fieldType, out cloneMethod ) ? cloneMethod : null;
         }
 
         public static Component CloneComponent( GameObject dstHost, Component srcComponent )

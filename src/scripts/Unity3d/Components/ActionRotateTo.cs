@@ -27,17 +27,17 @@ public class ActionRotateTo : ActionBase
 			return;
 		}
 		
-		string movmethod;
-		float movtime;
+		string moveBy;
+		float moveValue;
 		if (MoveTime > 0)
 		{
-			movmethod = "time";
-			movtime = MoveTime;
+			moveBy = "time";
+			moveValue = MoveTime;
 		}
 		else if (MoveSpeed > 0)
 		{
-			movmethod = "speed";
-			movtime = MoveSpeed;
+			moveBy = "speed";
+			moveValue = MoveSpeed;
 		}
 		else
 		{
@@ -48,7 +48,7 @@ public class ActionRotateTo : ActionBase
 		
 		iTween.RotateTo(	src, Utils.Hash(
 			"rotation", targetRotation,
-			movmethod, movtime,
+			moveBy, moveValue,
 			"easetype", EasyType,
 			"oncomplete", "OnRotateComplete",
 			"movetopath", false,		
