@@ -20,7 +20,7 @@ public class PaintColorSource : MonoBehaviour, IDragSource
 	{
 	}
 
-	void IDragSource.DragStoped()
+	void IDragSource.DragStopped()
 	{
 	}
 

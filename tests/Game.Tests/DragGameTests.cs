@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
     // The drag games of scenes/draggames, played through their own classes: each drop goes as
-    // DragAndDropController makes it (StartDrag, AcceptDrag, PerformDrag, then DragPerformed or DragRejected/DragStoped).
+    // DragAndDropController makes it (StartDrag, AcceptDrag, PerformDrag, then DragPerformed or DragRejected/DragStopped).
     [Collection("Engine")]
     public class DragGameTests
     {
@@ -44,7 +44,7 @@ namespace Game.Tests
             {
                 if (src is IDragSource2)
                     ((IDragSource2)src).DragRejected();
-                src.DragStoped();
+                src.DragStopped();
             }
             Play(seconds);
             return performed;
@@ -113,7 +113,7 @@ namespace Game.Tests
             var cell = cells.First(c => c.CellIndex != home(c));
             Vector3 place = cell.transform.position;
             cell.transform.position = new Vector3(400, 300, 0);
-            ((IDragSource)cell).DragStoped();
+            ((IDragSource)cell).DragStopped();
             Play(1);
             Assert.True((cell.transform.position - place).magnitude < 1);
             while ((cell = cells.FirstOrDefault(c => c.CellIndex != home(c))) != null)

@@ -219,7 +219,7 @@ public class DragAndDropController : MonoBehaviour
                 }
             }
 
-            m_currentDragSource.DragStoped();
+            m_currentDragSource.DragStopped();
 
             if (m_currentDragSource is UnityEngine.Component)
             {

@@ -9,7 +9,7 @@ public interface IDragSource {
 	// вызывается тогда, когда перетаскивание завершилось успешно. Это основное место, в котором следует
 	//  заняться обработкой операции перетаскивания.
 	void DragPerformed( IDragDestination dst );
-	void DragStoped();
+	void DragStopped();
 }
 
 public interface IDragSource2 {

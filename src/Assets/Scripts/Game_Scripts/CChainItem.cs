@@ -122,7 +122,7 @@ public class CChainItem : ComponentBase,
         }
     }
 
-    void IDragSource.DragStoped()
+    void IDragSource.DragStopped()
     {
         // called when drag is stoped.
 

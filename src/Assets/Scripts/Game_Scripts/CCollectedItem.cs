@@ -92,7 +92,7 @@ public class CCollectedItem : ComponentBase,
         m_dragInProcess = false;
     }
 
-    void IDragSource.DragStoped()
+    void IDragSource.DragStopped()
     {
         m_dragInProcess = false;
 

@@ -14,7 +14,7 @@ public class PuzzleCell : MonoBehaviour, IDragDestination, IDragSource
     void IDragSource.DragPerformed(IDragDestination dst)
     { }
 
-    void IDragSource.DragStoped()
+    void IDragSource.DragStopped()
     {
         MoveToBindPos(() => { });
     }

@@ -70,7 +70,7 @@ public class PuzzlePiece : MonoBehaviour, IDragSource
         Singleton<iTweenGlobal>.Instance.RotateTo(gameObject, r, new TweenData() { Time = 0.25f }, () => { });
     }
 
-    void IDragSource.DragStoped()
+    void IDragSource.DragStopped()
     {
         var pg = PuzzlePiecesGame.Instance;
         if(pg.SoundDropPiece != null)

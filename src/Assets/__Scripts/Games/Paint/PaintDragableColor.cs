@@ -23,7 +23,7 @@ public class PaintDragableColor : MonoBehaviour, IDragSource, IDragSource2
         gameObject.SetActive(false);
     }
 
-    void IDragSource.DragStoped()
+    void IDragSource.DragStopped()
     {
         gameObject.SetActive(false);
         GEvents.ActionEvent<CPaintGame.DropColor>.Call();

@@ -35,7 +35,7 @@ public class CPinnedItem : ComponentBase, IDragSource
 		m_dragInProcess = false;
 	}
 	
-	void IDragSource.DragStoped()
+	void IDragSource.DragStopped()
 	{
 		m_dragInProcess = false;
 		MoveToStartPosition();
